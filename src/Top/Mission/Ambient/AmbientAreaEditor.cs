@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Brarorix.Top.Mission.Ambient
+{
+    /// <summary>
+    /// Carries no behaviour.
+    /// </summary>
+    public class AmbientAreaEditor : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,13 @@
+using Brarorix.Top.Mission.CharactersContent.Player;
+using Brarorix.Top.Mission.OverworldContent;
+using UnityEngine;
+
+namespace Brarorix.Top.Mission.QuestManager.QuestSupportElements
+{
+    /// <summary>
+    /// Marker component with no behaviour; used only by its presence.
+    /// </summary>
+    public class QuestStartPointMark : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,14 @@
+using Brarorix.Top.Common.PanelManager.UI;
+using Brarorix.Injectro.Core;
+using Brarorix.Top.Global.MenuUI.Options.Common;
+
+namespace Brarorix.Top.Mission.TankUI
+{
+    /// <summary>
+    /// The tank screen switches its layout to match the vehicle control type chosen in options.
+    /// </summary>
+    public interface ITankUIController : IUIController, IBean
+    {
+        void SetControllType(UIVehicleControlType type);
+    }
+}

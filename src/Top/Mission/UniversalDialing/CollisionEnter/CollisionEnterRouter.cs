@@ -1,0 +1,19 @@
+using UnityEngine;
+
+namespace Brarorix.Top.Mission.UniversalDialing.CollisionEnter
+{
+    /// <summary>
+    /// Forwards a child collider's OnCollisionEnter to the receiver it is given, usually a
+    /// presenter on a parent.
+    /// </summary>
+    public class CollisionEnterRouter : MonoBehaviour, ICollisionEnter
+    {
+        public                   ICollisionEnter СollisionEnterReciever { private get; set; }
+
+        public void OnCollisionEnter(Collision collision)
+        {
+            // Without an assigned receiver the event is dropped silently.
+            СollisionEnterReciever?.OnCollisionEnter(collision);
+        }
+    }
+}
