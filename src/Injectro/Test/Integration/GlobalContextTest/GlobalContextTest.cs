@@ -1,7 +1,6 @@
 using System.Collections;
 using Brarorix.Injectro.Core;
 using Brarorix.Injectro.Test;
-using Brarorix.Injectro.Test.PrototypeAnnotation;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.TestTools;

@@ -1,0 +1,8 @@
+using Brarorix.Injectro.Core;
+
+namespace Brarorix.Injectro.Test
+{
+    public interface ICollectionInject : IBean
+    {
+    }
+}

@@ -1,0 +1,33 @@
+// Stand-in of the engine's player: the build's scene table. Scene assets are not written; each
+// scene's root objects are built here, in the plainest form, when the engine loads it by name.
+using Brarorix.Injectro.Core;
+using UnityEngine;
+
+namespace Player
+{
+    public static class Scenes
+    {
+        public const string FirstScene = "Menu";
+        public const string GlobalScene = "Global";
+
+        public static void Register()
+        {
+            EngineStandIn.SceneTable[GlobalScene] = BuildGlobal;
+            EngineStandIn.SceneTable[FirstScene] = () => BuildSceneContext();
+        }
+
+        /// <summary>The global scene: the GlobalContext, which survives every later load.</summary>
+        private static void BuildGlobal()
+        {
+            new GameObject("GlobalContext").AddComponent<GlobalContext>();
+        }
+
+        /// <summary>A scene's context, naming the global scene it needs.</summary>
+        private static SceneContext BuildSceneContext()
+        {
+            var context = new GameObject("SceneContext").AddComponent<SceneContext>();
+            context.GlobalContextSceneName = GlobalScene;
+            return context;
+        }
+    }
+}
