@@ -158,6 +158,7 @@ namespace UnityEngine
         public static GameObject CloneTree(GameObject source, Dictionary<Object, Object> map)
         {
             var copy = new GameObject(source.name, true);
+            if (source.transform is RectTransform) copy.AddComponent(typeof(RectTransform));
             copy.SetActiveSilently(source.activeSelf);
             copy.tag = source.tag;
             copy.layer = source.layer;

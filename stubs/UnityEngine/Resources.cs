@@ -58,6 +58,19 @@ namespace UnityEngine
                 .Select(k => Load(k, typeof(T))).OfType<T>().ToArray();
         }
 
+        /// <summary>An engine built-in asset (a font, say): one placeholder object of the type per path.</summary>
+        public static T GetBuiltinResource<T>(string path) where T : Object
+        {
+            var key = "builtin:" + typeof(T).FullName + ":" + path;
+            if (!EngineStandIn.LoadedResources.TryGetValue(key, out var asset) || asset == null)
+            {
+                asset = (Object)ObjectCopier.NewInstance(typeof(T));
+                asset.name = System.IO.Path.GetFileNameWithoutExtension(path);
+                EngineStandIn.LoadedResources[key] = asset;
+            }
+            return (T)asset;
+        }
+
         public static void UnloadAsset(Object assetToUnload) { }
         public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
     }

@@ -8,7 +8,7 @@ namespace Brarorix.Concept.Global.Tutorial
     /// Also an event controller, so listeners subscribe per TutorialScenarioEndEvent subtype and
     /// receive their own copy of the TutorialEventParametrs struct.
     /// </summary>
-    public interface ITutorialManager : IBean, IEventController<TutorialScenarioEndEvent, TutorialEventParametrs>
+    public interface ITutorialManager : IBean, IPostResolved, IEventController<TutorialScenarioEndEvent, TutorialEventParametrs>
     {
         void TutorialAgentResolved(BaseTutorialAgent agent);
         void TutorialAgentProcessed(BaseTutorialAgent agent);

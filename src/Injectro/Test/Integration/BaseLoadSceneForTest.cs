@@ -43,6 +43,15 @@ namespace Brarorix.Injectro.Test.Integration
 
 
         /// <summary>
+        /// Object queries and copies as a MonoBehaviour reaches them, for tests that call them
+        /// unqualified.
+        /// </summary>
+        protected static T FindObjectOfType<T>() where T : Object { return Object.FindObjectOfType<T>(); }
+        protected static T[] FindObjectsOfType<T>() where T : Object { return Object.FindObjectsOfType<T>(); }
+        protected static T Instantiate<T>(T original) where T : Object { return Object.Instantiate(original); }
+        protected static void Destroy(Object obj) { Object.Destroy(obj); }
+
+        /// <summary>
         /// Runs after each test: resets timeScale to 1 and clears mocks so state does not leak.
         /// </summary>
         [TearDown]

@@ -12,7 +12,7 @@ namespace Brarorix.Top.Common.Input
     /// </summary>
     [Singleton]
     [PostResolveDependency(typeof(IPreferenceManager))]
-    public class InputManager : MonoBehaviour, IInputManager
+    public class InputManager : MonoBehaviour, IInputManager, IPostResolved
     {
         private Input[] inputs;
         private bool useStandaloneInputs;

@@ -98,6 +98,7 @@ namespace Brarorix.Top.Common.Map
         public void PostResolved()
         {
             CreateMapCamera();
+            CreateMapPlane();
             poolManager.InitPoolingPrefab(mapIconPrefab.gameObject, 30);
             inputManager.SubscribeToInputEvent(InputType.HorizontalScrollMap, HorizontalInputUpdate);
             inputManager.SubscribeToInputEvent(InputType.VerticalScrollMap, VerticalInputUpdate);
@@ -448,7 +449,7 @@ namespace Brarorix.Top.Common.Map
                     case SpriteState.Icon:
                     case SpriteState.HighlightedIcon:
                         iconState = (currentCameraState == MapCameraState.Perspective && mapSprite.PerspectiveLookOnCamera)
-                            ? MapIconState.Rotated
+                            ? MapIconState.LookOnCamera
                             : MapIconState.Flat;
                         GetIconPositionAndRotation(mapMark, mapSprite, out pos, out rot);
                         break;

@@ -2,7 +2,6 @@ using System;
 using Brarorix.Injectro.Core;
 using Brarorix.Top.Common.PanelManager.UI;
 using Brarorix.Top.Global.CanvasManager;
-using Brarorix.Top.Global.GameViewManager;
 using Brarorix.Top.Global.Preference;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using Brarorix.Top.Mission.Explosion;
 using Brarorix.Top.Mission.UniversalDialing.HitReceiver;
-using Brarorix.Top.Mission.UniversalDialing.Hittable;
 using UnityEngine;
 
 namespace Brarorix.Top.Common.Weapon

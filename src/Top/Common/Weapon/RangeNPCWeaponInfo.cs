@@ -1,5 +1,4 @@
 using System;
-using Brarorix.Top.Mission.Firearms.IK;
 using UnityEngine;
 
 namespace Brarorix.Top.Common.Weapon

@@ -5,8 +5,10 @@ namespace Brarorix.Top.Common.Weapon
     /// </summary>
     public enum WeaponType
     {
+        None = -1,
         Melee = 0,
         Range = 10,
-        Projectile = 20
+        Projectile = 20,
+        Grenade = 30
     }
 }

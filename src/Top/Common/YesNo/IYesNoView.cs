@@ -19,7 +19,7 @@ namespace Brarorix.Top.Common.YesNo
     /// This is a struct, so unset fields get their defaults: a null key, highlight off, and a null
     /// sprite and action.
     /// </summary>
-    public struct YesNoViewButtonConfig
+    public struct YesNoButtonConfig
     {
         /// <summary>
         /// Ключ хранящий текст, отображаемый на кнопке
@@ -45,8 +45,8 @@ namespace Brarorix.Top.Common.YesNo
     /// </summary>
     public struct YesNoViewConfig
     {
-        public YesNoViewButtonConfig FirstButtonConfig;
-        public YesNoViewButtonConfig SecondButtonConfig;
+        public YesNoButtonConfig FirstButtonConfig;
+        public YesNoButtonConfig SecondButtonConfig;
         /// <summary>
         /// Изображение отображаемое сверху над текстом, Null если изображения не нужно
         /// </summary>

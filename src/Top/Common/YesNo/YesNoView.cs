@@ -30,14 +30,14 @@ namespace Brarorix.Top.Common.YesNo
         /// </summary>
         private YesNoViewConfig defaultConfig = new YesNoViewConfig()
         {
-            FirstButtonConfig = new YesNoViewButtonConfig()
+            FirstButtonConfig = new YesNoButtonConfig()
             {
                 ButtonTextKey = "YES",
                 IsHighlight = true,
                 ButtonSprite = null,
                 ClickAction = null
             },
-            SecondButtonConfig = new YesNoViewButtonConfig()
+            SecondButtonConfig = new YesNoButtonConfig()
             {
                 ButtonTextKey = "NO",
                 IsHighlight = false,
@@ -65,7 +65,7 @@ namespace Brarorix.Top.Common.YesNo
 
         public override ViewType GetViewType()
         {
-            return PanelManager.UI.ViewType.PopUp;
+            return ViewType.PopUp;
         }
 
         public void OpenWithSpecificConfig(YesNoViewConfig viewConfig)
@@ -120,7 +120,7 @@ namespace Brarorix.Top.Common.YesNo
             messageText.text = localizationManager.Translate(viewConfig.MessageKey);
         }
 
-        private void SpecifyButton(ButtonStaff button, YesNoViewButtonConfig buttonConfig)
+        private void SpecifyButton(ButtonStaff button, YesNoButtonConfig buttonConfig)
         {
             // The highlight flag picks both the sprite and the color together.
             button.Button.image.sprite = buttonConfig.IsHighlight ? higlightedButtonSprite : standartButtonSprite;

@@ -16,7 +16,7 @@ namespace Brarorix.Top.Global.Ads
 {
     [Singleton]
     [PostResolveDependency(typeof(IPreferenceManager), typeof(IAnalyticsManager), typeof(IRemoteConfigManager))]
-    public class AdsManager : MonoBehaviour, IAdsManager
+    public class AdsManager : MonoBehaviour, IAdsManager, IPostResolved
     {
         private const float InterstitialShowMinTime = 120;
 

@@ -8,7 +8,7 @@ namespace Brarorix.Top.Global.Ads
 {
     [Singleton]
     [PostResolveDependency(typeof(IPreferenceManager), typeof(IAnalyticsManager))]
-    public class DisabledAdsManager : MonoBehaviour, IAdsManager
+    public class DisabledAdsManager : MonoBehaviour, IAdsManager, IPostResolved
     {
         public void PostResolved()
         {

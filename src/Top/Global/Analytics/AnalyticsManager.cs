@@ -86,7 +86,7 @@ namespace Brarorix.Top.Global.Analytics
 
         public void SendEvent(AnalyticsEventType type, string eventValue)
         {
-            if (type == AnalyticsEventType.None)
+            if (type == AnalyticsEventType.Disabled)
             {
                 return;
             }
@@ -112,7 +112,7 @@ namespace Brarorix.Top.Global.Analytics
 
         public void SendEventParams(AnalyticsEventType type, string eventValue, IDictionary<string, object> parameters)
         {
-            if (type == AnalyticsEventType.None)
+            if (type == AnalyticsEventType.Disabled)
             {
                 return;
             }
@@ -145,9 +145,10 @@ namespace Brarorix.Top.Global.Analytics
 
             DateTime firstOpenDateTime = preferenceManager.LoadValue("FirstOpenDateTime", currentDateTime);
             // Equal only when the default was returned, i.e. no first-open time is saved yet, so
-            // the open time property is set on the first launch.
+            // the first launch saves it and sets the open time property.
             if (firstOpenDateTime.Equals(currentDateTime))
             {
+                preferenceManager.SaveValue("FirstOpenDateTime", currentDateTime);
                 SetUserProperty("top_open_time", Math.Truncate(timeManager.GetCurrentUTCUnixMilliseconds()).ToString());
             }
             // -1 means no retention event sent yet, so day 0 still fires.

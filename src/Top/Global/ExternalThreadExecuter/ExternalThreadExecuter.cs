@@ -15,7 +15,7 @@ namespace Brarorix.Top.Global.ExternalThreadExecuter
     /// empty, and the next Run starts it again.
     /// </summary>
     [Singleton, PostResolveDependency(typeof(ILoadSceneManager))]
-    public class ExternalThreadExecuter : MonoBehaviour, IExternalThreadExecuter
+    public class ExternalThreadExecuter : MonoBehaviour, IExternalThreadExecuter, IPostResolved
     {
         public class ExecuteInfo
         {

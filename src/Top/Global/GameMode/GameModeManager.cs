@@ -7,7 +7,7 @@ using UnityEngine;
 namespace Brarorix.Top.Global.GameMode
 {
     [Singleton, PostResolveDependency(typeof(ILoadSceneManager))]
-    public class GameModeManager : MonoBehaviour, IGameModeManager
+    public class GameModeManager : MonoBehaviour, IGameModeManager, IPostResolved
     {
         [SerializeField]
         private ScenesDatabase scenesDatabase = default;

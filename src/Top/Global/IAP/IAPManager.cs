@@ -195,8 +195,10 @@ namespace Brarorix.Top.Global.IAP
 			allIAPs = new List<IAPInfo>();
 			for (var i = 0; i < database.Count; i++)
 			{
-				allIAPs.Add(new IAPInfo(database[i]));
-				iapGroups[database[i].VewTab].Add(new IAPInfo(database[i]) { Available = true});
+				// One instance in both lists, so UpdateInApps decides what GetInAppsOfType shows.
+				var iapInfo = new IAPInfo(database[i]);
+				allIAPs.Add(iapInfo);
+				iapGroups[database[i].VewTab].Add(iapInfo);
 			}
 		}
 		

@@ -8,7 +8,7 @@ namespace Brarorix.Top.Global.Light
     /// Registers itself with the light manager once it is resolved.
     /// </summary>
     [PostResolveDependency(typeof(ILightManager))]
-    public class LightInstance : MonoBehaviour, ILight
+    public class LightInstance : MonoBehaviour, ILight, IPostResolved
     {
         [SerializeField]
         private LightType lightType;

@@ -11,7 +11,7 @@ namespace Brarorix.Top.Global.Light
     /// </summary>
     [Singleton]
     [PostResolveDependency(typeof(ILoadSceneManager))]
-    public class LightManager : MonoBehaviour, ILightManager
+    public class LightManager : MonoBehaviour, ILightManager, IPostResolved
     {
         [Inject]
         private ILoadSceneManager loadSceneManager;
@@ -27,7 +27,7 @@ namespace Brarorix.Top.Global.Light
             loadSceneManager.AddListener<UnloadSceneEvent>(OnSceneUnload, EventContextType.Global);
             // SwitchLight does nothing if the requested type equals the current one. The first
             // call therefore applies only when it differs from the enum default.
-            SwitchLight(loadSceneManager.IsAnyMissionSceneLoaded() ? LightType.InGame : LightType.Lobby);
+            SwitchLight(loadSceneManager.IsAnyMissionSceneLoaded() ? LightType.Location : LightType.Menu);
         }
 
         public void RegisterLight(ILight lightInstance, EventContextType contextType)

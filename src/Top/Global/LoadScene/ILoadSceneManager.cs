@@ -1,6 +1,5 @@
 using Brarorix.Injectro.Core;
 using Brarorix.Top.Common.EventController;
-using Brarorix.Top.Common.LoadingScreen;
 using UnityEngine.SceneManagement;
 
 namespace Brarorix.Top.Global.LoadScene

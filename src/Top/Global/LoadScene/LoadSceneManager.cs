@@ -16,7 +16,7 @@ namespace Brarorix.Top.Global.LoadScene
     /// the same type unloads the previous one first.
     /// </summary>
     [Singleton]
-    public class LoadSceneManager : MonoBehaviour, ILoadSceneManager
+    public class LoadSceneManager : MonoBehaviour, ILoadSceneManager, IPostResolved
     {
         static readonly string[] GameplayScenes = { "Menu", "Mission0", "Shop", "SkyscraperCity", "TutorialMission" };
 

@@ -13,7 +13,7 @@ namespace Brarorix.Top.Global.Localization
     [Singleton]
     [PostResolveDependency(typeof(IPreferenceManager), typeof(ILoadSceneManager))]
     //At the Start time translated current scene texts. Call ChangeLanguage to translate all again or enable LocalizedText component
-    public class LocalizationManager : MonoBehaviour, ILocalizationManager, IEventController<LanguageChangedEvent, LanguageChangedEventParametrs>
+    public class LocalizationManager : MonoBehaviour, ILocalizationManager, IEventController<LanguageChangedEvent, LanguageChangedEventParametrs>, IPostResolved
     {
         public LanguageParametrs[] SpecificParametrs;
 
@@ -122,12 +122,11 @@ namespace Brarorix.Top.Global.Localization
                 var key = keysList[i];
                 var translation = key;
 
-                // A key that is not found is written out as itself. TryGetValue sets translation
-                // to null on a miss, and appending null adds nothing, so the key is dropped from
-                // the output.
+                // A key that is not found is written out as itself.
                 if (!LocalizationUtils.StringIsWhiteSpaces(key)
                     && !translations.TryGetValue(key, out translation))
                 {
+                    translation = key;
                     Debug.Log($"Not found treanslation for: '{key}'.");
 
                     if (!unusedKeys.Contains(key))

@@ -1,6 +1,5 @@
 using Brarorix.Injectro.Core;
 using Brarorix.Top.Common.EventController;
-using Brarorix.Top.Common.Utilities;
 using Brarorix.Top.Global.Preference;
 using UnityEngine;
 using UnityEngine.UI;
@@ -13,7 +12,7 @@ namespace Brarorix.Top.Global.Localization
     /// </summary>
     [RequireComponent(typeof(Text))]
     [PostResolveDependency(typeof(ILocalizationManager))]
-    public class LocalizedFont : MonoBehaviour
+    public class LocalizedFont : MonoBehaviour, IPostResolved
     {
         [SerializeField] private bool inGlobalContext;
 

@@ -1,6 +1,5 @@
 using Brarorix.Injectro.Core;
 using Brarorix.Top.Common.EventController;
-using Brarorix.Top.Common.Utilities;
 using Brarorix.Top.Global.Preference;
 using UnityEngine;
 using UnityEngine.UI;
@@ -12,7 +11,7 @@ namespace Brarorix.Top.Global.Localization
     //than translate spreadSheet and aply with LocalizationFileManeger
     [RequireComponent(typeof(Text))]
     [PostResolveDependency(typeof(ILocalizationManager))]
-    public class LocalizedText : MonoBehaviour
+    public class LocalizedText : MonoBehaviour, IPostResolved
     {
         /// <summary>
         /// Global listeners live beyond the scene, so turn this on only for objects that outlive a

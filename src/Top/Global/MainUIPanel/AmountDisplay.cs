@@ -21,7 +21,7 @@ namespace Brarorix.Top.Global.MainUIPanel
 			// The context chooses whether the subscription uses the Global or the Scene event
 			// context.
 			storageManager.AddListener<StorageChangeCountEvent>(OnAmountChange,
-				isGlobalContext ? EventController.EventContextType.Global : EventController.EventContextType.Scene);
+				isGlobalContext ? Common.EventController.EventContextType.Global : Common.EventController.EventContextType.Scene);
 			// Sets the starting value, because events only report later changes.
 			amountText.text = storageManager.GetItemCount(type).ToString();
 		}

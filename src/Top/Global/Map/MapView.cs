@@ -56,7 +56,7 @@ namespace Brarorix.Top.Global.Map
 
 			missionMultiRewardInfoPanel.Init();
 			missionSingleRewadInfoPanel.Init();
-			// The quest reward panel is not initialised here, unlike the other four panels.
+			questRewadInfoPanel.Init();
 			propertyCollectMapInfoPanel.Init();
 			propertyBuyMapInfoPanel.Init();
 		}

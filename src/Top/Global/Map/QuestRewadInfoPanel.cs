@@ -23,7 +23,7 @@ namespace Brarorix.Top.Global.Map
 			contentHolder.DestroyChildrens();
 			foreach (var rewardItem in rewardMapInfo.Rewards)
 			{
-				var itemView = Instantiate(itemViewPrefab);
+				var itemView = UnityEngine.Object.Instantiate(itemViewPrefab);
 				itemView.Setup(rewardItem.Icon, rewardItem.Amount);
 				// worldPositionStays is false so the instance takes the holder's layout scale
 				// instead of keeping its prefab world transform.

@@ -4,7 +4,6 @@ using Brarorix.Top.Global.CanvasManager;
 using Brarorix.Top.Global.IAP;
 using Brarorix.Top.Global.MainUIPanel;
 using Brarorix.Top.Global.Sound;
-using Brarorix.Utils.Extension;
 using UnityEngine;
 using UnityEngine.UI;
 using ViewType = Brarorix.Top.Common.PanelManager.UI.ViewType;

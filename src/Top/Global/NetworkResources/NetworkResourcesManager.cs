@@ -52,7 +52,7 @@ namespace Brarorix.Top.Global.NetworkResources
     }
 
     [Singleton]
-    public class NetworkResourcesManager : MonoBehaviour, INetworkResourcesManager
+    public class NetworkResourcesManager : MonoBehaviour, INetworkResourcesManager, IPostResolved
     {
         public ContentBundle[] ContentBundles;
 

@@ -20,8 +20,6 @@ using Brarorix.Top.Global.Shop;
 using Brarorix.Top.Common.ModelPreview;
 using Brarorix.Top.Global.TimeTracking;
 using Brarorix.Top.Global.Analytics;
-using Brarorix.Top.Common.Stats.UpgradeStatsTarget;
-using Brarorix.Top.Common.Stats.EquipmentSkillUpgradeTarget;
 using Brarorix.Top.Common.Items;
 
 namespace Brarorix.Top.Global.ShopUIPanel
@@ -426,7 +424,7 @@ namespace Brarorix.Top.Global.ShopUIPanel
 						ButtonTextKey = "GET",
 						IsHighlight = true,
 						ButtonSprite = isGems ? gemCurrency : moneyCurrency,
-						ClickAction = () => IAPView.Open(isGems ? IAPViewTab.Real : IAPViewTab.Soft)
+						ClickAction = () => IAPView.Open(isGems ? IAPViewTab.Gems : IAPViewTab.Credits)
 					},
 					SecondButtonConfig = new YesNoButtonConfig
 					{

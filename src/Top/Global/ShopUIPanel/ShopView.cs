@@ -10,7 +10,6 @@ using UnityEngine;
 using Brarorix.Top.Common.Weapon;
 using Brarorix.Top.Global.Ads;
 using Brarorix.Top.Global.Shop;
-using Brarorix.Top.Common.Stats.UpgradeStatsTarget;
 
 namespace Brarorix.Top.Global.ShopUIPanel
 {

@@ -17,7 +17,7 @@ namespace Brarorix.Top.Global.Stats
 {
     [Singleton]
     [PostResolveDependency(typeof(IStorageManager), typeof(ILoadSceneManager), typeof(IDatabaseManager))]
-    public class StatsManager : MonoBehaviour, IStatsManager
+    public class StatsManager : MonoBehaviour, IStatsManager, IPostResolved
     {
         private readonly IDictionary<string, float> resultStatValue = new Dictionary<string, float>();
         private readonly IDictionary<string, float> statSumArg = new Dictionary<string, float>();

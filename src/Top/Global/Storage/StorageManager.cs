@@ -14,7 +14,7 @@ namespace Brarorix.Top.Global.Storage
 {
     [Singleton]
     [PostResolveDependency(typeof(ILoadSceneManager), typeof(IPreferenceManager), typeof(ISlotsManager))]
-    public class StorageManager : MonoBehaviour, IStorageManager
+    public class StorageManager : MonoBehaviour, IStorageManager, IPostResolved
     {
         [System.Serializable]
         private struct DefaultEquip
@@ -39,7 +39,7 @@ namespace Brarorix.Top.Global.Storage
         {
             eventController = new EventController<StorageEvent, StorageEventParametrs>(loadSceneManager, true);
             
-            boughtItems = preferenceManager.LoadValue<Dictionary<string, int>>("BoughtItems");;
+            boughtItems = preferenceManager.LoadValue<Dictionary<string, int>>("BoughtItems", null);
 
             if (boughtItems != null)
             {

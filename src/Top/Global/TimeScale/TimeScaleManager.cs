@@ -9,7 +9,7 @@ namespace Brarorix.Top.Global.TimeScale
     /// returns to normal speed only when all are released.
     /// </summary>
     [Singleton]
-    public class TimeScaleManager : MonoBehaviour, ITimeScaleManager
+    public class TimeScaleManager : MonoBehaviour, ITimeScaleManager, IPostResolved
     {
         private readonly List<ITimeScaleChanger> changers = new List<ITimeScaleChanger>();
         private float currentTimeScale = 1f;

@@ -1,6 +1,5 @@
 using Brarorix.Injectro.Core;
 using Brarorix.Top.Common.EventController;
-using Brarorix.Top.Common.Json;
 using Brarorix.Top.Mission.Player;
 using Brarorix.Top.Mission.Vehicle;
 using UnityEngine;

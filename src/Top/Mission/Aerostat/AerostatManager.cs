@@ -20,7 +20,7 @@ namespace Brarorix.Top.Mission.Aerostat
     [Singleton]
     [PostResolveDependency(typeof(IInputManager), typeof(IPlayerManager))]
     [RequireComponent(typeof(LineRenderer))]
-    public class AerostatManager : MonoBehaviour, IAerostatManager
+    public class AerostatManager : MonoBehaviour, IAerostatManager, IPostResolved
     {
         public const float ButtonTimeout = 1;
         public const float BindBreakTimeout = 3;

@@ -13,7 +13,7 @@ namespace Brarorix.Top.Mission.Battlefield
     /// seconds without re-registration, and an empty battlefield is removed.
     /// </summary>
     [Singleton]
-    public class BattlefieldManager : MonoBehaviour, IBattlefieldManager
+    public class BattlefieldManager : MonoBehaviour, IBattlefieldManager, IPostResolved
     {
         /// <summary>
         /// One registration; BattlefieldLink is the battlefield it currently belongs to.

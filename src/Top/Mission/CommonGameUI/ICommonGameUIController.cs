@@ -19,7 +19,7 @@ namespace Brarorix.Top.Mission.CommonGameUI
         // Mark
         void SetMarkPosition(Vector3 screenPoint, int distance);
         void ClearMark();
-        void CreateInGameMessage(string msg, MessageType messageType, Sprite icon);
+        void CreateInGameMessage(string msg, MessageType messageType, Sprite icon = null);
 
         // Fire ui
         void EmitUIBlood();

@@ -15,6 +15,7 @@ namespace Brarorix.Top.Mission.DangerArea
 	/// Checks one danger area every 0.5 s in round robin and reports the player to the battlefield
 	/// while inside it.
 	/// </summary>
+	[Singleton]
 	[PostResolveDependency(typeof(ILoadSceneManager), typeof(IRuntimeGeneratorID))]
 	public class DangerAreaManager : MonoBehaviour, IDangerAreaManager, IPostResolved
 	{

@@ -9,7 +9,7 @@ namespace Brarorix.Top.Mission.Dialog
     /// </summary>
     public interface IDialogView : IView, IBean
     {
-        void OpenWithDialog(CompleteDialog dialog, Action actionAfterDialog);
+        void OpenWithDialog(CompleteDialog dialog, Action actionAfterDialog = null);
         void ShowReplica(string actorName, string replicaText);
         void TogglePhoneIcon(bool status);
     }

@@ -15,7 +15,7 @@ namespace Brarorix.Top.Mission.District
 	[System.Serializable]
 	public class LocationDistricts : IInfo
 	{
-		[SelectiveString(nameof(LocationSceneNames))]
+		[SelectiveString("LocationSceneNames")]
 		public string LocationName;
 		public SectorSpawn[] SpawnDistributionBySector;
 		public string GetName()

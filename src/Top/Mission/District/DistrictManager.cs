@@ -11,7 +11,7 @@ namespace Brarorix.Top.Mission.District
 {
 	[Singleton]
 	[PostResolveDependency(typeof(ILoadSceneManager))]
-	public class DistrictManager : MonoBehaviour, IDistrictManager
+	public class DistrictManager : MonoBehaviour, IDistrictManager, IPostResolved
 	{
 		/// <summary>
 		/// The fixed seed gives the same spawn order on every run.

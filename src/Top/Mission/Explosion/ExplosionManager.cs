@@ -167,9 +167,9 @@ namespace Brarorix.Top.Mission.Explosion
 			public float MaxForce;
 			public ForceMode ApplyForceMode;
 			public DamageType DmgType;
-			[SelectiveString(nameof(VisualEffect))]
+			[SelectiveString("VisualEffect")]
 			public string EffectType;
-			[SelectiveString(nameof(SoundTypes))]
+			[SelectiveString("SoundTypes")]
 			public string SoundType;
 		}
 

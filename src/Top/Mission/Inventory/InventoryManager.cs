@@ -5,17 +5,12 @@ using Brarorix.Injectro.Core;
 using Brarorix.Top.Common.Clothes;
 using Brarorix.Top.Common.Database;
 using Brarorix.Top.Common.EventController;
-using Brarorix.Top.Common.Extensions;
 using Brarorix.Top.Common.Input;
 using Brarorix.Top.Common.Pool;
-using Brarorix.Top.Common.Utils;
 using Brarorix.Top.Common.Weapon;
-using Brarorix.Top.Global.Audio.Effects;
 using Brarorix.Top.Global.CanvasManager;
-using Brarorix.Top.Global.CanvasManager.Info;
 using Brarorix.Top.Global.Localization;
 using Brarorix.Top.Global.Preference;
-using Brarorix.Top.Global.Quests;
 using Brarorix.Top.Global.Shop;
 using Brarorix.Top.Global.SlotsManager;
 using Brarorix.Top.Global.Sound;
@@ -38,7 +33,7 @@ namespace Brarorix.Top.Mission.Inventory
     [Singleton]
     [PostResolveDependency(typeof(IInputManager), typeof(IStorageManager), typeof(ICanvasManager),
         typeof(IPreferenceManager))]
-    public class InventoryManager : MonoBehaviour, IInventoryManager
+    public class InventoryManager : MonoBehaviour, IInventoryManager, IPostResolved
     {
         /// <summary>
         /// Raises weapon, ammo and clothing change events to listeners registered through

@@ -1,5 +1,4 @@
 using Brarorix.Injectro.Core;
-using Brarorix.Top.Common.Config;
 using Brarorix.Top.Common.Pool;
 using Brarorix.Top.Common.Weapon;
 using Brarorix.Top.Mission.Common;

@@ -466,7 +466,7 @@ namespace Brarorix.Top.Mission.NPC
 
 		public bool CurrentWeaponIsRanged()
 		{
-			return currentWeaponConfig.Weapon.WeaponType != WeaponType.Range;
+			return currentWeaponConfig.Weapon.WeaponType == WeaponType.Range;
 		}
 
 		public bool CurrentWeaponIsProjectile()
@@ -733,7 +733,7 @@ namespace Brarorix.Top.Mission.NPC
 			if (yVelocity < MinVelocityToHardLanding)
 			{
 				var damage = -yVelocity * 2f;
-				npcManager.Hit(presenter.ID, -1, damage, HitReceiver.DamageType.Simple, GetNPCPosition(),
+				npcManager.Hit(presenter.ID, -1, damage, UniversalDialing.HitReceiver.DamageType.Simple, GetNPCPosition(),
 					Vector3.down);
 				npcManager.DropNPCToRagdoll(presenter.ID);
 				return;

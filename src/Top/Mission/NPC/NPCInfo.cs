@@ -5,7 +5,7 @@ namespace Brarorix.Top.Mission.NPC
 {
     [CreateAssetMenu(fileName = "NewNPCInfo", menuName = "Configs/NPCInfo")]
     [System.Serializable]
-    public class NPCInfo : ScriptableObject, Common.Database.IInfo
+    public class NPCInfo : ScriptableObject, Brarorix.Top.Common.Database.IInfo
     {
         [SelectiveString("NPC")] [SerializeField] private string npcName;
 

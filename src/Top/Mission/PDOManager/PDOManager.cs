@@ -11,7 +11,6 @@ using        Brarorix.Top.Mission.RuntimeID                                   ;
 using        Brarorix.Top.Mission.UniversalDialing                            ;
 using        Brarorix.Top.Mission.UniversalDialing.AerostatAttacher           ;
 using        Brarorix.Top.Mission.UniversalDialing.CollisionEnter             ;
-using        Brarorix.Top.Mission.UniversalDialing.DestroyPhase               ;
 using        Brarorix.Top.Mission.UniversalDialing.HitReceiver                ;
 using        UnityEngine                                                    ;
 

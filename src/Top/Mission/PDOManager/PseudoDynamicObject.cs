@@ -1,4 +1,3 @@
-using Brarorix.Top.Common.ObjectFilters;
 using Brarorix.Top.Mission.Aerostat;
 using Brarorix.Top.Mission.RuntimeID;
 using Brarorix.Top.Mission.UniversalDialing;

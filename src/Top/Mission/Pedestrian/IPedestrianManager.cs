@@ -3,7 +3,6 @@ using Brarorix.Top.Mission.Battlefield;
 using Brarorix.Top.Mission.Explosion;
 using Brarorix.Top.Mission.NPC;
 using Brarorix.Top.Mission.NPC.NPCShoot;
-using Brarorix.Top.Mission.Pedestrian.DataBase;
 using Brarorix.Top.Mission.Police;
 using Brarorix.Top.Mission.RuntimeID;
 using Brarorix.Top.Mission.UniversalDialing;

@@ -270,6 +270,32 @@ namespace Brarorix.Top.Mission.Pedestrian
             return status;
         }
 
+        /// <summary>
+        /// Takes a model and its status back as a walker heading for the nearest pedestrian road
+        /// point.
+        /// </summary>
+        public void AddPedestrianControl(NPCStatus status, GameObject npcModel)
+        {
+            PedestrianContainer pedestrian = CreatePedestrian(status, npcModel);
+            pedestrian.Controller.MoveSpeed = moveSpeed;
+
+            RoadPoint nearestPoint = null;
+            float nearestDistance = float.MaxValue;
+            for (int i = 0, count = roadManager.GetCountRoadPoints(RoadMapType.Pedestrian); i < count; i++)
+            {
+                RoadPoint point = roadManager.GetRoadPoint(i, RoadMapType.Pedestrian);
+                float distance = (point.Point - npcModel.transform.position).sqrMagnitude;
+                if (distance < nearestDistance)
+                {
+                    nearestDistance = distance;
+                    nearestPoint = point;
+                }
+            }
+
+            pedestrian.Controller.NextRoadPoint = nearestPoint;
+            managedPedestrians.Add(pedestrian);
+        }
+
         public bool IsContainsID(int id)
         {
             for (int pedestrianIndex = 0, count = managedPedestrians.Count; pedestrianIndex < count; pedestrianIndex++)
@@ -305,7 +331,7 @@ namespace Brarorix.Top.Mission.Pedestrian
             if (battlefieldMembers.Count == 1 && battlefieldMembers[0].SourceType == BfSourceType.PlayerInDangerArea)
             {
                 FractionType dangerFraction = dangerAreaManager.GetActiveDangerAreaFraction();
-                if (dangerFraction != FractionType.None)
+                if (dangerFraction != FractionType.Player)
                 {
                     if (dangerFraction == result.Status.NPCInfo.Fraction)
                     {

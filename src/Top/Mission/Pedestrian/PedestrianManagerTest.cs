@@ -137,7 +137,7 @@ namespace Brarorix.Top.Mission.Pedestrian
             yield return new WaitForSecondsRealtime(5);
 
             // Assert
-            var pedestrianManager = context.GetBean<IPedestrianManager>(null);
+            var pedestrianManager = context.GetBean<IPedestrianManager>();
             var npcPresenters = new List<NPCTarget>();
             // Index 0 is read below, so this test needs at least one spawned pedestrian.
             pedestrianManager.FillNPCTargetsList(ref npcPresenters);
@@ -145,7 +145,7 @@ namespace Brarorix.Top.Mission.Pedestrian
             pedestrianManager.AttachAerostat(npcPresenters[0].ID, attachPoint);
             // Checks that the pedestrian manager passes the attach on to the NPC manager with the
             // same ID and point.
-            context.GetBean<INPCManager>(null).Received().AttachAerostat(npcPresenters[0].ID, attachPoint);
+            context.GetBean<INPCManager>().Received().AttachAerostat(npcPresenters[0].ID, attachPoint);
         }
         #endregion
         

@@ -14,7 +14,7 @@ namespace Brarorix.Top.Mission.Pickups
         /// <summary>
         /// Non-consumable pickups take no respawn time.
         /// </summary>
-        int CreatePickupNonConsumable(string pickupName, int amount, Vector3 pos, Quaternion rot, bool destroyIfOutVisibleRange, Action<PickupInfo> pickupCallback = null);
+        int CreatePickupNonConsumable(string pickupName, int amount, Vector3 pos, Quaternion rot, bool destroyIfOutVisibleRange = true, Action<PickupInfo> pickupCallback = null);
         /// <summary>
         /// respawnTime sets when the pickup comes back after use.
         /// </summary>

@@ -45,7 +45,7 @@ namespace Brarorix.Top.Mission.Pickups
         private List<PickupContainer> pickupContainers = new List<PickupContainer>(100);
         private PickupSpawner[] pickupSpawners;
 
-        public int CreatePickupNonConsumable(string pickupName, int amount, Vector3 pos, Quaternion rot, bool destroyIfOutVisibleRange, Action<Database.PickupInfo> pickupCallback = null)
+        public int CreatePickupNonConsumable(string pickupName, int amount, Vector3 pos, Quaternion rot, bool destroyIfOutVisibleRange = true, Action<Database.PickupInfo> pickupCallback = null)
         {
             // A respawn time of -1 marks a pickup that is removed once collected.
             return CreatePickup(pickupName, amount, pos, rot, -1, destroyIfOutVisibleRange, pickupCallback);
@@ -87,7 +87,7 @@ namespace Brarorix.Top.Mission.Pickups
             // of spawners.
             pickupContainers.Clear();
             pickupSpawners = null;
-            loadSceneManager.AddListener<LoadSceneEvent>(LoadStaticPickupFromHelper, Common.EventController.EventContextType.Global);
+            loadSceneManager.AddListener<LoadSceneEvent>(LoadStaticPickupFromHelper, Top.Common.EventController.EventContextType.Global);
         }
 
         void Update()
@@ -176,7 +176,7 @@ namespace Brarorix.Top.Mission.Pickups
                 var cp = pickupContainer.info as CurrencyPickup;
                 storageManager.ChangeItemCount(cp.CurrencyName, pickupContainer.Amount);
                 
-                var currInfo = databaseManager.GetInfo<Common.Items.CurrencyInfo>(cp.CurrencyName);
+                var currInfo = databaseManager.GetInfo<Top.Common.Items.CurrencyInfo>(cp.CurrencyName);
                 commonGameUIController.CreateInGameMessage(pickupContainer.Amount.ToString(), MessageType.Money, currInfo.Icon);
                 return;
             }
@@ -186,7 +186,7 @@ namespace Brarorix.Top.Mission.Pickups
                 var wp = pickupContainer.info as WeaponPickup;
                 storageManager.ChangeItemCount(wp.WeaponName, 1);
 
-                var weaponInfo = databaseManager.GetInfo<Common.Weapon.WeaponInfo>(wp.WeaponName);
+                var weaponInfo = databaseManager.GetInfo<Top.Common.Weapon.WeaponInfo>(wp.WeaponName);
                 var title = localizationManager.Translate(weaponInfo.TitleKey);
                 commonGameUIController.CreateInGameMessage(title, MessageType.Weapon, weaponInfo.Icon);
             }

@@ -1,4 +1,3 @@
-using Brarorix.Top.Mission.Player.PlayerModel.Stamina;
 using UnityEngine;
 
 namespace Brarorix.Top.Mission.Player

@@ -12,7 +12,6 @@ using Brarorix.Top.Global.Loading;
 using Brarorix.Top.Global.SlotsManager;
 using Brarorix.Top.Global.Sound;
 using Brarorix.Top.Global.Stats;
-using Brarorix.Top.Global.StaticData;
 using Brarorix.Top.Global.TimeScale;
 using Brarorix.Top.Global.TimeTracking;
 using Brarorix.Top.Global.VFX;

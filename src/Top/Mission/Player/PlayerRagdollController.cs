@@ -25,13 +25,13 @@ namespace Brarorix.Top.Mission.Player
         /// </summary>
         public void ProcessFixedUpdate()
         {
-            if (currentState != State.Normal) return;
+            if (currentState != RagdollState.Anim) return;
             UpdateCameraTargetPosition();
         }
         public override void ProcessLateUpdate()
         {
             
-            if (currentState == State.Normal) return;
+            if (currentState == RagdollState.Anim) return;
             base.ProcessLateUpdate();
             UpdateCameraTargetPosition(); 
         }

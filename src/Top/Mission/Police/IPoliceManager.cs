@@ -1,7 +1,6 @@
 using Brarorix.Injectro.Core;
 using Brarorix.Top.Common.EventController;
 using Brarorix.Top.Mission.TrafficManager;
-using Brarorix.Top.Mission.UI.HUD;
 using UnityEngine;
 
 namespace Brarorix.Top.Mission.Police

@@ -3,7 +3,6 @@ using Brarorix.Top.Common.Map;
 using Brarorix.Top.Global.Map;
 using Brarorix.Top.Mission.Fraction;
 using Brarorix.Top.Mission.SmartCars;
-using Brarorix.Top.Mission.UI.Map;
 using Brarorix.Top.Mission.NPC;
 using UnityEngine;
 using System.Collections.Generic;

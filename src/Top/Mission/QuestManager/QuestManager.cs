@@ -39,7 +39,7 @@ using Brarorix.Top.Common.PanelManager;
 using Brarorix.Top.Global.TimeScale;
 using Brarorix.Top.Mission.Pedestrian;
 using Brarorix.Top.Common.Weapon;
-using static Brarorix.Top.Mission.QuestManager.QuestSupportElements;
+using Brarorix.Top.Mission.QuestManager.QuestSupportElements;
 
 namespace Brarorix.Top.Mission.QuestManager
 {

@@ -48,6 +48,7 @@ namespace Brarorix.Top.Mission.RoadMapMaker
 				Rotation = transform.rotation,
 				Spawner = Spawner,
 				SpeedLimit = SpeedLimit,
+				ReachRadius = ReachRadius,
 				Parking = Parking,
 				IsGuard = IsGuard,
 				NPCsTypes = new List<string>(NPCsTypes),

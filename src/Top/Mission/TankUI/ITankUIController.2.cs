@@ -7,8 +7,7 @@ namespace Brarorix.Top.Mission.TankUI
     /// <summary>
     /// The tank screen switches its layout to match the vehicle control type chosen in options.
     /// </summary>
-    public interface ITankUIController : IUIController, IBean
+    public partial interface ITankUIController : IUIController, IBean
     {
-        void SetControllType(UIVehicleControlType type);
     }
 }

@@ -7,7 +7,7 @@ namespace Brarorix.Top.Mission.TankUI
     /// <summary>
     /// Tank HUD controller that switches panels by control type.
     /// </summary>
-    public interface ITankUIController : IUIController
+    public partial interface ITankUIController : IUIController
     {
         public void SetControllType(UIVehicleControlType type);
     }

@@ -11,7 +11,7 @@ namespace Brarorix.Top.Mission.TankUI
     /// The listener and the initial type read both need the control manager already injected.
     /// </summary>
     [Singleton, PostResolveDependency(typeof(IVehicleGlobalControlManager))]
-    public class TankUIController : BaseUIController, ITankUIController
+    public class TankUIController : BaseUIController, ITankUIController, IPostResolved
     {
         [Inject] private ITankView view;
         [Inject] private IVehicleGlobalControlManager vehicleGlobalControlManager;

@@ -6,7 +6,7 @@ namespace Brarorix.Top.Mission.TargetMark
     /// <summary>
     /// Sets what the mission marker points at on screen and on the map.
     /// </summary>
-    public interface ITargetMarkManager:IBean
+    public partial interface ITargetMarkManager:IBean
     {
         /// <summary>
         /// Uses a one-unit upward shift for the screen mark.

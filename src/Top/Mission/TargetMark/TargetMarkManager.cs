@@ -1,6 +1,5 @@
 using Brarorix.Injectro.Core;
 using Brarorix.Top.Common.Map;
-using Brarorix.Top.Common.Timer;
 using Brarorix.Top.Mission.Camera;
 using Brarorix.Top.Mission.CommonGameUI;
 using Brarorix.Top.Mission.Player;
@@ -13,7 +12,7 @@ namespace Brarorix.Top.Mission.TargetMark
     /// idGenerator must be injected before PostResolved takes the map icon id.
     /// </summary>
     [Brarorix.Injectro.Core.Singleton, PostResolveDependency(typeof(IRuntimeGeneratorID))]
-    public class TargetMarkManager:MonoBehaviour, ITargetMarkManager
+    public class TargetMarkManager:MonoBehaviour, ITargetMarkManager, IPostResolved
     {
         /// <summary>
         /// Screen-pixel inset from each edge where an off-screen marker is pinned.

@@ -19,7 +19,7 @@ namespace Brarorix.Top.Mission.Tutorial
 /// </summary>
 [Singleton]
 [PostResolveDependency(typeof(ILoadSceneManager), typeof(IPreferenceManager))]
-public class TutorialManager : MonoBehaviour, ITutorialManager, IEventController<TutorialScenarioEndEvent, TutorialEventParametrs>
+public class TutorialManager : MonoBehaviour, ITutorialManager, IEventController<TutorialScenarioEndEvent, TutorialEventParametrs>, IPostResolved
 {
     /// <summary>
     /// In game tutorials the skip button shows after more than 15 seconds without a step change.

@@ -13,7 +13,7 @@ namespace Brarorix.Top.Mission.Tutorial
     /// </summary>
     [Singleton]
     [PostResolveDependency]
-    public class TutorialView : MonoBehaviour, ITutorialView, IView
+    public class TutorialView : MonoBehaviour, ITutorialView, IView, IPostResolved
     {
         /// <summary>
         /// Looked up by type; each TutorialPointerType is expected once, and a missing type throws

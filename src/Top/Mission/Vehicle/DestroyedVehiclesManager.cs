@@ -20,7 +20,7 @@ namespace Brarorix.Top.Mission.Vehicle
     /// lift it, and returns it to the pool once its lifetime runs out.
     /// </summary>
     [Singleton]
-    public class DestroyedVehiclesManager : MonoBehaviour, IDestroyedVehiclesManager, IHitReceiverManager, IAerostatAttacherManager, IAerostatMover
+    public class DestroyedVehiclesManager : MonoBehaviour, IDestroyedVehiclesManager, IHitReceiverManager, IAerostatAttacherManager, IAerostatMover, IPostResolved
     {
         /// <summary>
         /// Seconds a wreck stays after its DeadTime. A wreck carrying a balloon keeps pushing

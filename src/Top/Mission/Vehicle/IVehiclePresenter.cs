@@ -1,6 +1,5 @@
 using UnityEngine;
 using Brarorix.Injectro.Core;
-using Brarorix.Top.Mission.ModelInfo;
 using Brarorix.Top.Mission.Vehicle.Car;
 using Brarorix.Top.Common.Pool;
 using Brarorix.Top.Mission.VehicleControl;

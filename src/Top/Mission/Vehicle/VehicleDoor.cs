@@ -1,6 +1,5 @@
 using System;
 using Brarorix.Top.Mission.Player;
-using Brarorix.Top.Mission.Vehicle.Car.Controllers;
 using Brarorix.Top.Mission.Vehicle.Car.Helpers;
 using UnityEngine;
 

@@ -9,7 +9,7 @@ namespace Brarorix.Top.Mission.Vehicle
     /// </summary>
     public abstract class VehicleStatus
     {
-        public VehiclePalette CurrentVehiclePalette = null;
+        public VehiclePalette CurrentVehiclePalette = default;
         public AerostatController AerostatController = null;
 
         public int VehicleID { get; set;}

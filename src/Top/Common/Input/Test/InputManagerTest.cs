@@ -19,7 +19,7 @@ namespace Brarorix.Top.Common.Input.Test
         {
             yield return LoadScene();
 
-            IInputManager inputManager = context.GetBean<IInputManager>(null);
+            IInputManager inputManager = context.GetBean<IInputManager>();
 
             float result = 0;
             System.Action<float> horizontalInput = value => result = value;
@@ -37,7 +37,7 @@ namespace Brarorix.Top.Common.Input.Test
         {
             yield return LoadScene();
 
-            IInputManager inputManager = context.GetBean<IInputManager>(null);
+            IInputManager inputManager = context.GetBean<IInputManager>();
 
             float horizontal = 0;
             System.Action<float> horizontalInput = value => horizontal = value;

@@ -10,7 +10,6 @@ using NUnit.Framework.Internal;
 using NSubstitute;
 using UnityEngine;
 using UnityEngine.TestTools;
-using ITestContext = Brarorix.Injectro.Test.Integration.ITestContext;
 
 namespace Brarorix.Top.Common.SectorManager.Test
 {

@@ -1,11 +1,6 @@
 using Brarorix.Injectro.Core;
-using Brarorix.Top.Common.Audio;
 using Brarorix.Top.Common.Input;
-using Brarorix.Top.Common.Property;
 using Brarorix.Top.Mission.Actor.DefaultActor;
-using Brarorix.Top.Mission.Actor.HumanActor.Weapon.Fire.Shot;
-using Brarorix.Top.Mission.Actor.HumanActor.Weapon.Weapon;
-using Brarorix.Top.Mission.Actor.NpcManager.NPC;
 using Brarorix.Top.Mission.Actor.RagdollActor;
 using Brarorix.Top.Mission.Actor.SwimmingActor;
 using Brarorix.Top.Mission.Camera;
@@ -14,8 +9,7 @@ using Brarorix.Top.Mission.Common;
 using Brarorix.Top.Mission.DefaultUI;
 using Brarorix.Top.Mission.Player;
 using Brarorix.Top.Mission.UniversalDialing;
-using Brarorix.Top.Mission.UniversalDialing.HitReceiver;
-using Brarorix.Top.Mission.UniversalDialing.LocationEventSource;
+using HitReceiver = Brarorix.Top.Mission.UniversalDialing.HitReceiver;
 using Brarorix.Top.Mission.WaterManager;
 using UnityEngine;
 
@@ -163,7 +157,7 @@ namespace Brarorix.Top.Mission.Actor.FreeFallActor
             playerPresenter.SetAnimatorController(animatorController);
             movementController.Init(playerPresenter.GetRigidbody(), playerPresenter.GetTransform(),
                 playerPresenter.GetMainCollider(), playerPresenter.GetAnimator());
-            cameraManager.SetMode(CameraBehaviourNames.FreeFallCameraName, immediately: false);
+            cameraManager.SetMode(CameraBehaviourNames.FreeFallCameraName, IsInterpolateCameraPosition: false);
             defaultView.ChangeRightContollPanel(RightControllPanelType.Ragdoll);
         }
         
@@ -193,9 +187,8 @@ namespace Brarorix.Top.Mission.Actor.FreeFallActor
             if (movementController.IsOnGround())
             {
                 OnLanding(previousY);
+                return;
             }
-            // Water is checked even on a tick that already landed and stopped. Both branches can
-            // then fire, running Stop twice and starting both the ragdoll and swimming actors.
             ProcessWater();
 
         }

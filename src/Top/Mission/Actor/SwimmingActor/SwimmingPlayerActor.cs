@@ -322,7 +322,7 @@ namespace Brarorix.Top.Mission.Actor.SwimmingActor
             // With waterLevel 10, walking at height 4 or above hands back to walking; dry ground
             // hands back at any height.
             if (currentInteractType == WaterManager.WaterInteractionType.Walking && playerPosition.y >= waterLevel * 0.4f
-                || currentInteractType == WaterManager.WaterInteractionType.Simple)
+                || currentInteractType == WaterManager.WaterInteractionType.None)
             {
                 Stop();
                 defaultPlayerActor.Play();

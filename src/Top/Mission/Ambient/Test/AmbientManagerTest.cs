@@ -3,6 +3,7 @@ using System.Collections;
 using Brarorix.Injectro.Test.Integration;
 using Brarorix.Top.Global.ExternalThreadExecuter;
 using Brarorix.Top.Common.TestHelpers;
+using Brarorix.Top.Common.Database;
 using Brarorix.Top.Common.EventController;
 using Brarorix.Top.Global.LoadScene;
 using Brarorix.Top.Global.MainThread;

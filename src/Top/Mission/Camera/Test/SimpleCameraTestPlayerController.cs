@@ -3,6 +3,7 @@ using Brarorix.Injectro.Core;
 using Brarorix.Top.Common.Input;
 using Brarorix.Top.Mission.Camera.Behaviour;
 using UnityEngine;
+using Input = UnityEngine.Input;
 
 namespace Brarorix.Top.Mission.Camera.Test
 {

@@ -199,5 +199,135 @@ namespace Brarorix.Top.Mission.NPC.Test
         {
             return false;
         }
+
+        // The mock owns no NPCs: the tests drive the scene's controllers themselves, so the
+        // members below answer as for an empty manager.
+
+        public int SpawnSmartNPC(string npcName, Vector3 position, Quaternion rotation)
+        {
+            return -1;
+        }
+
+        public void TakeControllAboveNPC(GameObject npcModel, NPCStatus status)
+        {
+            //do nothing
+        }
+
+        public void DropNPCToRagdoll(int id)
+        {
+            //do nothing
+        }
+
+        public bool IsRagdollControllerCanStandUp(NPCRagdollController ragdollController)
+        {
+            return true;
+        }
+
+        public void RagdollControllerStandUp(NPCRagdollController ragdollController)
+        {
+            //do nothing
+        }
+
+        public void SetNPCBehaviour(int idNPC, NPCBehaviourType behaviourType)
+        {
+            //do nothing
+        }
+
+        public void SetNPCRemovableInactiveSector(int idNPC, bool removableInactiveSector)
+        {
+            //do nothing
+        }
+
+        public Transform GetBestTargetForNPC(int idNPC)
+        {
+            return null;
+        }
+
+        public Transform GetBestTargetForNPC(int idNPC, out Vector3 shootOffset)
+        {
+            shootOffset = Vector3.zero;
+            return null;
+        }
+
+        public Transform GetTargetTransform(int id)
+        {
+            return null;
+        }
+
+        public bool IsNPCAllRight(int id)
+        {
+            return false;
+        }
+
+        public bool IsContainsID(int id)
+        {
+            return false;
+        }
+
+        public void CollisionEnter(int ownerID, int otherID, Collision collision)
+        {
+            //do nothing
+        }
+
+        public void Hit(int ownerID, int otherID, float damage, DamageType damageType, Vector3 hitPos, Vector3 hitDir)
+        {
+            //do nothing
+        }
+
+        public void Explode(int id, Vector3 explosionDirection, float damage, DamageType damageType, float force, ForceMode applyForceMode)
+        {
+            //do nothing
+        }
+
+        public void HitMelee(int ownerID, int otherID, float damage, Vector3 hitPosition, Vector3 hitDirection, DamageType damageType)
+        {
+            //do nothing
+        }
+
+        public void AttachAerostat(int targetID, Vector3 worldAttachPoint)
+        {
+            //do nothing
+        }
+
+        public void MoveAerostatToPoint(int attachedObjectId, Vector3 point)
+        {
+            //do nothing
+        }
+
+        public void GetAttachPoint(int attachedObjectId, out Transform attachedTransform, out Vector3 localPoint)
+        {
+            attachedTransform = null;
+            localPoint = Vector3.zero;
+        }
+
+        public void BlowBallon(int attachedObjectId)
+        {
+            //do nothing
+        }
+
+        public void StopFollow(int attachedObjectId)
+        {
+            //do nothing
+        }
+
+        public float GetBallonHeight()
+        {
+            return AerostatHeights.NPCHeight;
+        }
+
+        public void GetAlivePolicemansPositions(ref List<IDPosition> positions)
+        {
+            //do nothing
+        }
+
+        public bool MakePolicemanActive(int ID)
+        {
+            return false;
+        }
+
+        public bool IsIDPoliceman(int ID)
+        {
+            return false;
+        }
     }
 }

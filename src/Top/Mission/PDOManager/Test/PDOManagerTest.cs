@@ -1,4 +1,3 @@
-using Brarorix.Injectro.Server.Utils.Context;
 using Brarorix.Injectro.Test;
 using Brarorix.Injectro.Test.Integration;
 using Brarorix.Top.Common.EventController;

@@ -1,4 +1,3 @@
-using Brarorix.Top.Common.Currency;
 using UnityEngine;
 
 namespace Brarorix.Top.Mission.Pickups.Database

@@ -7,7 +7,7 @@ namespace Brarorix.Top.Mission.Pickups.Database
     /// Editor asset listing every pickup definition, looked up by name.
     /// </summary>
     [CreateAssetMenu(fileName = "PickupDatabase", menuName = "Databases/PickupDatabase", order = 0)]
-    public class PickupDatabase : Database<PickupInfo>
+    public class PickupDatabase : Top.Common.Database.Database<PickupInfo>
     {
     }
 }

@@ -34,8 +34,7 @@ namespace Brarorix.Top.Mission.Player.ExpManager
         {
             eventController = new EventController<PlayerEvent, PlayerEventParametrs>(loadSceneManager, true);
             currentLevel = storageManager.Lvl;
-            // Experience is read back as an int but saved as a float under the same key.
-            currentExp = preferenceManager.LoadValue<int>("PlayerExperience", 0);
+            currentExp = preferenceManager.LoadValue<float>("PlayerExperience", 0f);
             // Only a fresh profile with no level and no experience gets its level from the curve
             // at zero experience.
             if (currentLevel == 0 && currentExp == 0) {

@@ -1,4 +1,3 @@
-using Brarorix.Top.Mission.CharactersContent.Data;
 using UnityEngine;
 
 namespace Brarorix.Top.Mission.QuestManager.QuestSupportElements

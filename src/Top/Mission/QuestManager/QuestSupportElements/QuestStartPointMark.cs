@@ -1,5 +1,3 @@
-using Brarorix.Top.Mission.CharactersContent.Player;
-using Brarorix.Top.Mission.OverworldContent;
 using UnityEngine;
 
 namespace Brarorix.Top.Mission.QuestManager.QuestSupportElements

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Brarorix.Top.Mission.Fraction;
-using Brarorix.Top.Mission.Pickup;
 using UnityEngine;
 
 namespace Brarorix.Top.Mission.QuestManager.Tasks

@@ -1,11 +1,9 @@
 using Brarorix.Injectro.Test.Integration;
-using Brarorix.Top.Common.Container.Container;
 using NSubstitute;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.TestTools;
-using Brarorix.Injectro.Test.Integration.Helpers;
 using Brarorix.Top.Common.Pool;
 using Brarorix.Top.Common.TestHelpers;
 using Brarorix.Top.Global.Preference;

@@ -89,9 +89,9 @@ namespace Brarorix.Top.Mission.SmartCars.Test
             var id1 = smartCarManager.SpawnSmartCar("lolCar", new[] {"lolNpc"}, staff.SpawnPositions[0].position, staff.SpawnPositions[0].rotation);
             
             // Car ID 0 relies on the ID mock, which counts up from 0 after each MockManagers call.
-            smartCarManager.Hit(0, 999, 1, HitReceiver.DamageType.Simple, Vector3.zero, Vector3.forward);
+            smartCarManager.Hit(0, 999, 1, UniversalDialing.HitReceiver.DamageType.Simple, Vector3.zero, Vector3.forward);
             vfxManager.DidNotReceive().PlayEffect(Arg.Any<VFXParameters>());
-            smartCarManager.Hit(0, 999, 1, HitReceiver.DamageType.Bullet, Vector3.zero, Vector3.forward);
+            smartCarManager.Hit(0, 999, 1, UniversalDialing.HitReceiver.DamageType.Bullet, Vector3.zero, Vector3.forward);
             vfxManager.Received(1).PlayEffect(Arg.Any<VFXParameters>());
             
         }
@@ -118,7 +118,7 @@ namespace Brarorix.Top.Mission.SmartCars.Test
             var target = new GameObject("Target");
             target.transform.SetParent(car.transform);
             target.transform.localPosition = targetPos;
-            carManager.Hit(0, 999, 1000, HitReceiver.DamageType.Simple, target.transform.position, (passenger.transform.position - target.transform.position));
+            carManager.Hit(0, 999, 1000, UniversalDialing.HitReceiver.DamageType.Simple, target.transform.position, (passenger.transform.position - target.transform.position));
             yield return new WaitForSecondsRealtime(0.1f);
             // Unity's == reports a destroyed object as null, so this checks that the car object
             // still exists.
@@ -133,7 +133,7 @@ namespace Brarorix.Top.Mission.SmartCars.Test
             target.transform.SetParent(car.transform);
             target.transform.localPosition = targetPos;
             // ID 2 relies on the ID mock's running count across both spawns.
-            carManager.Hit(2, 999, 1000, HitReceiver.DamageType.Simple, target.transform.position, (passenger.transform.position - target.transform.position) +  Vector3.down * 100);
+            carManager.Hit(2, 999, 1000, UniversalDialing.HitReceiver.DamageType.Simple, target.transform.position, (passenger.transform.position - target.transform.position) +  Vector3.down * 100);
             yield return new WaitForSecondsRealtime(0.1f);
             Assert.That(car==null, Is.True);
         }

@@ -7,7 +7,6 @@ using Brarorix.Top.Common.EventController;
 using Brarorix.Top.Common.SectorManager;
 using Brarorix.Injectro.Core;
 using Brarorix.Injectro.Test.Integration;
-using Brarorix.Injectro.Test.Integration.TestUtils;
 using Brarorix.Top.Common.TestHelpers;
 using Brarorix.Top.Global.LoadScene;
 using UnityEngine;

@@ -1,8 +1,5 @@
 using Brarorix.Injectro.Core;
 using Brarorix.Top.Mission.RuntimeID;
-using Brarorix.Top.Mission.UI.HUD;
-using Brarorix.Top.Mission.Vehicle.Aerostat.AerostatPlayerActor;
-using Brarorix.Top.Mission.Vehicle.Car.CarPlayerActor;
 using UnityEngine;
 
 namespace Brarorix.Top.Mission.UniversalDialing.AerostatAttacher

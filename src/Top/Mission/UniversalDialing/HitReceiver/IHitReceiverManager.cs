@@ -1,6 +1,5 @@
 using Brarorix.Injectro.Core;
 using Brarorix.Top.Mission.RuntimeID;
-using Brarorix.Top.Mission.UI.HUD;
 using UnityEngine;
 
 namespace Brarorix.Top.Mission.UniversalDialing.HitReceiver

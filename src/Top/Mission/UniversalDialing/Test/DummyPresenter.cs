@@ -17,7 +17,7 @@ namespace Brarorix.Top.Mission.UniversalDialing.Test {
             var withID = collision.transform.root.GetComponent<IWithID>();
             var otherID = withID == null ? -1 : withID.ID;
             // Needs a SceneContext in the loaded scene to resolve the dialer.
-            collisionEnterFilter.Send(id, otherID, collision, SceneContext.Instance.GetBean<IUniversalDialer>(null));
+            collisionEnterFilter.Send(id, otherID, collision, SceneContext.Instance.GetBean<IUniversalDialer>());
         }
     }
 }

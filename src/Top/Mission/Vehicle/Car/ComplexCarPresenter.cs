@@ -14,7 +14,7 @@ namespace Brarorix.Top.Mission.Vehicle.Car
     /// Pooled driveable car shell: takes a car model from the pool, wires physics, sensors, doors
     /// and collision reporting, and hands the model back on DeInit.
     /// </summary>
-    public class ComplexCarPresenter : MonoBehaviour, IComplexCarPresenter
+    public class ComplexCarPresenter : MonoBehaviour, IComplexCarPresenter, ICollisionEnter
     {
         [Header("Pool Init Info")]
         [SerializeField]

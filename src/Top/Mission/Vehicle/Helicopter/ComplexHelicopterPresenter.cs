@@ -3,7 +3,6 @@ using UnityEngine;
 using Brarorix.Injectro.Core;
 using Brarorix.Top.Common.Pool;
 using Brarorix.Top.Common.VehicleColors;
-using Brarorix.Top.Mission.Types;
 using Brarorix.Top.Mission.RuntimeID;
 using Brarorix.Top.Mission.Vehicle.Car;
 using Brarorix.Top.Mission.VehicleControl;

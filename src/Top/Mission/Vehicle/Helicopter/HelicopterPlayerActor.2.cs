@@ -1,5 +1,4 @@
 using Brarorix.Injectro.Core;
-using Brarorix.Top.Global.Data;
 using Brarorix.Top.Mission.Actor;
 using Brarorix.Top.Mission.Player;
 using Brarorix.Top.Mission.UniversalDialing;

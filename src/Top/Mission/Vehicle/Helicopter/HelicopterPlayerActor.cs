@@ -133,7 +133,7 @@ namespace Brarorix.Top.Mission.Vehicle.Helicopter
 
             // Removed again in Stop; leaving it registered would recalculate health against a
             // cleared info.
-            statsManager.AddListener<StatsRecalculateEvent, StatsRecalculateEventParametrs>(UpdateStatsValues, EventContextType.Scene);
+            statsManager.AddListener<StatsRecalculateEvent>(UpdateStatsValues, EventContextType.Scene);
 
             helicopterView.Open();
         }
@@ -609,7 +609,7 @@ namespace Brarorix.Top.Mission.Vehicle.Helicopter
             // run before Stop.
             moveController.DeInit();
             moveController = null;
-            statsManager.RemoveListener<StatsRecalculateEvent, StatsRecalculateEventParametrs>(UpdateStatsValues, EventContextType.Scene);
+            statsManager.RemoveListener<StatsRecalculateEvent>(UpdateStatsValues, EventContextType.Scene);
 
             collisionFilter.Clear();
             inventoryManager.UnequipVehicleWeapon();

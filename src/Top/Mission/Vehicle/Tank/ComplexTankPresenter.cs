@@ -82,6 +82,14 @@ namespace Brarorix.Top.Mission.Vehicle.Tank
             return transform.rotation;
         }
 
+        /// <summary>
+        /// A tank has no car model helper.
+        /// </summary>
+        public CarModelHelper GetModelHelper()
+        {
+            return null;
+        }
+
         public VehicleParent GetVehicle()
         {
             return TankModelInstance.Vehicle;

@@ -1,4 +1,3 @@
-using Brarorix.Bridge;
 using UnityEngine;
 
 namespace Brarorix.Top.Mission.Vehicle.Tank

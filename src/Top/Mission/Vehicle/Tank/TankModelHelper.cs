@@ -1,7 +1,5 @@
-using Brarorix.Bridge;
 using Brarorix.Shaders;
 using Brarorix.Top.Common.VehicleColors;
-using Brarorix.Top.Mission.Checkers;
 using Brarorix.Top.Mission.PlayerShoot;
 using Brarorix.Top.Mission.UniversalDialing.CollisionEnter;
 using Brarorix.Top.Mission.VehicleControl;

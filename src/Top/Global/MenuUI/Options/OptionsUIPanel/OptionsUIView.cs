@@ -14,7 +14,7 @@ using Brarorix.Top.Global.Sound;
 using Brarorix.Top.Global.Sound.Radio;
 using Brarorix.Top.Global.Performance;
 using Brarorix.Top.Global.Localization;
-using Brarorix.Top.Global.Performance.QualityManager;
+using static Brarorix.Top.Global.Performance.QualityManager;
 using Brarorix.Top.Global.Preference;
 using Brarorix.Top.Global.MenuUI.Options.Common;
 using Brarorix.Top.Mission.VehicleControl;
@@ -193,9 +193,8 @@ namespace Brarorix.Top.Global.MenuUI.Options.OptionsUIPanel
 		public void SetLanguage()
 		{
 			var currLanguage = languageDropdown.value;
-			// The dropdown index is cast straight to LanguageType, so the option order must follow
-			// the enum order.
-			localizationManager.ChangeLanguage((LanguageType)currLanguage);
+			// The options list the available languages in order, so the index picks from that list.
+			localizationManager.ChangeLanguage(localizationManager.GetAvaibleLanguages()[currLanguage]);
 		}
 
         public void SetAutoUseConsumablesEnabled(Slider slider){
@@ -432,9 +431,7 @@ namespace Brarorix.Top.Global.MenuUI.Options.OptionsUIPanel
 				languageDropdown.options.Add(new Dropdown.OptionData(name));
 			}
 
-			// Sets the dropdown index straight from the enum value, which needs the available
-			// language list to follow the enum order.
-			languageDropdown.value = (int)localizationManager.GetCurrentLanguageType();
+			languageDropdown.value = System.Array.IndexOf(languages, localizationManager.GetCurrentLanguageType());
 		}
 
 		private void LoadSoundsSettings()

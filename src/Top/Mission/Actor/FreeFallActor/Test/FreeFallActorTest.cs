@@ -4,14 +4,10 @@ using Brarorix.Top.Common.Pool;
 using Brarorix.Top.Common.TestHelpers;
 using Brarorix.Top.Mission.Actor.DefaultActor;
 using Brarorix.Top.Mission.Actor.DefaultActor.Test;
-using Brarorix.Top.Mission.Actor.HumanActor.Weapon.Weapon;
 using Brarorix.Top.Mission.Actor.RagdollActor;
-using Brarorix.Top.Mission.Core.Scene;
-using Brarorix.Top.Mission.Effect;
 using Brarorix.Top.Mission.Player;
 using Brarorix.Top.Mission.UniversalDialing;
 using Brarorix.Top.Mission.UniversalDialing.CollisionEnter;
-using Brarorix.Top.Mission.UniversalDialing.CollisionExit;
 using NSubstitute;
 using NUnit.Framework;
 using System.Collections;
@@ -156,7 +152,7 @@ namespace Brarorix.Top.Mission.Actor.FreeFallActor.Test
             var playerManager = Brarorix.Top.Common.TestHelpers.TestUtils.Mock<IPlayerManager>();
             // This shifts a 1 into the bit of the Default layer, so only Default-layer colliders
             // count as ground.
-            var layerMask = 1 << LayerMask.NameToLayer("Default");
+            LayerMask layerMask = 1 << LayerMask.NameToLayer("Default");
             playerManager.GetGroundedLayerMask().Returns(info =>layerMask);
             playerManager.GetPlayerPresenter<ComplexPlayerPresenter>()
            .Returns(info => Object.FindObjectOfType<FreeFallTestStuff>().ComplexPlayerPresenter);

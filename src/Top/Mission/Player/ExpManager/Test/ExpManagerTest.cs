@@ -4,7 +4,6 @@ using Brarorix.Injectro.Test.Integration;
 using Brarorix.Top.Common.Weapon;
 using Brarorix.Top.Mission.Player.ExpManager;
 using Brarorix.Top.Mission.UniversalDialing;
-using Brarorix.Top.Mission.Weapon;
 using NSubstitute;
 using NUnit.Framework;
 using UnityEngine;

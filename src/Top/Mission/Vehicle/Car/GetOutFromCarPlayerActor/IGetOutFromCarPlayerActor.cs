@@ -1,6 +1,6 @@
 using UnityEngine;
 using Brarorix.Top.Mission.Actor;
-using Brarorix.Top.Mission.Vehicle.Car.CarPlayerActor;
+using Brarorix.Top.Mission.Vehicle.Car.Actor.CarPlayerActor;
 using Brarorix.Top.Mission.Player;
 using Brarorix.Injectro.Core;
 using Brarorix.Top.Mission.UniversalDialing.HitReceiver;

@@ -1,9 +1,8 @@
 namespace Brarorix.Top.Mission.Vehicle.Car.Actor.CarPlayerActor.Test {
     using System;
     using System.Collections;
-    using Common.Pool;
-    using Common.Test;
-    using Common.TestHelpers;
+    using Brarorix.Top.Common.Pool;
+    using Brarorix.Top.Common.TestHelpers;
     using Injectro.Test.Integration;
     using Mission.Actor;
     using Mission.Camera;
@@ -15,7 +14,7 @@ namespace Brarorix.Top.Mission.Vehicle.Car.Actor.CarPlayerActor.Test {
     using RuntimeID;
     using UnityEngine;
     using UnityEngine.TestTools;
-    using Common.Input;
+    using Brarorix.Top.Common.Input;
     using Player;
 
     /// <summary>
@@ -52,7 +51,7 @@ namespace Brarorix.Top.Mission.Vehicle.Car.Actor.CarPlayerActor.Test {
             MockManagers();
             yield return LoadScene();
             StaffSetup();
-            var actor = context.GetBean<ICarPlayerActor>(null);
+            var actor = context.GetBean<ICarPlayerActor>();
             actor.Play(carStatus, carPresenter);
             
             // The substituted processor also passes the actor to testStaff, whose Update and
@@ -66,7 +65,7 @@ namespace Brarorix.Top.Mission.Vehicle.Car.Actor.CarPlayerActor.Test {
             yield return LoadScene();
             StaffSetup();
             
-            var actor = context.GetBean<ICarPlayerActor>(null);
+            var actor = context.GetBean<ICarPlayerActor>();
             actor.Play(carStatus, carPresenter);
             
             pool.Received(1).GetFromPool(testStaff.carComplexPresenterPrefab);
@@ -82,7 +81,7 @@ namespace Brarorix.Top.Mission.Vehicle.Car.Actor.CarPlayerActor.Test {
             yield return LoadScene();
             StaffSetup();
             
-            var actor = context.GetBean<ICarPlayerActor>(null);
+            var actor = context.GetBean<ICarPlayerActor>();
             actor.Play(carStatus, carPresenter);
             
             yield return new WaitForSeconds(1);
@@ -98,7 +97,7 @@ namespace Brarorix.Top.Mission.Vehicle.Car.Actor.CarPlayerActor.Test {
             yield return LoadScene();
             StaffSetup();
 
-            var actor = context.GetBean<ICarPlayerActor>(null);
+            var actor = context.GetBean<ICarPlayerActor>();
             actor.Play(carStatus, carPresenter);
 
             yield return new WaitForSeconds(1);
@@ -118,7 +117,7 @@ namespace Brarorix.Top.Mission.Vehicle.Car.Actor.CarPlayerActor.Test {
             yield return LoadScene();
             StaffSetup();
 
-            var actor = context.GetBean<ICarPlayerActor>(null);
+            var actor = context.GetBean<ICarPlayerActor>();
             actor.Play(carStatus, carPresenter);
 
             yield return new WaitForSeconds(1);
@@ -136,7 +135,7 @@ namespace Brarorix.Top.Mission.Vehicle.Car.Actor.CarPlayerActor.Test {
             yield return LoadScene();
             StaffSetup();
 
-            var actor = context.GetBean<ICarPlayerActor>(null);
+            var actor = context.GetBean<ICarPlayerActor>();
             actor.Play(carStatus, carPresenter);
             
             yield return new WaitForSeconds(1);
@@ -156,7 +155,7 @@ namespace Brarorix.Top.Mission.Vehicle.Car.Actor.CarPlayerActor.Test {
             yield return LoadScene();
             StaffSetup();
 
-            var actor = context.GetBean<ICarPlayerActor>(null);
+            var actor = context.GetBean<ICarPlayerActor>();
             actor.Play(carStatus, carPresenter);
             
             yield return new WaitForSeconds(1);
@@ -179,7 +178,7 @@ namespace Brarorix.Top.Mission.Vehicle.Car.Actor.CarPlayerActor.Test {
             // Set before Play so the first ProcessUpdate sees the car out of water and must not
             // deal damage.
             curWaterInteractionType = WaterInteractionType.None;
-            var actor = context.GetBean<ICarPlayerActor>(null);
+            var actor = context.GetBean<ICarPlayerActor>();
             actor.Play(carStatus, carPresenter);
             actor.ProcessUpdate();
             playerManager.DidNotReceive().Hit(Arg.Any<int>(), Arg.Any<int>(), Arg.Any<float>(), Arg.Any<UniversalDialing.HitReceiver.DamageType>(), Arg.Any<Vector3>(),
@@ -198,7 +197,7 @@ namespace Brarorix.Top.Mission.Vehicle.Car.Actor.CarPlayerActor.Test {
             MockManagers();
             yield return LoadScene();
             StaffSetup();
-            var actor = context.GetBean<ICarPlayerActor>(null);
+            var actor = context.GetBean<ICarPlayerActor>();
             actor.Play(carStatus, carPresenter);
             // Realtime waits are not affected by Time.timeScale.
             yield return new WaitForSecondsRealtime(2);
@@ -289,13 +288,13 @@ namespace Brarorix.Top.Mission.Vehicle.Car.Actor.CarPlayerActor.Test {
                 VehicleID = 0,
             };
 
-            pool = context.GetBean<IPoolManager>(null);
+            pool = context.GetBean<IPoolManager>();
             
-            cameraManager = context.GetBean<ICameraManager>(null);
+            cameraManager = context.GetBean<ICameraManager>();
             
-            actorProcessor = context.GetBean<ICurrentActorProcessor>(null);
+            actorProcessor = context.GetBean<ICurrentActorProcessor>();
             
-            inputManager = context.GetBean<IInputManager>(null);
+            inputManager = context.GetBean<IInputManager>();
 
             // Obtained through the substituted pool, so this also counts as a GetFromPool call on
             // it.
@@ -305,7 +304,7 @@ namespace Brarorix.Top.Mission.Vehicle.Car.Actor.CarPlayerActor.Test {
             // The rigidbody mass is copied from carInfo so driving matches the configured car.
             carPresenter.GetRigidBody().mass = testStaff.carInfo.Mass;
 
-            carPresenter.Setup(context, testStaff.carInfo.Model);
+            carPresenter.Setup(context, testStaff.carInfo.Model, carStatus.CurrentVehiclePalette, carStatus.VehicleID);
         }
 
         private void MockManagers() {

@@ -1,7 +1,6 @@
 namespace Brarorix.Top.Mission.Vehicle.Car.Actor.CarPlayerActor.Test {
     using Mission.Actor;
     using Mission.Camera;
-    using Reactive;
     using UnityEngine;
 
     /// <summary>
