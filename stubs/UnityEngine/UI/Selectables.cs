@@ -100,7 +100,7 @@ namespace UnityEngine.UI
         /// under the root canvas.</summary>
         public void Show()
         {
-            if (m_Blocker != null || !IsActive() || !interactable) return;
+            if (m_Blocker != null || !isActiveAndEnabled || !interactable) return;
             var canvases = GetComponentsInParent<Canvas>();
             if (canvases.Length == 0) return;
             m_Blocker = CreateBlocker(canvases[canvases.Length - 1]);
