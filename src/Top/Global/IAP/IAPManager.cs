@@ -115,8 +115,6 @@ namespace Brarorix.Top.Global.IAP
 			};
 			AddListener<IAPResultEvent>(listenCallback, EventContextType.Global);
 			storeController.InitiatePurchase(id);
-			
-			adsManager.MakeAdsFree();
 		}
 
 		public List<IAPInfo> GetInAppsOfType(IAPViewTab vewTab)
