@@ -66,6 +66,17 @@ namespace Brarorix.Tests.Injectro
         }
 
         [UnityTest]
+        public IEnumerator Unknown_prototypes_and_copies_as_prefabs_are_refused()
+        {
+            yield return Load(InjectroTestScenes.Main);
+
+            Assert.Throws<NoSuchBeanException>(() => Context.CreatePrototype<TestBean>());
+            Assert.Throws<NoSuchBeanException>(() => Context.FarBean<TestBean>());
+            var copy = Object.Instantiate(Resources.Load<GameObject>("InjectroTest/ProtoSlave3"));
+            Assert.Throws<InjectroException>(() => Context.InitPoolingPrefab(copy));
+        }
+
+        [UnityTest]
         public IEnumerator Prototypes_come_from_a_pool_that_grows_up_to_its_maximum()
         {
             yield return Load(InjectroTestScenes.Main);
