@@ -28,6 +28,7 @@ namespace Player
                 // Without a time limit the player keeps the frame rate of a device.
                 if (float.IsPositiveInfinity(seconds)) Thread.Sleep((int)(EngineStandIn.FrameStep * 1000));
             }
+            EngineStandIn.EndApplication();
             return errors == 0 ? 0 : 1;
         }
     }

@@ -12,14 +12,8 @@ namespace Player
 
         public static void Register()
         {
-            EngineStandIn.SceneTable[GlobalScene] = BuildGlobal;
+            EngineStandIn.SceneTable[GlobalScene] = Player.GlobalScene.Build;
             EngineStandIn.SceneTable[FirstScene] = () => BuildSceneContext();
-        }
-
-        /// <summary>The global scene: the GlobalContext, which survives every later load.</summary>
-        private static void BuildGlobal()
-        {
-            new GameObject("GlobalContext").AddComponent<GlobalContext>();
         }
 
         /// <summary>A scene's context, naming the global scene it needs.</summary>

@@ -50,10 +50,12 @@ namespace UnityEngine
 
         internal static void RaiseLog(string text, string stack, LogType type) { logMessageReceived?.Invoke(text, stack, type); }
 
-        /// <summary>Set by Quit; the player stand-in stops running frames when it is.</summary>
-        public static bool QuitRequested { get; private set; }
+        /// <summary>Set by Quit; the player stand-in stops running frames when it is, then ends
+        /// the application through EngineStandIn.EndApplication.</summary>
+        public static bool QuitRequested { get; internal set; }
 
-        public static void Quit() { QuitRequested = true; quitting?.Invoke(); }
+        public static void Quit() { QuitRequested = true; }
+        internal static void RaiseQuitting() { quitting?.Invoke(); }
         public static void Quit(int exitCode) { Quit(); }
 
         public static bool isPlaying => true;

@@ -51,6 +51,16 @@ namespace UnityEngine
             FlushDestroys();
         }
 
+        /// <summary>Ends the application as the engine does when its player exits: every live
+        /// behaviour gets OnApplicationQuit, then Application.quitting is raised. A later frame
+        /// starts a new run.</summary>
+        public static void EndApplication()
+        {
+            foreach (var b in behaviours.Where(b => b.awoken && !b.destroyed).ToList()) Send(b, "OnApplicationQuit");
+            Application.RaiseQuitting();
+            Application.QuitRequested = false;
+        }
+
         /// <summary>Runs a routine on a hidden runner object, a frame per step, until it ends or maxFrames
         /// pass; an exception the routine throws is thrown again here.</summary>
         public static bool RunToEnd(IEnumerator routine, int maxFrames)

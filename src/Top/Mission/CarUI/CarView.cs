@@ -56,6 +56,13 @@ namespace Brarorix.Top.Mission.CarUI
             // Refreshes the radio icon and name each time the view opens, since the station may
             // have changed while it was closed.
             radioManager.FillContentForRadioView(ref radioIcon, ref radioName);
+            radioManager.SetActiveRadio(true);
+        }
+
+        public override void Close()
+        {
+            base.Close();
+            radioManager.SetActiveRadio(false);
         }
 
         /// <summary>

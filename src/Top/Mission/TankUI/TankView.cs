@@ -44,6 +44,13 @@ namespace Brarorix.Top.Mission.TankUI
             // Refreshes the radio label each time the view opens, since the station may have
             // changed while closed.
             radioManager.FillContentForRadioView(ref radioIcon, ref radioName);
+            radioManager.SetActiveRadio(true);
+        }
+
+        public override void Close()
+        {
+            base.Close();
+            radioManager.SetActiveRadio(false);
         }
 
         public void SetControllType(UIVehicleControlType type)

@@ -8,6 +8,7 @@ namespace Brarorix.Top.Common.PanelManager.UI
     /// manager, which moves the focus; the focus reaches the controller and the IFocusHandler
     /// components under the view.
     /// </summary>
+    [PostResolveDependency]
     public abstract class BaseView : MonoBehaviour, IView, IPostResolved
     {
         [Inject] private IPanelManager panelManager;

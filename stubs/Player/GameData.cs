@@ -1,0 +1,261 @@
+// Stand-in of the engine's player: the game's data assets (ScriptableObjects and prefabs that the
+// scenes reference), built in code once, a few entries each, in the plainest form; art is blank.
+using System;
+using System.Collections.Generic;
+using Brarorix.Top.Common.Clothes;
+using Brarorix.Top.Common.Database;
+using Brarorix.Top.Common.Item;
+using Brarorix.Top.Common.Items;
+using Brarorix.Top.Common.Stats;
+using Brarorix.Top.Common.Weapon;
+using Brarorix.Top.Global.Analytics;
+using Brarorix.Top.Global.IAP;
+using Brarorix.Top.Global.LoadScene;
+using Brarorix.Top.Global.Performance;
+using Brarorix.Top.Global.Shop;
+using Brarorix.Top.Global.ShopUIPanel;
+using Brarorix.Top.Global.SlotsManager;
+using Brarorix.Top.Global.Sound;
+using Brarorix.Top.Global.Storage;
+using Brarorix.Top.Global.VFX;
+using UnityEngine;
+using static Player.SceneParts;
+
+namespace Player
+{
+    public static class GameData
+    {
+        private static ScenesDatabase scenes;
+        private static GameObject mannequin;
+
+        public static ScenesDatabase Scenes => scenes ?? (scenes = BuildScenes());
+
+        private static ScenesDatabase BuildScenes()
+        {
+            var database = Asset<ScenesDatabase>("ScenesDatabase");
+            Set(database, "scenes", new[]
+            {
+                Scene("Global", SceneType.Menu), Scene("Menu", SceneType.Menu), Scene("Shop", SceneType.Shop),
+                Scene("Mission0", SceneType.Mission), Scene("TutorialMission", SceneType.Mission), Scene("SkyscraperCity", SceneType.Location)
+            });
+            Set(database, "sceneLinks", new[]
+            {
+                Link("Tutorial", "TutorialMission"), Link("GlobalGame", "Mission0"), Link("Mission/Assault", "Mission0")
+            });
+            return database;
+        }
+
+        private static SceneContainer Scene(string name, SceneType type)
+        {
+            return new SceneContainer { SceneName = name, SceneType = type, BundleName = "" };
+        }
+
+        private static SceneLink Link(string gameMode, string mission)
+        {
+            return new SceneLink { GameMode = gameMode, MissionScene = mission, LocationScene = "SkyscraperCity" };
+        }
+
+        public static List<QualityConfig> QualityConfigs()
+        {
+            var configs = new List<QualityConfig>();
+            foreach (var (name, index, farClip) in new[] { ("Quality/Low", 0, 300f), ("Quality/High", 1, 600f) })
+            {
+                var config = Asset<QualityConfig>(name);
+                Set(config, "titleKey", name);
+                Set(config, "analyticKey", name);
+                Set(config, "unityQualitySettingsIndex", index);
+                Set(config, "farClipPlane", farClip);
+                Set(config, "screenSizeScale", 1f);
+                configs.Add(config);
+            }
+            return configs;
+        }
+
+        /// <summary>An entry for each event type the game sends, named after it.</summary>
+        public static AnalyticsEvents AnalyticsEvents()
+        {
+            var events = Asset<AnalyticsEvents>("AnalyticsEvents");
+            var list = new List<AnalyticsEvent>();
+            foreach (AnalyticsEventType type in Enum.GetValues(typeof(AnalyticsEventType)))
+            {
+                if (type != AnalyticsEventType.Disabled)
+                {
+                    // Event names are two-character codes.
+                    string code = "e" + "0123456789abcdefghijklmnopqrstuvwxyz"[list.Count % 36];
+                    list.Add(new AnalyticsEvent { Name = type.ToString(), Type = type, EventName = code, ValueName = "value", Value = "" });
+                }
+            }
+            events.Events = list.ToArray();
+            return events;
+        }
+
+        public static IAPDatabase IAPs()
+        {
+            var database = Asset<IAPDatabase>("IAPDatabase");
+            database.IAPList = new List<SingleIAP>();
+            return database;
+        }
+
+        public static Array DefaultEquips()
+        {
+            var type = typeof(StorageManager).GetNestedType("DefaultEquip", System.Reflection.BindingFlags.NonPublic);
+            var equips = Array.CreateInstance(type, 4);
+            var items = new[] { ("Currency/Money", 500, false), ("Currency/Gems", 5, false), ("Cloth/DefaultBody", 1, true), ("Weapon/Bat", 1, true) };
+            for (int i = 0; i < items.Length; i++)
+            {
+                object equip = Activator.CreateInstance(type);
+                Set(equip, "Name", items[i].Item1);
+                Set(equip, "Count", items[i].Item2);
+                Set(equip, "NeedEquip", items[i].Item3);
+                equips.SetValue(equip, i);
+            }
+            return equips;
+        }
+
+        /// <summary>The catalogues: databases and the lone assets that have none.</summary>
+        public static void FillDatabases(DatabaseManager manager)
+        {
+            var currencies = Database<CurrencyDatabase, CurrencyInfo>(
+                Currency("Currency/Money"), Currency("Currency/Gems"), Currency("Currency/Lvl"), Currency("Currency/SkillPoints"));
+            var ammo = Database<AmmoDatabase, AmmoInfo>(
+                Shop(Info<AmmoInfo>("Ammo/9mm", "ammoName", ("clipSize", 12)), ShopCategory.Ammo, 10));
+            var weapons = Database<WeaponDatabase, WeaponInfo>(
+                Weapon<MeleeWeaponInfo>("Weapon/Bat", 0), Weapon<MeleeWeaponInfo>("Weapon/Knife", 50));
+            var statTypes = Database<StatTypeDatabase, StatTypeInfo>(StatType(StatTypes.MaxHP, 100f, 200f));
+            var skills = Database<StatSkillDatabase, StatSkillInfo>(Skill("Skill/MaxHP1", 1, 0.5f, 1), Skill("Skill/MaxHP2", 2, 1f, 2));
+            var animations = Database<ShopPreviewAnimationsDatabase, ShopPreviewAnimationInfo>(Animation("General"), Animation("Pistols"));
+
+            Set(manager, "databases", new List<ScriptableObject> { currencies, ammo, weapons, statTypes, skills, animations });
+            Set(manager, "infos", new List<ScriptableObject>
+            {
+                Cloth("Cloth/DefaultBody", ShopCategory.DefaultCloth, 0),
+                Cloth("Cloth/Jacket", ShopCategory.Body, 100)
+            });
+        }
+
+        private static TDatabase Database<TDatabase, TInfo>(params TInfo[] entries) where TDatabase : Database<TInfo> where TInfo : IInfo
+        {
+            var database = Asset<TDatabase>(typeof(TDatabase).Name);
+            Set(database, "entities", new List<TInfo>(entries));
+            return database;
+        }
+
+        private static T Info<T>(string name, string nameField, params (string Field, object Value)[] fields) where T : ScriptableObject
+        {
+            var info = Asset<T>(name);
+            Set(info, nameField, name);
+            foreach (var (field, value) in fields)
+            {
+                Set(info, field, value);
+            }
+            return info;
+        }
+
+        private static T Shop<T>(T info, ShopCategory category, int price, string currency = "Currency/Money") where T : ShopItemInfo
+        {
+            Set(info, "shopCategory", category);
+            Set(info, "currencyPrice", price);
+            Set(info, "currencyName", currency);
+            Set(info, "titleKey", info.name);
+            Set(info, "descriptionKey", info.name + "/Description");
+            Set(info, "icon", Blank<Sprite>(info.name));
+            return info;
+        }
+
+        private static T Blank<T>(string name) where T : UnityEngine.Object
+        {
+            var blank = (T)Activator.CreateInstance(typeof(T), true);
+            blank.name = name;
+            return blank;
+        }
+
+        private static CurrencyInfo Currency(string name)
+        {
+            return Info<CurrencyInfo>(name, "currencyName", ("titleKey", name), ("icon", Blank<Sprite>(name)));
+        }
+
+        private static T Weapon<T>(string name, int price) where T : WeaponInfo
+        {
+            var weapon = Info<T>(name, "weaponName", ("weaponType", WeaponType.Melee), ("weaponSlot", WeaponSlot.Melee),
+                ("damage", 10f), ("gameplayModelPrefab", Prefab(name)));
+            return Shop(weapon, ShopCategory.Melee, price);
+        }
+
+        private static ClothesInfo Cloth(string name, ShopCategory category, int price)
+        {
+            var cloth = Info<ClothesInfo>(name, "clothesName", ("clothesType", ClothesType.Clothes),
+                ("occupiedSlots", new[] { ClothesSlot.Body }), ("riggedModelPrefab", Prefab(name, typeof(SkinnedMeshRenderer))),
+                ("statsUpgrade", new StatsUpgrade[0]));
+            return Shop(cloth, category, price);
+        }
+
+        private static StatTypeInfo StatType(string name, float from, float to)
+        {
+            return Info<StatTypeInfo>(name, "statName", ("titleKey", name), ("valueCurve", AnimationCurve.Linear(0f, from, 1f, to)));
+        }
+
+        private static StatSkillInfo Skill(string name, int level, float increase, int price)
+        {
+            var skill = Info<StatSkillInfo>(name, "statSkillName", ("statTypeName", StatTypes.MaxHP), ("statLvl", level), ("increaseArg", increase));
+            return Shop(skill, ShopCategory.SkillPower, price, "Currency/SkillPoints");
+        }
+
+        private static ShopPreviewAnimationInfo Animation(string name)
+        {
+            var animation = new ShopPreviewAnimationInfo();
+            Set(animation, "animationName", name);
+            Set(animation, "animation", Blank<AnimationClip>(name));
+            return animation;
+        }
+
+        public static List<SoundManager.SoundEntry> Sounds()
+        {
+            return new List<SoundManager.SoundEntry>
+            {
+                Sound(SoundType.MenuMusic, SoundChannel.Music, true, 120f),
+                Sound(SoundType.ButtonClick, SoundChannel.Effect, false, 0.2f)
+            };
+        }
+
+        private static SoundManager.SoundEntry Sound(string type, SoundChannel channel, bool loop, float seconds)
+        {
+            return new SoundManager.SoundEntry
+            {
+                Type = type, Channel = channel, Loop = loop, InitialCount = 1,
+                Clips = new[] { AudioClip.Create(type, (int)(seconds * 1000), 1, 1000, false) },
+                SourcePrefab = Prefab(type, typeof(AudioSource)).GetComponent<AudioSource>()
+            };
+        }
+
+        public static BaseVFX[] Effects()
+        {
+            var effect = Asset<SimplePointEffect>(VisualEffectType.ElectricSparks);
+            Set(effect, "effectType", VisualEffectType.ElectricSparks);
+            Set(effect, "rendererControllerPrefab", Prefab("Sparks", typeof(ParticleSystem), typeof(SimplePSController)).GetComponent<SimplePSController>());
+            Set(effect, "lifeTime", 1f);
+            return new BaseVFX[] { effect };
+        }
+
+        /// <summary>The preview mannequin: an animator and a slot per clothes slot.</summary>
+        public static GameObject Mannequin()
+        {
+            if (mannequin != null)
+            {
+                return mannequin;
+            }
+
+            mannequin = Prefab("Mannequin", typeof(BoxCollider), typeof(Animator), typeof(ShopMannequin));
+            var shopMannequin = mannequin.GetComponent<ShopMannequin>();
+            Set(shopMannequin, "animator", mannequin.GetComponent<Animator>());
+            var slotType = typeof(ShopMannequin.SlotObjects);
+            var slots = new List<ShopMannequin.SlotObjects>();
+            foreach (ClothesSlot slot in new[] { ClothesSlot.Body, ClothesSlot.Head })
+            {
+                var place = Object(slot.ToString(), mannequin.transform, typeof(SkinnedMeshRenderer));
+                slots.Add(new ShopMannequin.SlotObjects { Slot = slot, Placeholder = place.transform, Renderer = place.GetComponent<SkinnedMeshRenderer>() });
+            }
+            Set(shopMannequin, "slots", slots);
+            return mannequin;
+        }
+    }
+}

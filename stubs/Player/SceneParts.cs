@@ -1,0 +1,189 @@
+// Stand-in of the engine's player: what a scene asset holds, built in code. The engine's loader
+// fills a component's serialized fields from the asset; here Fill gives each field that is still
+// null the object the asset would reference (a child carrying the UI component or helper the field
+// names, a blank prefab for a "...Prefab" field, a blank sprite or clip), and Set writes a field
+// by name.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Brarorix.Injectro.Core;
+using UnityEngine;
+
+namespace Player
+{
+    public static class SceneParts
+    {
+        private const BindingFlags InstanceFields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+
+        /// <summary>A new object under parent (a root when parent is null) with the components, each filled.</summary>
+        public static GameObject Object(string name, Transform parent, params Type[] components)
+        {
+            var go = new GameObject(name);
+            if (parent != null)
+            {
+                go.transform.SetParent(parent, false);
+            }
+
+            foreach (var type in components)
+            {
+                Fill(go.AddComponent(type));
+            }
+
+            return go;
+        }
+
+        /// <summary>A component of type T on a new object, filled.</summary>
+        public static T Add<T>(string name, Transform parent = null) where T : Component
+        {
+            return Object(name, parent, typeof(T)).GetComponent<T>();
+        }
+
+        /// <summary>An inactive tree taken out of the scenes, for a field or pool that holds a prefab.</summary>
+        public static GameObject Prefab(string name, params Type[] components)
+        {
+            var go = Object(name, null, components);
+            go.SetActive(false);
+            return EngineStandIn.MakePrefab(go);
+        }
+
+        public static T Asset<T>(string name) where T : ScriptableObject
+        {
+            var asset = ScriptableObject.CreateInstance<T>();
+            asset.name = name;
+            return asset;
+        }
+
+        /// <summary>Writes a serialized field by name, as the engine's loader does.</summary>
+        public static T Set<T>(T target, string field, object value)
+        {
+            var info = FindField(target.GetType(), field) ?? throw new ArgumentException(target.GetType().Name + " has no field " + field);
+            if (value is Array array && info.FieldType.IsArray && info.FieldType != value.GetType())
+            {
+                var typed = Array.CreateInstance(info.FieldType.GetElementType(), array.Length);
+                Array.Copy(array, typed, array.Length);
+                value = typed;
+            }
+            info.SetValue(target, value);
+            return target;
+        }
+
+        public static object Get(object target, string field)
+        {
+            return FindField(target.GetType(), field).GetValue(target);
+        }
+
+        /// <summary>Gives every null object field the object the scene asset would reference.</summary>
+        public static void Fill(Component component)
+        {
+            if (depth > 4)
+            {
+                return;
+            }
+
+            depth++;
+            try
+            {
+                FillFields(component, component.transform);
+            }
+            finally
+            {
+                depth--;
+            }
+        }
+
+        private static int depth;
+
+        private static void FillFields(object target, Transform owner)
+        {
+            foreach (var field in SerializedFields(target.GetType()))
+            {
+                var current = field.GetValue(target);
+                if (!typeof(UnityEngine.Object).IsAssignableFrom(field.FieldType))
+                {
+                    // A plain serialized class holds its references in the same asset.
+                    if (current != null && field.FieldType.IsClass && field.FieldType.IsSerializable && !(current is System.Collections.IEnumerable))
+                    {
+                        FillFields(current, owner);
+                    }
+                    continue;
+                }
+
+                if (current is UnityEngine.Object existing && existing != null)
+                {
+                    continue;
+                }
+
+                var value = Referenced(field.FieldType, field.Name, owner);
+                if (value != null)
+                {
+                    field.SetValue(target, value);
+                }
+            }
+        }
+
+        private static object Referenced(Type type, string name, Transform owner)
+        {
+            bool prefab = name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
+            if (type == typeof(Sprite) || type == typeof(AudioClip) || type == typeof(Texture2D) || type == typeof(Material) || type == typeof(Font))
+            {
+                var blank = (UnityEngine.Object)Activator.CreateInstance(type, true);
+                blank.name = name;
+                return blank;
+            }
+
+            if (type == typeof(GameObject))
+            {
+                return prefab ? Prefab(name) : Object(name, owner);
+            }
+
+            if (type == typeof(Transform) || type == typeof(RectTransform))
+            {
+                var go = prefab ? Prefab(name) : Object(name, owner);
+                return type == typeof(RectTransform) ? go.AddComponent<RectTransform>() : go.transform;
+            }
+
+            bool ui = type.Namespace == "UnityEngine.UI";
+            bool helper = typeof(MonoBehaviour).IsAssignableFrom(type) && type.Assembly != typeof(MonoBehaviour).Assembly
+                && !typeof(IBean).IsAssignableFrom(type) && !type.IsAbstract;
+            if ((ui && !type.IsAbstract) || helper || type == typeof(Animator) || type == typeof(Camera))
+            {
+                // A control is drawn by the Image on its own object.
+                var types = typeof(UnityEngine.UI.Selectable).IsAssignableFrom(type) ? new[] { typeof(UnityEngine.UI.Image), type } : new[] { type };
+                var go = prefab ? Prefab(name, types) : Object(name, owner, types);
+                return go.GetComponent(type);
+            }
+
+            return null;
+        }
+
+        private static IEnumerable<FieldInfo> SerializedFields(Type type)
+        {
+            for (var t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject) && t != typeof(object); t = t.BaseType)
+            {
+                foreach (var field in t.GetFields(InstanceFields))
+                {
+                    if ((field.IsPublic || field.IsDefined(typeof(SerializeField))) && !field.IsDefined(typeof(NonSerializedAttribute))
+                        && !field.IsDefined(typeof(InjectAttribute)) && !field.IsInitOnly)
+                    {
+                        yield return field;
+                    }
+                }
+            }
+        }
+
+        private static FieldInfo FindField(Type type, string name)
+        {
+            for (var t = type; t != null; t = t.BaseType)
+            {
+                var field = t.GetField(name, InstanceFields);
+                if (field != null)
+                {
+                    return field;
+                }
+            }
+
+            return null;
+        }
+    }
+}
