@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using Brarorix.Top.Common.Clothes;
 using Brarorix.Top.Common.Database;
 using Brarorix.Top.Common.Item;
+using Brarorix.Top.Common.Map;
 using Brarorix.Top.Common.Items;
 using Brarorix.Top.Common.Stats;
 using Brarorix.Top.Common.Weapon;
@@ -47,7 +48,13 @@ namespace Player
 
         private static SceneContainer Scene(string name, SceneType type)
         {
-            return new SceneContainer { SceneName = name, SceneType = type, BundleName = "" };
+            var map = new MapTexture();
+            if (type == SceneType.Location)
+            {
+                map.Texture = Blank<Texture2D>(name);
+                map.Size = new Vector2(1000f, 1000f);
+            }
+            return new SceneContainer { SceneName = name, SceneType = type, BundleName = "", MapTexture = map };
         }
 
         private static SceneLink Link(string gameMode, string mission)

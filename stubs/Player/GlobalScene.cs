@@ -116,6 +116,7 @@ namespace Player
         {
             var canvas = Object("GlobalCanvas", null, typeof(Canvas), typeof(CanvasManager), typeof(GlobalCanvas)).transform;
             var loading = Add<LoadingView>("LoadingView");
+            Set(loading, "hintPanels", new[] { Object("HintPanel", loading.transform) });
 
             var toolbar = Add<MenuToolbarView>("MenuToolbarView", canvas);
             foreach (var currency in new[] { "Currency/Money", "Currency/Gems" })
@@ -125,8 +126,10 @@ namespace Player
             }
 
             var main = Object("MainUIView", canvas, typeof(MainUIView), typeof(MainUIController));
+            Set(main.GetComponent<MainUIController>(), "availableAnimations", new[] { "General", "Pistols" });
             Set(main.GetComponent<MainUIView>(), "mannequinPrefab", GameData.Mannequin());
-            Object("TouchPad", main.GetComponent<MainUIView>().transform, typeof(InputTouchPad));
+            Object("TouchPad", (Transform)Get(main.GetComponent<MainUIView>(), "playerPlace"), typeof(InputTouchPad));
+            Set(Add<LocalizedText>("PlayLabel", toolbar.transform).gameObject.AddComponent<UnityEngine.UI.Text>(), "m_Text", "Menu/Play");
             var shop = Object("ShopView", canvas, typeof(ShopView), typeof(ShopUIController));
             Set(shop.GetComponent<ShopView>(), "playerMannequin", GameData.Mannequin());
             Object("IAPView", canvas, typeof(IAPView), typeof(IAPUIController));

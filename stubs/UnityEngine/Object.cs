@@ -213,8 +213,9 @@ namespace UnityEngine
         {
             foreach (var field in Fields(target.GetType()))
             {
-                if (field.GetValue(target) != null || field.FieldType.Assembly == EngineAssembly || depth > 7) continue;
                 var type = field.FieldType;
+                bool collection = type.IsArray || (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>));
+                if (field.GetValue(target) != null || (type.Assembly == EngineAssembly && !collection) || depth > 7) continue;
                 object value = null;
                 if (type == typeof(string)) value = "";
                 else if (type.IsArray) value = Array.CreateInstance(type.GetElementType(), 0);

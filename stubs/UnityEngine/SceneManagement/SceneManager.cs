@@ -99,7 +99,7 @@ namespace UnityEngine.SceneManagement
             if (!scene.isLoaded) return false;
             var old = new Scene(activeScene);
             activeScene = scene.Data;
-            activeSceneChanged?.Invoke(old, scene);
+            Raise(activeSceneChanged, old, scene);
             return true;
         }
         public static Scene GetSceneAt(int index) => new Scene(loadedScenes[index]);
@@ -158,7 +158,7 @@ namespace UnityEngine.SceneManagement
             scene.loaded = false;
             loadedScenes.Remove(scene);
             if (activeScene == scene) activeScene = loadedScenes.FirstOrDefault();
-            sceneUnloaded?.Invoke(new Scene(scene));
+            Raise(sceneUnloaded, new Scene(scene));
         }
 
         private static void Load(string name, LoadSceneMode mode)
@@ -184,7 +184,18 @@ namespace UnityEngine.SceneManagement
             if (mode == LoadSceneMode.Single || activeScene == null) activeScene = data;
             LastLoadTime = Time.time;
             foreach (var root in data.roots.ToList()) root.FinishConstruction();
-            sceneLoaded?.Invoke(new Scene(data), mode);
+            Raise(sceneLoaded, new Scene(data), mode);
+        }
+
+        /// <summary>Like the engine, a listener that throws is logged and the others still run.</summary>
+        private static void Raise(Delegate handlers, params object[] args)
+        {
+            if (handlers == null) return;
+            foreach (var handler in handlers.GetInvocationList())
+            {
+                try { handler.DynamicInvoke(args); }
+                catch (System.Reflection.TargetInvocationException e) { Debug.LogException(e.InnerException); }
+            }
         }
     }
 }

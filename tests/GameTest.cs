@@ -1,0 +1,62 @@
+using System;
+using System.Collections;
+using Brarorix.Injectro.Core;
+using UnityEngine;
+
+namespace Brarorix.Tests
+{
+    /// <summary>
+    /// Base of the game's job tests: each starts from fresh preferences (or those a test saved),
+    /// loads the first scene as the player does and reaches beans through the contexts.
+    /// </summary>
+    public abstract class GameTest : SceneTest
+    {
+        [NUnit.Framework.SetUp]
+        public void FreshPreferences()
+        {
+            PlayerPrefs.DeleteAll();
+        }
+
+        protected static T Bean<T>() where T : IBean
+        {
+            return GlobalContext.Instance.GetBean<T>();
+        }
+
+        /// <summary>The player's start: Menu, whose context loads Global, then a frame for Start.</summary>
+        protected static IEnumerator StartGame()
+        {
+            yield return Load(Player.Scenes.FirstScene);
+            yield return null;
+        }
+
+        /// <summary>Ends the run as the player does on quit, then starts again from the first scene.</summary>
+        protected IEnumerator Restart()
+        {
+            EngineStandIn.EndApplication();
+            DestroyEverything();
+            yield return StartGame();
+        }
+
+        protected static IEnumerator Frames(int count)
+        {
+            for (int i = 0; i < count; i++)
+            {
+                yield return null;
+            }
+        }
+
+        protected static IEnumerator Seconds(float seconds)
+        {
+            yield return new WaitForSeconds(seconds);
+        }
+
+        protected static IEnumerator Until(Func<bool> condition, int maxFrames = 2000)
+        {
+            for (int i = 0; i < maxFrames && !condition(); i++)
+            {
+                yield return null;
+            }
+            NUnit.Framework.Assert.IsTrue(condition(), "condition not reached in " + maxFrames + " frames");
+        }
+    }
+}
