@@ -12,11 +12,13 @@ using Brarorix.Top.Common.Weapon;
 using Brarorix.Top.Global.Analytics;
 using Brarorix.Top.Global.IAP;
 using Brarorix.Top.Global.LoadScene;
+using NetworkResources = Brarorix.Top.Global.NetworkResources;
 using Brarorix.Top.Global.Performance;
 using Brarorix.Top.Global.Shop;
 using Brarorix.Top.Global.ShopUIPanel;
 using Brarorix.Top.Global.SlotsManager;
 using Brarorix.Top.Global.Sound;
+using Brarorix.Top.Global.Sound.Radio;
 using Brarorix.Top.Global.Storage;
 using Brarorix.Top.Global.VFX;
 using UnityEngine;
@@ -65,13 +67,14 @@ namespace Player
         public static List<QualityConfig> QualityConfigs()
         {
             var configs = new List<QualityConfig>();
-            foreach (var (name, index, farClip) in new[] { ("Quality/Low", 0, 300f), ("Quality/High", 1, 600f) })
+            foreach (var (name, index, farClip, shaderLOD) in new[] { ("Quality/Low", 0, 300f, Brarorix.Shaders.ShaderLOD.LOW), ("Quality/High", 1, 600f, Brarorix.Shaders.ShaderLOD.HIGH) })
             {
                 var config = Asset<QualityConfig>(name);
                 Set(config, "titleKey", name);
                 Set(config, "analyticKey", name);
                 Set(config, "unityQualitySettingsIndex", index);
                 Set(config, "farClipPlane", farClip);
+                Set(config, "maxShaderLOD", shaderLOD);
                 Set(config, "screenSizeScale", 1f);
                 configs.Add(config);
             }
@@ -99,8 +102,32 @@ namespace Player
         public static IAPDatabase IAPs()
         {
             var database = Asset<IAPDatabase>("IAPDatabase");
-            database.IAPList = new List<SingleIAP>();
+            database.IAPList = new List<SingleIAP>
+            {
+                IAP("Credits", IAPViewTab.Credits, IAPGroupType.None, "Currency/Money", 1000),
+                IAP("Gems", IAPViewTab.Gems, IAPGroupType.None, "Currency/Gems", 50),
+                IAP("StarterPack", IAPViewTab.Packages, IAPGroupType.OneTimeOffer, "Currency/Gems", 100)
+            };
             return database;
+        }
+
+        private static SingleIAP IAP(string id, IAPViewTab tab, IAPGroupType group, string reward, int count)
+        {
+            return new SingleIAP
+            {
+                Id = id, NameKey = id, VewTab = tab, GroupType = group, SpecialOfferText = "", RequiredIAP = "", AnalyticId = id,
+                ContentSprite = Blank<Sprite>(id), RewardList = new List<IAPReward> { new IAPReward { Reward = reward, Count = count } }
+            };
+        }
+
+        /// <summary>Downloadable content: a bundle and a scene bundle that needs it, served on this machine.</summary>
+        public static void Bundles(NetworkResources.NetworkResourcesManager manager)
+        {
+            manager.ContentBundles = new[] { new NetworkResources.ContentBundle { BundleName = "Test", BundleURL = "http://localhost/Bundles/Test" } };
+            manager.SceneBundles = new[]
+            {
+                new NetworkResources.SceneBundle { BundleName = "TestSceneBundle", BundleURL = "http://localhost/Bundles/TestSceneBundle", ContentBundlesNames = new[] { "Test" } }
+            };
         }
 
         public static Array DefaultEquips()
@@ -127,17 +154,41 @@ namespace Player
             var ammo = Database<AmmoDatabase, AmmoInfo>(
                 Shop(Info<AmmoInfo>("Ammo/9mm", "ammoName", ("clipSize", 12)), ShopCategory.Ammo, 10));
             var weapons = Database<WeaponDatabase, WeaponInfo>(
-                Weapon<MeleeWeaponInfo>("Weapon/Bat", 0), Weapon<MeleeWeaponInfo>("Weapon/Knife", 50));
-            var statTypes = Database<StatTypeDatabase, StatTypeInfo>(StatType(StatTypes.MaxHP, 100f, 200f));
+                Weapon<MeleeWeaponInfo>("Weapon/Bat", 0), Weapon<MeleeWeaponInfo>("Weapon/Knife", 50), Pistol("Weapon/Glock", 200));
+            var statTypes = Database<StatTypeDatabase, StatTypeInfo>(StatType(StatTypes.MaxHP, 100f, 200f),
+                StatType(StatTypes.HPRegen, 1f, 5f), StatType("Stat/Pistol/Damage", 10f, 20f));
+            var items = Database<ItemDatabase, ItemInfo>(Shop(Info<ItemInfo>("Item/SmallMedkit", "itemName", ("maxCount", 3)), ShopCategory.Items, 20));
             var skills = Database<StatSkillDatabase, StatSkillInfo>(Skill("Skill/MaxHP1", 1, 0.5f, 1), Skill("Skill/MaxHP2", 2, 1f, 2));
             var animations = Database<ShopPreviewAnimationsDatabase, ShopPreviewAnimationInfo>(Animation("General"), Animation("Pistols"));
 
-            Set(manager, "databases", new List<ScriptableObject> { currencies, ammo, weapons, statTypes, skills, animations });
+            Set(manager, "databases", new List<ScriptableObject> { currencies, ammo, weapons, statTypes, skills, animations, items });
             Set(manager, "infos", new List<ScriptableObject>
             {
                 Cloth("Cloth/DefaultBody", ShopCategory.DefaultCloth, 0),
-                Cloth("Cloth/Jacket", ShopCategory.Body, 100)
+                Cloth("Cloth/Jacket", ShopCategory.Body, 100),
+                Shop(Cloth("Cloth/Crown", ShopCategory.Head, 0), ShopCategory.Head, 30, "Currency/Gems"),
+                Radio("Turn off"), Radio("Radio/Rock", "Rock1", "Rock2"), Radio("Radio/Jazz", "Jazz1")
             });
+        }
+
+        /// <summary>A station with its tracks, blank clips of a minute.</summary>
+        private static RadioStationInfo Radio(string name, params string[] tracks)
+        {
+            var clips = new List<AudioClip>();
+            foreach (var track in tracks)
+            {
+                clips.Add(AudioClip.Create(track, 60000, 1, 1000, false));
+            }
+            return Info<RadioStationInfo>(name, "stationName", ("logo", Blank<Sprite>(name)), ("audioClips", clips));
+        }
+
+        private static RangeWeaponInfo Pistol(string name, int price)
+        {
+            var pistol = Info<RangeWeaponInfo>(name, "weaponName", ("weaponType", WeaponType.Range), ("weaponSlot", WeaponSlot.Pistol),
+                ("damage", 10f), ("damageStat", "Stat/Pistol/Damage"), ("gameplayModelPrefab", Prefab(name)), ("ammoType", "Ammo/9mm"),
+                ("maxAmmo", 120), ("cartridgeClipSize", 12), ("fireRate", 4f), ("reloadSpeed", 1f), ("maxRange", 50f), ("bulletsCount", 1),
+                ("shopPreviewAnim", "Pistols"));
+            return Shop(pistol, ShopCategory.Pistols, price);
         }
 
         private static TDatabase Database<TDatabase, TInfo>(params TInfo[] entries) where TDatabase : Database<TInfo> where TInfo : IInfo

@@ -17,7 +17,7 @@ namespace Brarorix.Top.Global.ShopUIPanel
 
 		public void Init(Action<ShopCategory> onClick)
 		{
-			Button button = GetComponentInChildren<Button>();
+			Button button = GetComponentInChildren<Button>(true);
 			if (button)
 			{
 				button.onClick.AddListener(() => onClick(category));

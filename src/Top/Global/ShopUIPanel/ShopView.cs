@@ -63,7 +63,7 @@ namespace Brarorix.Top.Global.ShopUIPanel
 			base.PostResolved();
 			// Category buttons are collected once from the hierarchy. UpdateCategoryButtons relies
 			// on this list.
-			itemTypeButtons = GetComponentsInChildren<ItemTypeButton>().ToList();
+			itemTypeButtons = GetComponentsInChildren<ItemTypeButton>(true).ToList();
 			for (int i = 0; i < itemTypeButtons.Count; i++)
 			{
 				itemTypeButtons[i].gameObject.SetActive(true);
