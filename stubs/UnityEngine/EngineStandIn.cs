@@ -31,7 +31,7 @@ namespace UnityEngine
             public MonoBehaviour Owner; public string Method; public float Due; public float Repeat; public Action Action;
         }
 
-        /// <summary>Advances the engine by one frame: scene loads, FixedUpdate, Start, Update,
+        /// <summary>Advances the engine by one frame: scene loads, FixedUpdate and the physics step, Start, Update,
         /// coroutines and Invoke, LateUpdate, end-of-frame coroutines, then pending destroys.</summary>
         public static void RunFrame()
         {
@@ -40,6 +40,7 @@ namespace UnityEngine
             if (Time.timeScale > 0f)
             {
                 foreach (var b in LiveBehaviours()) Send(b, "FixedUpdate");
+                PhysicsWorld.Step(Time.deltaTime);
                 StepCoroutines(YieldPhase.FixedUpdate);
             }
             RunStarts();
@@ -67,7 +68,7 @@ namespace UnityEngine
         {
             if (runner == null)
             {
-                var go = new GameObject("EngineStandInRunner");
+                var go = new GameObject("EngineStandInRunner") { hideFlags = HideFlags.HideAndDontSave };
                 Object.DontDestroyOnLoad(go);
                 runner = go.AddComponent<MonoBehaviour>();
             }

@@ -126,6 +126,8 @@ namespace UnityEngine
                 foreach (var go in root.transform.SelfAndDescendants().Select(x => x.gameObject))
                 {
                     if (!includeInactive && !go.activeInHierarchy) continue;
+                    // As in Unity, objects flagged DontSave are not found.
+                    if ((go.hideFlags & HideFlags.DontSave) == HideFlags.DontSave) continue;
                     if (type.IsInstanceOfType(go)) result.Add(go);
                     foreach (var c in go.ComponentList)
                     {
