@@ -150,7 +150,7 @@ namespace Player
         public static void FillDatabases(DatabaseManager manager)
         {
             var currencies = Database<CurrencyDatabase, CurrencyInfo>(
-                Currency("Currency/Money"), Currency("Currency/Gems"), Currency("Currency/Lvl"), Currency("Currency/SkillPoints"));
+                Currency("Currency/Money"), Currency("Currency/Gems"), Currency("Currency/Level"), Currency("Currency/SkillPoints"));
             var ammo = Database<AmmoDatabase, AmmoInfo>(
                 Shop(Info<AmmoInfo>("Ammo/9mm", "ammoName", ("clipSize", 12)), ShopCategory.Ammo, 10));
             var weapons = Database<WeaponDatabase, WeaponInfo>(
@@ -164,8 +164,8 @@ namespace Player
             Set(manager, "databases", new List<ScriptableObject> { currencies, ammo, weapons, statTypes, skills, animations, items });
             Set(manager, "infos", new List<ScriptableObject>
             {
-                Cloth("Cloth/DefaultBody", ShopCategory.DefaultCloth, 0),
-                Cloth("Cloth/Jacket", ShopCategory.Body, 100),
+                Cloth("Cloth/DefaultBody", ShopCategory.DefaultCloth, 0, 0.1f),
+                Cloth("Cloth/Jacket", ShopCategory.Body, 100, 0.2f, ClothesSlot.Body, ClothesSlot.Arms),
                 Shop(Cloth("Cloth/Crown", ShopCategory.Head, 0), ShopCategory.Head, 30, "Currency/Gems"),
                 Radio("Turn off"), Radio("Radio/Rock", "Rock1", "Rock2"), Radio("Radio/Jazz", "Jazz1")
             });
@@ -239,12 +239,22 @@ namespace Player
             return Shop(weapon, ShopCategory.Melee, price);
         }
 
-        private static ClothesInfo Cloth(string name, ShopCategory category, int price)
+        /// <summary>A cloth on the Body slot or on the slots given, adding maxHP to the MaxHP argument.</summary>
+        private static ClothesInfo Cloth(string name, ShopCategory category, int price, float maxHP = 0f, params ClothesSlot[] slots)
         {
+            var upgrade = Set(new StatsUpgrade(), "statName", StatTypes.MaxHP);
             var cloth = Info<ClothesInfo>(name, "clothesName", ("clothesType", ClothesType.Clothes),
-                ("occupiedSlots", new[] { ClothesSlot.Body }), ("riggedModelPrefab", Prefab(name, typeof(SkinnedMeshRenderer))),
-                ("statsUpgrade", new StatsUpgrade[0]));
+                ("occupiedSlots", slots.Length > 0 ? slots : new[] { ClothesSlot.Body }), ("riggedModelPrefab", RiggedModel(name)),
+                ("statsUpgrade", maxHP != 0f ? new[] { Set(upgrade, "modifier", maxHP) } : new StatsUpgrade[0]));
             return Shop(cloth, category, price);
+        }
+
+        /// <summary>A cloth's model: a renderer with a blank mesh named after the cloth.</summary>
+        private static GameObject RiggedModel(string name)
+        {
+            var model = Prefab(name, typeof(SkinnedMeshRenderer));
+            model.GetComponent<SkinnedMeshRenderer>().sharedMesh = new Mesh { name = name };
+            return model;
         }
 
         private static StatTypeInfo StatType(string name, float from, float to)
@@ -277,11 +287,14 @@ namespace Player
 
         private static SoundManager.SoundEntry Sound(string type, SoundChannel channel, bool loop, float seconds)
         {
+            // An active source prefab, as the asset is: the manager's copies play without being switched on.
+            var source = Prefab(type, typeof(AudioSource));
+            source.SetActive(true);
             return new SoundManager.SoundEntry
             {
                 Type = type, Channel = channel, Loop = loop, InitialCount = 1,
                 Clips = new[] { AudioClip.Create(type, (int)(seconds * 1000), 1, 1000, false) },
-                SourcePrefab = Prefab(type, typeof(AudioSource)).GetComponent<AudioSource>()
+                SourcePrefab = source.GetComponent<AudioSource>()
             };
         }
 
@@ -289,9 +302,40 @@ namespace Player
         {
             var effect = Asset<SimplePointEffect>(VisualEffectType.ElectricSparks);
             Set(effect, "effectType", VisualEffectType.ElectricSparks);
-            Set(effect, "rendererControllerPrefab", Prefab("Sparks", typeof(ParticleSystem), typeof(SimplePSController)).GetComponent<SimplePSController>());
+            var sparks = Prefab("Sparks", typeof(ParticleSystem), typeof(SimplePSController));
+            Set(effect, "rendererControllerPrefab", Set(sparks.GetComponent<SimplePSController>(), "ParticleSystem", sparks.GetComponent<ParticleSystem>()));
             Set(effect, "lifeTime", 1f);
+            Set(effect, "oneshot", true);
             return new BaseVFX[] { effect };
+        }
+
+        /// <summary>The map's marks: for each icon type a blank white sprite in each state.</summary>
+        public static Array MapSpritePacks()
+        {
+            var flags = System.Reflection.BindingFlags.NonPublic;
+            var packType = typeof(MapManager).GetNestedType("MapSpritePack", flags);
+            var spriteType = typeof(MapManager).GetNestedType("MapSprite", flags);
+            var states = Enum.GetValues(typeof(MapManager).GetNestedType("SpriteState", flags));
+            var iconTypes = (MapIconType[])Enum.GetValues(typeof(MapIconType));
+            var packs = Array.CreateInstance(packType, iconTypes.Length);
+            for (int i = 0; i < iconTypes.Length; i++)
+            {
+                var sprites = Array.CreateInstance(spriteType, states.Length);
+                for (int j = 0; j < states.Length; j++)
+                {
+                    object sprite = Activator.CreateInstance(spriteType);
+                    Set(sprite, "State", states.GetValue(j));
+                    Set(sprite, "Sprite", Blank<Sprite>(iconTypes[i].ToString()));
+                    Set(sprite, "Color", Color.white);
+                    Set(sprite, "ExtraColors", new Color[0]);
+                    sprites.SetValue(sprite, j);
+                }
+                object pack = Activator.CreateInstance(packType);
+                Set(pack, "Type", iconTypes[i]);
+                Set(pack, "Sprites", sprites);
+                packs.SetValue(pack, i);
+            }
+            return packs;
         }
 
         /// <summary>The preview mannequin: an animator and a slot per clothes slot.</summary>

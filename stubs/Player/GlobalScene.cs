@@ -5,6 +5,7 @@ using System;
 using System.Linq;
 using Brarorix.Injectro.Core;
 using Brarorix.Top.Common.Database;
+using Brarorix.Top.Common.EventController;
 using Brarorix.Top.Common.Input;
 using Brarorix.Top.Common.Input.AdditionalComponents;
 using Brarorix.Top.Common.Map;
@@ -72,7 +73,7 @@ namespace Player
             Manager<LocalizationManager>();
             Manager<TimeManager>();
             Manager<TimeScaleManager>();
-            Manager<LightManager>();
+            var lights = Manager<LightManager>();
             Set(Manager<QualityManager>(), "configs", GameData.QualityConfigs());
             Manager<RemoteConfigManager>();
             var analytics = Manager<AnalyticsManager>();
@@ -101,10 +102,16 @@ namespace Player
             preview.VerticalSpeedCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
             preview.ResetSpeedCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
             preview.IdleSpeedCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
-            Manager<UICameraManager>();
-            Manager<MapManager>();
+            // The menu canvas lies 100 units in front of the UI camera (the canvas plane distance).
+            ((Camera)Get(Manager<UICameraManager>(), "uiCamera")).transform.position = new Vector3(0f, 0f, -100f);
+            var map = Set(Manager<MapManager>(), "mapSpritesPack", GameData.MapSpritePacks());
+            foreach (var field in new[] { "mapIconPrefab", "mapCirclePrefab" })
+            {
+                var icon = (MapIcon)Get(map, field);
+                icon.SpriteRenderer = Add<SpriteRenderer>("Sprite", icon.transform);
+            }
             Manager<VehicleGlobalControlManager>();
-            Set(Add<LightInstance>("MenuLight"), "lightType", LightType.Menu);
+            Set(Set(Add<LightInstance>("MenuLight", lights.transform), "lightType", LightType.Menu), "contextType", EventContextType.Global);
 
             BuildCanvas();
         }
@@ -125,6 +132,15 @@ namespace Player
         private static void BuildOptions(OptionsUIView options)
         {
             var place = options.transform;
+            Set(options, "selectables", new[] { "soundVolume", "musicVolume", "radioVolume", "voicesVolume", "effectsVolume" }
+                .Select(slider => (UnityEngine.UI.Selectable)Get(options, slider)).ToArray());
+            Set(options, "pointPrefab", Prefab("Point", typeof(UnityEngine.UI.Image)));
+            Set(options, "tabs", new[] { "Game", "Sound", "Controls" }.Select(name =>
+            {
+                var tab = Object(name + "Tab", Object(name + "Page", place).transform, typeof(UnityEngine.UI.Image));
+                Object("Label", tab.transform, typeof(UnityEngine.UI.Text));
+                return tab;
+            }).ToArray());
             Set(options, "uiVehicleControls", new[] { UIVehicleControlType.Joystick, UIVehicleControlType.Buttons }
                 .Select(type => Set(Add<UIVehicleControl>("Car" + type, place), "uiVehicleControlType", type)).ToArray());
             Set(options, "uiTankControls", new[] { UITankControlType.CameraDependent, UITankControlType.VehicleDependend }
@@ -134,6 +150,26 @@ namespace Player
                 {
                     ControllTabType = type, Tab = Object(type + "Tab", place), TabImage = Add<UnityEngine.UI.Image>(type + "TabImage", place)
                 }).ToArray());
+        }
+
+        /// <summary>The world map screen: its map canvas and a sort button for each kind of mark.</summary>
+        private static void BuildMap(MapView map)
+        {
+            Set(Add<MapCanvas>("MapCanvas", map.transform), "mapRange", 100f);
+            Set(map, "sortButtons", ((IconSortButtonType[])Enum.GetValues(typeof(IconSortButtonType))).Select(type => Entries(typeof(MapView), "SortButton",
+                ("Button", Object(type + "Sort", map.transform, typeof(UnityEngine.UI.Image), typeof(UnityEngine.UI.Button)).GetComponent<UnityEngine.UI.Button>()),
+                ("Type", type)).GetValue(0)).ToArray());
+        }
+
+        /// <summary>The IAP screen's "watch an ad" item: its button, icons, amount, sand watch and lines.</summary>
+        private static void BuildAdsItem(IAPView view)
+        {
+            var item = Object("AdsItem", view.transform);
+            var button = Object("AdsButton", item.transform, typeof(UnityEngine.UI.Image), typeof(UnityEngine.UI.Button));
+            Set(view, "adsViewItem", Entries(typeof(IAPView), "AdsViewItem", ("ItemObject", item),
+                ("IconImage", Add<UnityEngine.UI.Image>("Icon", item.transform)), ("CurrencyImage", Add<UnityEngine.UI.Image>("Currency", item.transform)),
+                ("CurrencyText", Add<UnityEngine.UI.Text>("Amount", item.transform)), ("Button", button.GetComponent<UnityEngine.UI.Button>()),
+                ("SandWatch", Object("SandWatch", item.transform)), ("LinesAnimation", Object("LinesAnimation", item.transform))).GetValue(0));
         }
 
         /// <summary>Entries of a private serialized struct or class, field values by name.</summary>
@@ -160,6 +196,7 @@ namespace Player
         {
             var canvas = Object("GlobalCanvas", null, typeof(Canvas), typeof(CanvasManager), typeof(GlobalCanvas)).transform;
             var loading = Add<LoadingView>("LoadingView");
+            ((UnityEngine.UI.Slider)Get(loading, "loadingSlder")).maxValue = 100f;
             Set(loading, "hintPanels", new[] { Object("HintPanel", loading.transform) });
 
             var toolbar = Add<MenuToolbarView>("MenuToolbarView", canvas);
@@ -168,6 +205,7 @@ namespace Player
             {
                 var display = Add<AmountDisplay>(currency, toolbar.transform);
                 Set(display, "isGlobalContext", true);
+                Set(display, "type", currency);
             }
 
             var main = Object("MainUIView", canvas, typeof(MainUIView), typeof(MainUIController));
@@ -175,7 +213,12 @@ namespace Player
             Buttons(main.GetComponent<MainUIView>(), "ContinueGameButtonClick", "ShopButtonClick", "SkillsButtonClick", "DailyTasksButtonClick",
                 "SettingsButtonClick", "InfoButtonClick", "ExitButtonClick");
             Set(main.GetComponent<MainUIView>(), "mannequinPrefab", GameData.Mannequin());
-            Object("TouchPad", (Transform)Get(main.GetComponent<MainUIView>(), "playerPlace"), typeof(InputTouchPad));
+            // A drag over the player place turns the preview; pressing it holds the preview still.
+            var touchPad = Object("TouchPad", (Transform)Get(main.GetComponent<MainUIView>(), "playerPlace"), typeof(InputTouchPad)).GetComponent<InputTouchPad>();
+            Set(touchPad, "downAndUpInputType", InputType.TouchPadPress);
+            touchPad.HorizontalType = InputType.Horizontal;
+            touchPad.VecrticalType = InputType.Vertical;
+            touchPad.Sensitivity = 100f;
             Set(Add<LocalizedText>("PlayLabel", toolbar.transform).gameObject.AddComponent<UnityEngine.UI.Text>(), "m_Text", "Menu/Play");
             var shop = Object("ShopView", canvas, typeof(ShopView), typeof(ShopUIController));
             Set(shop.GetComponent<ShopView>(), "playerMannequin", GameData.Mannequin());
@@ -184,14 +227,24 @@ namespace Player
                 var tab = Set(Add<ItemTypeButton>(category + "Tab", shop.transform), "category", category);
                 Add<UnityEngine.UI.Button>("Button", tab.transform);
             }
-            Object("IAPView", canvas, typeof(IAPView), typeof(IAPUIController));
+            ((Component)Get(shop.GetComponent<ShopView>(), "itemViewButtonPrefab")).gameObject.AddComponent<RectTransform>();
+            // The item list is the content that the bottom scroll moves.
+            Set(shop.GetComponent<ShopView>(), "itemContentPanel", Get(Get(shop.GetComponent<ShopView>(), "bottomScroll"), "itemsPlace"));
+            BuildAdsItem(Object("IAPView", canvas, typeof(IAPView), typeof(IAPUIController)).GetComponent<IAPView>());
             BuildOptions(Add<OptionsUIView>("OptionsUIView", canvas));
             var info = Add<InfoView>("InfoView", canvas);
             Set(info, "customInfos", Entries(typeof(InfoView), "CustomInfo", ("Text", "Made with Injectro"), ("IsTitle", true)));
-            Object("MapView", canvas, typeof(MapView), typeof(MapUIController));
-            Object("SkillView", canvas, typeof(SkillView), typeof(SkillUIController));
+            BuildMap(Object("MapView", canvas, typeof(MapView), typeof(MapUIController)).GetComponent<MapView>());
+            var skills = Object("SkillView", canvas, typeof(SkillView), typeof(SkillUIController)).GetComponent<SkillView>();
+            ((GameObject)Get(Get(skills, "skillPanelPrefab"), "buyButton")).AddComponent<UnityEngine.UI.Image>().gameObject.AddComponent<UnityEngine.UI.Button>();
             Add<DailyTasksView>("DailyTasksView", canvas);
-            Buttons(Add<YesNoView>("YesNoView", canvas), "FirstButtonClick", "SecondButtonClick");
+            var yesNo = Add<YesNoView>("YesNoView", canvas);
+            Buttons(yesNo, "FirstButtonClick", "SecondButtonClick");
+            foreach (var staff in new[] { "firstButtonStaff", "secondButtonStaff" })
+            {
+                // A button's icon sits in its own holder, which the view shows only with a sprite.
+                ((Component)Get(Get(yesNo, staff), "ButtonImage")).transform.SetParent(Object(staff + "Icon", yesNo.transform).transform, false);
+            }
             Buttons(Add<PrivacyPolicyView>("PrivacyPolicyView", canvas), "AcceptButtonClicked", "CloseButtonClicked");
         }
     }

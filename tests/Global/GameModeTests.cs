@@ -1,7 +1,11 @@
 using System.Collections;
+using System.Collections.Generic;
+using Brarorix.Top.Common.EventController;
+using Brarorix.Top.Global.CanvasManager;
 using Brarorix.Top.Global.GameMode;
 using Brarorix.Top.Global.LoadScene;
 using Brarorix.Top.Global.MainUIPanel;
+using Brarorix.Top.Global.Preference;
 using NUnit.Framework;
 using UnityEngine.SceneManagement;
 using UnityEngine.TestTools;
@@ -23,9 +27,27 @@ namespace Brarorix.Tests.Global
 
             yield return Restart();
             Bean<MainUIView>().ContinueGameButtonClick();
-            yield return Until(() => Bean<ILoadSceneManager>().IsLocationSceneLoaded("SkyscraperCity"));
+            yield return Until(() => SceneManager.GetActiveScene().name == "SkyscraperCity");
             Assert.AreEqual(GameModeType.GlobalGame, Bean<IGameModeManager>().CurrentGameMode());
-            Assert.AreEqual("SkyscraperCity", SceneManager.GetActiveScene().name);
+            Assert.IsTrue(Bean<ILoadSceneManager>().IsMissionSceneLoaded("Mission0"));
+        }
+
+        [UnityTest]
+        public IEnumerator Starting_in_a_mission_adds_its_location_and_continue_then_picks_no_mode()
+        {
+            yield return Load("Mission0");
+            yield return Until(() => SceneManager.GetActiveScene().name == "SkyscraperCity");
+            var loads = new List<string>();
+            Bean<ILoadSceneManager>().AddListener<LoadSceneEvent>(e => loads.Add(e.Scene.name), EventContextType.Global);
+            Assert.AreEqual(GameModeType.GlobalGame, Bean<IGameModeManager>().CurrentGameMode());
+            Assert.IsTrue(SceneManager.GetSceneByName("Mission0").isLoaded);
+            Assert.IsFalse(Bean<MainUIView>().gameObject.activeSelf);
+
+            Bean<ICanvasManager>().OpenGlobalView(GlobalView.Menu);
+            Bean<MainUIView>().ContinueGameButtonClick();
+            yield return Frames(5);
+            CollectionAssert.IsEmpty(loads);
+            Assert.IsFalse(Bean<IPreferenceManager>().LoadValue("TutorialIsPassedKey", false));
         }
     }
 }

@@ -93,6 +93,8 @@ namespace Brarorix.Top.UI.IAP
 		public override void Close()
 		{
 			base.Close();
+			// Forgotten, so the next Open repaints its tab even when it is the same one.
+			currentViewTab = IAPViewTab.None;
 			
 			menuToolbarView.ChangeOpenMoneyIAPButton(false);
 			menuToolbarView.ChangeOpenGemsIAPButton(false);

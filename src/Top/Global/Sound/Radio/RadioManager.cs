@@ -9,7 +9,7 @@ namespace Brarorix.Top.Global.Sound.Radio
     /// <summary>
     /// The car radio. The stations are the RadioStationInfo entries of the database, in its order.
     /// While the radio is on, the current station's tracks play one after another on this
-    /// object's AudioSource, starting at a random track, at the radio volume of the sound manager.
+    /// object's AudioSource, starting at its first track, at the radio volume of the sound manager.
     /// The station named "Turn off" plays nothing.
     /// </summary>
     [Singleton]
@@ -41,7 +41,7 @@ namespace Brarorix.Top.Global.Sound.Radio
         }
 
         /// <summary>
-        /// On, it plays the current station from a random track; off, it stops.
+        /// On, it plays the current station from its first track; off, it stops.
         /// </summary>
         public void SetActiveRadio(bool status)
         {
@@ -128,7 +128,7 @@ namespace Brarorix.Top.Global.Sound.Radio
                 return;
             }
 
-            currentTrack = Random.Range(0, tracks.Count);
+            currentTrack = 0;
             PlayTrack();
         }
 
