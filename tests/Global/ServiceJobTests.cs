@@ -173,7 +173,7 @@ namespace Brarorix.Tests.Global
             SceneManager.sceneLoaded -= listen;
             int mainThread = Environment.CurrentManagedThreadId;
 
-            yield return Until(() => thread != 0, 100);
+            yield return Until(() => { System.Threading.Thread.Sleep(1); return thread != 0; });
             Assert.AreEqual(mainThread, thread);
             var config = Bean<IRemoteConfigManager>();
             Assert.AreEqual(180L, config.GetLongValue(RemoteConfigParameterName.GameplayStatusUpdateTime));
