@@ -984,7 +984,9 @@ namespace Brarorix.Top.Mission.TrafficManager
 
             if (Vector3.Distance(playerManager.GetPlayerPosition(), car.Presenter.GetPosition()) >= spawnCarRange.MinValue)
             {
+                int id = car.Status.VehicleID;
                 ReleaseCar(car);
+                questManager.VehicleRemoveFromInactiveSector(id);
             }
         }
 

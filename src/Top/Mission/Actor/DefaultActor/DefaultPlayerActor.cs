@@ -54,7 +54,7 @@ namespace Brarorix.Top.Mission.Actor.DefaultActor
         [Inject] private IInventoryManager inventoryManager;
         [Inject] private IMeleeTargetManager meleeTargetManager;
         [Inject] private IUniversalDialer universalDialer;
-        [Inject] private IVehicleManager vehicleManager;
+        [Inject] private IVehicleManager[] vehicleManagers;
         [Inject] private IWaterManager waterManager;
         [Inject] private IFreeFallPlayerActor freeFallPlayerActor;
         [Inject] private ISwimmingPlayerActor swimmingPlayerActor;
@@ -201,8 +201,7 @@ namespace Brarorix.Top.Mission.Actor.DefaultActor
             switch (interactEvent)
             {
                 case VehicleInTriggerEvent vehicleIn:
-                    if (vehicleManager.IsContainsID(vehicleIn.VehicleID)
-                        && vehicleManager.IsPlayerCanGetInVehicle(vehicleIn.VehicleID))
+                    if (IsPlayerCanGetInVehicle(vehicleIn.VehicleID))
                     {
                         nearVehicleID = vehicleIn.VehicleID;
                         fightController.SetVehicleID(nearVehicleID);
@@ -444,6 +443,22 @@ namespace Brarorix.Top.Mission.Actor.DefaultActor
             hitVFXParams.Set(hitPos, -hitDir);
             vfxManager.PlayEffect(hitVFXParams);
             soundManager.Play(sound, hitPos);
+        }
+
+        /// <summary>
+        /// The vehicle manager that holds the vehicle decides whether the player may get in.
+        /// </summary>
+        private bool IsPlayerCanGetInVehicle(int vehicleID)
+        {
+            for (int i = 0; i < vehicleManagers.Length; i++)
+            {
+                if (vehicleManagers[i].IsContainsID(vehicleID))
+                {
+                    return vehicleManagers[i].IsPlayerCanGetInVehicle(vehicleID);
+                }
+            }
+
+            return false;
         }
 
         private void ClearNearVehicle()

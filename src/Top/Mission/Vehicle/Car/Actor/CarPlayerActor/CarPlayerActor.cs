@@ -14,6 +14,7 @@ using Brarorix.Top.Mission.Camera.Behaviour;
 using Brarorix.Top.Mission.CarUI;
 using Brarorix.Top.Mission.Player;
 using Brarorix.Top.Mission.Police;
+using Brarorix.Top.Mission.SmartCars;
 using Brarorix.Top.Mission.TrafficManager;
 using Brarorix.Top.Mission.UniversalDialing.HitReceiver;
 using Brarorix.Top.Mission.Vehicle.Car.GetOutFromCarPlayerActor;
@@ -615,7 +616,7 @@ namespace Brarorix.Top.Mission.Vehicle.Car.Actor.CarPlayerActor
         }
 
         /// <summary>
-        /// Returns a living car to the vehicle manager with its pose; a wreck is not handed back,
+        /// Returns a living car to the smart car manager with its pose; a wreck is not handed back,
         /// but status is cleared in both cases.
         /// </summary>
         private void RemoveVehicle()
@@ -624,7 +625,7 @@ namespace Brarorix.Top.Mission.Vehicle.Car.Actor.CarPlayerActor
             {
                 status.SaveData(presenterInstance);
                 poolManager.ReturnToPool(presenterInstance.GetRootGameObject());
-                vehicleManager.AddVehicleControl(status);
+                smartCarManager.AddVehicleControl(status);
             }
 
             presenterInstance = null;
@@ -832,7 +833,7 @@ namespace Brarorix.Top.Mission.Vehicle.Car.Actor.CarPlayerActor
         [Inject] private ICameraManager cameraManager;
         [Inject] private IPoolManager poolManager;
         [Inject] private IPlayerManager playerManager;
-        [Inject] private IVehicleManager vehicleManager;
+        [Inject] private ISmartCarManager smartCarManager;
         [Inject] private ICurrentActorProcessor currentActorProcessor;
         [Inject] private IRagdollPlayerActor ragdollPlayerActor;
         [Inject] private IGetOutFromCarPlayerActor getOutFromCarPlayerActor;
