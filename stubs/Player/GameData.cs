@@ -67,7 +67,9 @@ namespace Player
         public static List<QualityConfig> QualityConfigs()
         {
             var configs = new List<QualityConfig>();
-            foreach (var (name, index, farClip, shaderLOD) in new[] { ("Quality/Low", 0, 300f, Brarorix.Shaders.ShaderLOD.LOW), ("Quality/High", 1, 600f, Brarorix.Shaders.ShaderLOD.HIGH) })
+            // One config for each level the mission's FPS metric can pick (Low, Medium, High, Ultra, in that order).
+            foreach (var (name, index, farClip, shaderLOD) in new[] { ("Quality/Low", 0, 300f, Brarorix.Shaders.ShaderLOD.LOW), ("Quality/Medium", 1, 600f, Brarorix.Shaders.ShaderLOD.MID),
+                ("Quality/High", 2, 800f, Brarorix.Shaders.ShaderLOD.HIGH), ("Quality/Ultra", 3, 1000f, Brarorix.Shaders.ShaderLOD.ULTRA) })
             {
                 var config = Asset<QualityConfig>(name);
                 Set(config, "titleKey", name);
@@ -156,12 +158,18 @@ namespace Player
             var weapons = Database<WeaponDatabase, WeaponInfo>(
                 Weapon<MeleeWeaponInfo>("Weapon/Bat", 0), Weapon<MeleeWeaponInfo>("Weapon/Knife", 50), Pistol("Weapon/Glock", 200));
             var statTypes = Database<StatTypeDatabase, StatTypeInfo>(StatType(StatTypes.MaxHP, 100f, 200f),
-                StatType(StatTypes.HPRegen, 1f, 5f), StatType("Stat/Pistol/Damage", 10f, 20f));
+                StatType(StatTypes.HPRegen, 1f, 5f), StatType("Stat/Pistol/Damage", 10f, 20f),
+                // The mission's stats: each adds nothing until a skill or cloth raises it.
+                StatType(StatTypes.MaxStamina, 0f, 100f), StatType(StatTypes.StaminaRegen, 10f, 20f), StatType(StatTypes.ArmorPower, 0f, 0.5f),
+                StatType(StatTypes.SwimmingSpeed, 0f, 1f), StatType(StatTypes.MeleeDamage, 0f, 1f), StatType(StatTypes.PistolFireRate, 0f, 1f),
+                StatType(StatTypes.PistolReloadSpeed, 0f, 1f), StatType(StatTypes.PistolClip, 0f, 1f), StatType(StatTypes.PistolMaxAmmo, 0f, 1f),
+                StatType(StatTypes.CarSpeed, 0f, 1f), StatType(StatTypes.CarAcceleration, 0f, 1f), StatType(StatTypes.CarHealth, 0f, 100f),
+                StatType(StatTypes.BulletsDefence, 0f, 0.5f), StatType(StatTypes.MeleeDefence, 0f, 0.5f), StatType(StatTypes.ExplosionDefence, 0f, 0.5f));
             var items = Database<ItemDatabase, ItemInfo>(Shop(Info<ItemInfo>("Item/SmallMedkit", "itemName", ("maxCount", 3)), ShopCategory.Items, 20));
             var skills = Database<StatSkillDatabase, StatSkillInfo>(Skill("Skill/MaxHP1", 1, 0.5f, 1), Skill("Skill/MaxHP2", 2, 1f, 2));
             var animations = Database<ShopPreviewAnimationsDatabase, ShopPreviewAnimationInfo>(Animation("General"), Animation("Pistols"));
 
-            Set(manager, "databases", new List<ScriptableObject> { currencies, ammo, weapons, statTypes, skills, animations, items });
+            Set(manager, "databases", new List<ScriptableObject> { currencies, ammo, weapons, statTypes, skills, animations, items, MissionData.Pickups(), MissionData.Ambient() });
             Set(manager, "infos", new List<ScriptableObject>
             {
                 Cloth("Cloth/DefaultBody", ShopCategory.DefaultCloth, 0, 0.1f),
@@ -185,7 +193,9 @@ namespace Player
         private static RangeWeaponInfo Pistol(string name, int price)
         {
             var pistol = Info<RangeWeaponInfo>(name, "weaponName", ("weaponType", WeaponType.Range), ("weaponSlot", WeaponSlot.Pistol),
-                ("damage", 10f), ("damageStat", "Stat/Pistol/Damage"), ("gameplayModelPrefab", Prefab(name)), ("ammoType", "Ammo/9mm"),
+                ("damage", 10f), ("damageStat", "Stat/Pistol/Damage"), ("gameplayModelPrefab", MissionData.WeaponModel(name)), ("ammoType", "Ammo/9mm"),
+                ("fireRateStat", StatTypes.PistolFireRate), ("reloadSpeedStat", StatTypes.PistolReloadSpeed), ("cartridgeClipSizeStat", StatTypes.PistolClip),
+                ("maxAmmoStat", StatTypes.PistolMaxAmmo),
                 ("maxAmmo", 120), ("cartridgeClipSize", 12), ("fireRate", 4f), ("reloadSpeed", 1f), ("maxRange", 50f), ("bulletsCount", 1),
                 ("shopPreviewAnim", "Pistols"));
             return Shop(pistol, ShopCategory.Pistols, price);
@@ -235,7 +245,7 @@ namespace Player
         private static T Weapon<T>(string name, int price) where T : WeaponInfo
         {
             var weapon = Info<T>(name, "weaponName", ("weaponType", WeaponType.Melee), ("weaponSlot", WeaponSlot.Melee),
-                ("damage", 10f), ("gameplayModelPrefab", Prefab(name)));
+                ("damage", 10f), ("damageStat", StatTypes.MeleeDamage), ("gameplayModelPrefab", MissionData.WeaponModel(name)));
             return Shop(weapon, ShopCategory.Melee, price);
         }
 
@@ -254,6 +264,8 @@ namespace Player
         {
             var model = Prefab(name, typeof(SkinnedMeshRenderer));
             model.GetComponent<SkinnedMeshRenderer>().sharedMesh = new Mesh { name = name };
+            // Clothes share the player's skin material, so the mission combines them into one mesh.
+            model.GetComponent<SkinnedMeshRenderer>().sharedMaterial = MissionData.SkinMaterial;
             return model;
         }
 
@@ -281,7 +293,9 @@ namespace Player
             return new List<SoundManager.SoundEntry>
             {
                 Sound(SoundType.MenuMusic, SoundChannel.Music, true, 120f),
-                Sound(SoundType.ButtonClick, SoundChannel.Effect, false, 0.2f)
+                Sound(SoundType.ButtonClick, SoundChannel.Effect, false, 0.2f),
+                Sound(MissionData.AmbientSounds[0], SoundChannel.Sound, true, 60f), Sound(MissionData.AmbientSounds[1], SoundChannel.Sound, true, 60f),
+                Sound(MissionData.AmbientSounds[2], SoundChannel.Sound, true, 60f)
             };
         }
 

@@ -50,6 +50,7 @@ using Brarorix.Top.Global.TimeTracking;
 using Brarorix.Top.Global.VFX;
 using Brarorix.Top.Mission.DailyTasksUIPanel;
 using Brarorix.Top.Mission.SkillUIPanel;
+using Brarorix.Top.Mission.Tutorial;
 using Brarorix.Top.Mission.VehicleControl;
 using Brarorix.Top.UI.IAP;
 using UnityEngine;
@@ -111,6 +112,13 @@ namespace Player
                 icon.SpriteRenderer = Add<SpriteRenderer>("Sprite", icon.transform);
             }
             Manager<VehicleGlobalControlManager>();
+            // The mission's quests and FPS metric ask the tutorial's manager; its scenarios come with the tutorial.
+            Set(Manager<TutorialManager>(), "scenarios", new TutorialScenario[0]);
+            var tutorialView = Manager<TutorialView>();
+            Set(tutorialView, "pointers", ((TutorialPointerType[])Enum.GetValues(typeof(TutorialPointerType))).Select(type => Entries(typeof(TutorialView), "Pointer",
+                ("PointerType", type), ("PointerPanel", Object(type + "Pointer", tutorialView.transform).AddComponent<RectTransform>()),
+                ("PointerImage", Add<UnityEngine.UI.Image>(type + "PointerImage", tutorialView.transform)),
+                ("PlaceForDescription", Object(type + "DescriptionPlace", tutorialView.transform).AddComponent<RectTransform>())).GetValue(0)).ToArray());
             Set(Set(Add<LightInstance>("MenuLight", lights.transform), "lightType", LightType.Menu), "contextType", EventContextType.Global);
 
             BuildCanvas();

@@ -80,7 +80,8 @@ namespace Brarorix.Tests.Common
             var storage = Bean<IStorageManager>();
             int scene = 0, global = 0;
             storage.AddListener<StorageChangeCountEvent>(p => scene++);
-            storage.AddListener<StorageChangeCountEvent>(p => global++, EventContextType.Global);
+            // The mission also sets the player's level on its first start: only money is counted.
+            storage.AddListener<StorageChangeCountEvent>(p => global += p.ItemId == "Currency/Money" ? 1 : 0, EventContextType.Global);
 
             Bean<MainUIView>().ContinueGameButtonClick();
             yield return InGame();

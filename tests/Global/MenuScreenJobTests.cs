@@ -84,7 +84,8 @@ namespace Brarorix.Tests.Global
         /// <summary>The sprites of the map marks shown.</summary>
         private static string ShownMarks()
         {
-            return string.Join(" ", Bean<MapManager>().GetComponentsInChildren<MapIcon>().Select(icon => icon.SpriteRenderer.sprite.name));
+            // The kinds of mark shown, in order: the mission's own marks (its player) come first.
+            return string.Join(" ", Bean<MapManager>().GetComponentsInChildren<MapIcon>().Select(icon => icon.SpriteRenderer.sprite.name).Distinct());
         }
 
         private static bool MenuMusicPlays()
@@ -232,9 +233,10 @@ namespace Brarorix.Tests.Global
             var map = Bean<IMapManager>();
             var view = Bean<MapView>();
             Bean<ICanvasManager>().OpenGlobalView(GlobalView.Map);
-            map.SetMapIcon(1, MapIconType.PlayerIcon, Vector3.zero, Quaternion.identity);
-            map.SetMapIcon(2, MapIconType.MyProperty, Vector3.one, Quaternion.identity);
-            map.SetCenterTarget(1);
+            // Ids the mission's runtime ids do not reach.
+            map.SetMapIcon(1001, MapIconType.PlayerIcon, Vector3.zero, Quaternion.identity);
+            map.SetMapIcon(1002, MapIconType.MyProperty, Vector3.one, Quaternion.identity);
+            map.SetCenterTarget(1001);
             yield return null;
             Assert.AreEqual("PlayerIcon MyProperty", ShownMarks());
 

@@ -93,6 +93,11 @@ namespace Brarorix.Tests.Global
             CollectionAssert.DoesNotContain(hints, "");
             CollectionAssert.Contains(hints, Child<Text>(view, "hintText").text);
 
+            // The mission closes the screen at 100% once its city is loaded; opened again, the
+            // screen climbs on its own and stops short of 100.
+            yield return Until(() => !view.gameObject.activeSelf);
+            Assert.AreEqual(100f, slider.value);
+            view.Open();
             yield return Seconds(10f);
             Assert.That(slider.value, Is.GreaterThan(2f).And.LessThan(99f));
             yield return Seconds(25f);
