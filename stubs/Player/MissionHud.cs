@@ -1,0 +1,202 @@
+// Stand-in of the engine's player: the mission scenes' SceneCanvas with the HUD views (see MissionScene.cs).
+using System.Collections.Generic;
+using System.Collections;
+using System.Linq;
+using System.Reflection;
+using System;
+using Brarorix.Injectro.Core;
+using Brarorix.Top.Common.FPSTest;
+using Brarorix.Top.Common.Map;
+using Brarorix.Top.Common.SectorManager;
+using Brarorix.Top.Common.Stats;
+using Brarorix.Top.Global.CanvasManager;
+using Brarorix.Top.Global.MenuUI.Options.Common;
+using Brarorix.Top.Mission.Actor.DefaultActor;
+using Brarorix.Top.Mission.Actor.FreeFallActor;
+using Brarorix.Top.Mission.Actor.RagdollActor;
+using Brarorix.Top.Mission.Actor.SwimmingActor;
+using Brarorix.Top.Mission.Actor;
+using Brarorix.Top.Mission.Aerostat;
+using Brarorix.Top.Mission.AirUI;
+using Brarorix.Top.Mission.Battlefield;
+using Brarorix.Top.Mission.Camera.Behaviour;
+using Brarorix.Top.Mission.Camera;
+using Brarorix.Top.Mission.CarUI;
+using Brarorix.Top.Mission.CommonGameUI.GameMessage;
+using Brarorix.Top.Mission.CommonGameUI.UIBlood;
+using Brarorix.Top.Mission.CommonGameUI.UIYouDied;
+using Brarorix.Top.Mission.CommonGameUI;
+using Brarorix.Top.Mission.DangerArea;
+using Brarorix.Top.Mission.DefaultUI;
+using Brarorix.Top.Mission.Dialog;
+using Brarorix.Top.Mission.District;
+using Brarorix.Top.Mission.Explosion;
+using Brarorix.Top.Mission.FPSMetric;
+using Brarorix.Top.Mission.Fraction;
+using Brarorix.Top.Mission.Inventory;
+using Brarorix.Top.Mission.MeshCombiner;
+using Brarorix.Top.Mission.NPC.NPCShoot;
+using Brarorix.Top.Mission.NPC;
+using Brarorix.Top.Mission.Pathfinding;
+using Brarorix.Top.Mission.Pedestrian;
+using Brarorix.Top.Mission.Pickups;
+using Brarorix.Top.Mission.Player.ExpManager;
+using Brarorix.Top.Mission.Player;
+using Brarorix.Top.Mission.PlayerShoot;
+using Brarorix.Top.Mission.Police;
+using Brarorix.Top.Mission.RewardUI;
+using Brarorix.Top.Mission.RoadSystem;
+using Brarorix.Top.Mission.RuntimeID;
+using Brarorix.Top.Mission.SemiStaticBatching;
+using Brarorix.Top.Mission.SmartCars;
+using Brarorix.Top.Mission.SpecialVehicle;
+using Brarorix.Top.Mission.StreetSignals;
+using Brarorix.Top.Mission.TankUI;
+using Brarorix.Top.Mission.TargetMark;
+using Brarorix.Top.Mission.UniversalDialing.HitReceiver;
+using Brarorix.Top.Mission.UniversalDialing;
+using Brarorix.Top.Mission.Vehicle.Car.Actor.CarPlayerActor;
+using Brarorix.Top.Mission.Vehicle.Car.Actor.GoToCarPlayerActor;
+using Brarorix.Top.Mission.Vehicle.Car.GetOutFromCarPlayerActor;
+using Brarorix.Top.Mission.Vehicle.Helicopter;
+using Brarorix.Top.Mission.Vehicle.Tank.TankPlayerActor;
+using Brarorix.Top.Mission.Vehicle;
+using Brarorix.Top.Mission.WaterManager;
+using Brarorix.Top.Mission.WeaponSelector;
+using Brarorix.Top.Mission;
+using UnityEngine.AI;
+using UnityEngine.UI;
+using UnityEngine;
+using AmbientManager = Brarorix.Top.Mission.Ambient.AmbientManager;
+using PDOManager = Brarorix.Top.Mission.PDOManager.PDOManager;
+using QuestActorSpawn = Brarorix.Top.Mission.QuestManager.QuestSupportElements.QuestActorSpawn;
+using QuestManager = Brarorix.Top.Mission.QuestManager.QuestManager;
+using TrafficManager = Brarorix.Top.Mission.TrafficManager.TrafficManager;
+using static Player.SceneParts;
+
+namespace Player
+{
+    /// <summary>The mission's HUD: the SceneCanvas root with its views, built active, and each view's
+    /// controller on its own root.</summary>
+    public static class MissionHud
+    {
+        public static void Build()
+        {
+            var canvas = Object("SceneCanvas", null, typeof(RectTransform), typeof(Canvas), typeof(SceneCanvas)).transform;
+            BuildCommonGameView(canvas);
+            BuildDefaultView(canvas);
+            var car = Add<CarView>("CarView", canvas);
+            Set(car, "controllPanels", Panels(typeof(CarView), "CarControllPanel", car.transform));
+            var tank = Add<TankView>("TankView", canvas);
+            Set(tank, "controllPanels", Panels(typeof(TankView), "TankControllPanel", tank.transform));
+            Add<AirView>("AirView", canvas);
+            var died = Add<YouDiedView>("YouDiedView", canvas);
+            Set(died, "messageKey", "Mission/YouDied");
+            Set(died, "youDiedTexts", new[] { Add<Text>("YouDiedText", died.transform) });
+            Add<DialogView>("DialogView", canvas);
+            Add<WeaponSelectorView>("WeaponSelectorView", canvas);
+            var reward = Add<RewardView>("RewardView", canvas);
+            ((Component)Get(reward, "itemViewPrefab")).gameObject.AddComponent<RectTransform>();
+
+            MissionScene.Manager<CommonGameUIController>();
+            var defaultUI = MissionScene.Manager<DefaultUIController>();
+            Set(defaultUI, "interactButtonSprites", GlobalScene.Entries(typeof(DefaultUIController), "InteractSprite",
+                ("InteractButtonType", InteractButtonType.Car), ("Sprite", MissionData.Blank<Sprite>("InteractCar"))));
+            MissionScene.Manager<CarUIController>();
+            MissionScene.Manager<TankUIController>();
+            MissionScene.Manager<AirUIController>();
+            var dialog = MissionScene.Manager<DialogUIController>();
+            Set(dialog, "dummyCameraFollowTarget", new GameObject("DialogCameraTarget").transform);
+            MissionScene.Manager<RewardUIController>();
+        }
+
+        private static IList Panels(Type view, string entry, Transform place)
+        {
+            var type = view.GetNestedType(entry, BindingFlags.Public | BindingFlags.NonPublic);
+            return MissionScene.TypedList(type, new[] { UIVehicleControlType.Joystick, UIVehicleControlType.Buttons }
+                .Select(control => MissionScene.Entry(type, ("controllType", control), ("panel", Object(control + "Panel", place)))));
+        }
+
+        /// <summary>The game view: a weapon selector of five 100-wide images spaced 20, the mark, blood,
+        /// messages, quest timer, the player's widgets and the minimap.</summary>
+        private static void BuildCommonGameView(Transform canvas)
+        {
+            var view = Add<CommonGameView>("CommonGameView", canvas);
+            var place = view.transform;
+            var selector = (RectTransform)Get(view, "scrollableSelector");
+            ((HorizontalLayoutGroup)Get(view, "scrollableSelectorLayoutGroup")).spacing = 20f;
+            Set(view, "selectorImages", Enumerable.Range(0, 5).Select(i =>
+            {
+                var image = Object("SelectorImage" + i, selector, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
+                image.rectTransform.sizeDelta = new Vector2(100f, 100f);
+                return image;
+            }).ToArray());
+            var mark = (GameObject)Get(view, "markObject");
+            Set(view, "markRect", mark.AddComponent<RectTransform>());
+            var blood = (BloodEmitter)Get(view, "bloodEmitter");
+            Set(blood, "fadeTime", 1f);
+            Set(blood, "bloodImagesList", Enumerable.Range(0, 3).Select(i =>
+            {
+                var particle = Add<UIPseudoparticle>("Blood" + i, blood.transform);
+                Set(particle, "image", particle.gameObject.AddComponent<Image>());
+                return particle;
+            }).ToList());
+            var message = Prefab("InGameMessage", typeof(RectTransform), typeof(CanvasGroup), typeof(InGameMessage));
+            Set(message.GetComponent<InGameMessage>(), "messageCanvas", message.GetComponent<CanvasGroup>());
+            Set(message.GetComponent<InGameMessage>(), "messageRoot", message.GetComponent<RectTransform>());
+            Set(view, "inGameMessagePrefab", message);
+            Set(view, "messagePresets", MissionScene.TypedList(typeof(CommonGameView).GetNestedType("MessagePreset", BindingFlags.NonPublic),
+                ((MessageType[])Enum.GetValues(typeof(MessageType))).Select(type => Entry(typeof(CommonGameView), "MessagePreset", ("PresetType", type), ("PresetColor", Color.white)))));
+            Set(view, "maxMessageCount", 3);
+            Set(view, "startedShowTime", 0.5f);
+            Set(view, "messageLifeTime", 2f);
+            ((Image)Get(view, "rewardVisualizationImagePrefab")).gameObject.AddComponent<RectTransform>();
+            Set(view, "rewardVisualizationAnimationCurve", AnimationCurve.Linear(0f, 0f, 1f, 1f));
+
+            Add<PlayerHPSliderDisplay>("HPSlider", place);
+            var stamina = Add<PlayerStaminaSliderDisplay>("StaminaSlider", place);
+            Set(stamina, "blinkerFirstColor", Color.white);
+            Set(stamina, "blinkerSecondColor", Color.red);
+            Add<PlayerArmorSliderDisplay>("ArmorSlider", place);
+            Add<PlayerExperienceSliderDisplay>("ExperienceSlider", place);
+            Add<PlayerWeaponDisplay>("WeaponDisplay", place);
+            foreach (var item in new[] { "Item/SmallMedkit", "Item/Armor", "Item/RepairKit" })
+            {
+                Set(Add<PlayerEquipmentItemDisplay>(item, place), "itemType", item);
+            }
+            var police = Add<PlayerPoliceAggroDisplay>("PoliceAggro", place);
+            Set(police, "policeAggroObjects", Enumerable.Range(1, 5).Select(star =>
+            {
+                var icon = Object("Star" + star, police.transform, typeof(Image), typeof(Animator));
+                return new PoliceAggroContainer { policeAggroIcon = icon, PoliceAggroAnimator = icon.GetComponent<Animator>() };
+            }).ToArray());
+            var map = Add<MapCanvas>("MapCanvas", (RectTransform)Get(view, "mapPanelTransform"));
+            Set(map, "mapRange", 50f);
+            Set(map, "rotateMap", true);
+            Set(map, "drawArrowsWhenOffscreen", true);
+        }
+
+        /// <summary>The on-foot controls: the right panels Walking, Swimming and Ragdoll, a crosshair of four parts.</summary>
+        private static void BuildDefaultView(Transform canvas)
+        {
+            var view = Add<DefaultView>("DefaultView", canvas);
+            var place = view.transform;
+            Set(view, "rightControllPanels", ((RightControllPanelType[])Enum.GetValues(typeof(RightControllPanelType))).Select(type =>
+                Entry(typeof(DefaultView), "RightControll", ("Type", type), ("Panel", Object(type + "Panel", place)), ("SprintStatus", type == RightControllPanelType.Walking)))
+                .ToArray());
+            Set(view, "hitMark", Object("HitMark", place, typeof(RectTransform), typeof(CanvasGroup)).GetComponent<CanvasGroup>());
+            var crosshair = (GameObject)Get(view, "crosshair");
+            Set(view, "crosshairParts", new[] { Vector2.up, Vector2.down, Vector2.left, Vector2.right }.Select(offset =>
+            {
+                var part = Object("Part" + offset, crosshair.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
+                part.rectTransform.anchoredPosition = offset * 20f;
+                return part;
+            }).ToArray());
+        }
+
+        private static object Entry(Type owner, string nested, params (string Field, object Value)[] fields)
+        {
+            return MissionScene.Entry(owner.GetNestedType(nested, BindingFlags.Public | BindingFlags.NonPublic), fields);
+        }
+    }
+}

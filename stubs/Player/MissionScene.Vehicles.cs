@@ -1,0 +1,145 @@
+// Stand-in of the engine's player: the mission scenes' vehicles (see MissionScene.cs).
+using System.Collections.Generic;
+using System.Collections;
+using System.Linq;
+using System.Reflection;
+using System;
+using Brarorix.Injectro.Core;
+using Brarorix.Top.Common.FPSTest;
+using Brarorix.Top.Common.Map;
+using Brarorix.Top.Common.SectorManager;
+using Brarorix.Top.Common.Stats;
+using Brarorix.Top.Global.CanvasManager;
+using Brarorix.Top.Global.MenuUI.Options.Common;
+using Brarorix.Top.Mission.Actor.DefaultActor;
+using Brarorix.Top.Mission.Actor.FreeFallActor;
+using Brarorix.Top.Mission.Actor.RagdollActor;
+using Brarorix.Top.Mission.Actor.SwimmingActor;
+using Brarorix.Top.Mission.Actor;
+using Brarorix.Top.Mission.Aerostat;
+using Brarorix.Top.Mission.AirUI;
+using Brarorix.Top.Mission.Battlefield;
+using Brarorix.Top.Mission.Camera.Behaviour;
+using Brarorix.Top.Mission.Camera;
+using Brarorix.Top.Mission.CarUI;
+using Brarorix.Top.Mission.CommonGameUI.GameMessage;
+using Brarorix.Top.Mission.CommonGameUI.UIBlood;
+using Brarorix.Top.Mission.CommonGameUI.UIYouDied;
+using Brarorix.Top.Mission.CommonGameUI;
+using Brarorix.Top.Mission.DangerArea;
+using Brarorix.Top.Mission.DefaultUI;
+using Brarorix.Top.Mission.Dialog;
+using Brarorix.Top.Mission.District;
+using Brarorix.Top.Mission.Explosion;
+using Brarorix.Top.Mission.FPSMetric;
+using Brarorix.Top.Mission.Fraction;
+using Brarorix.Top.Mission.Inventory;
+using Brarorix.Top.Mission.MeshCombiner;
+using Brarorix.Top.Mission.NPC.NPCShoot;
+using Brarorix.Top.Mission.NPC;
+using Brarorix.Top.Mission.Pathfinding;
+using Brarorix.Top.Mission.Pedestrian;
+using Brarorix.Top.Mission.Pickups;
+using Brarorix.Top.Mission.Player.ExpManager;
+using Brarorix.Top.Mission.Player;
+using Brarorix.Top.Mission.PlayerShoot;
+using Brarorix.Top.Mission.Police;
+using Brarorix.Top.Mission.RewardUI;
+using Brarorix.Top.Mission.RoadSystem;
+using Brarorix.Top.Mission.RuntimeID;
+using Brarorix.Top.Mission.SemiStaticBatching;
+using Brarorix.Top.Mission.SmartCars;
+using Brarorix.Top.Mission.SpecialVehicle;
+using Brarorix.Top.Mission.StreetSignals;
+using Brarorix.Top.Mission.TankUI;
+using Brarorix.Top.Mission.TargetMark;
+using Brarorix.Top.Mission.UniversalDialing.HitReceiver;
+using Brarorix.Top.Mission.UniversalDialing;
+using Brarorix.Top.Mission.Vehicle.Car.Actor.CarPlayerActor;
+using Brarorix.Top.Mission.Vehicle.Car.Actor.GoToCarPlayerActor;
+using Brarorix.Top.Mission.Vehicle.Car.GetOutFromCarPlayerActor;
+using Brarorix.Top.Mission.Vehicle.Helicopter;
+using Brarorix.Top.Mission.Vehicle.Tank.TankPlayerActor;
+using Brarorix.Top.Mission.Vehicle;
+using Brarorix.Top.Mission.WaterManager;
+using Brarorix.Top.Mission.WeaponSelector;
+using Brarorix.Top.Mission;
+using UnityEngine.AI;
+using UnityEngine.UI;
+using UnityEngine;
+using AmbientManager = Brarorix.Top.Mission.Ambient.AmbientManager;
+using PDOManager = Brarorix.Top.Mission.PDOManager.PDOManager;
+using QuestActorSpawn = Brarorix.Top.Mission.QuestManager.QuestSupportElements.QuestActorSpawn;
+using QuestManager = Brarorix.Top.Mission.QuestManager.QuestManager;
+using TrafficManager = Brarorix.Top.Mission.TrafficManager.TrafficManager;
+using static Player.SceneParts;
+
+namespace Player
+{
+    public static partial class MissionScene
+    {
+        /// <summary>Cars with drivers, road traffic, tanks and helicopters, wrecks, balloons, traffic
+        /// lights, car paths, and the player's vehicle actors.</summary>
+        private static void BuildVehicles()
+        {
+            var mask = (LayerMask)LayerMask.GetMask("Default");
+            var smartCars = Manager<SmartCarManager>();
+            Set(smartCars, "carPresenterPrefab", MissionData.ComplexCarPresenter());
+            Set(smartCars, "transportNPCPresenterPrefab", MissionData.TransportNPCPresenter());
+            Set(smartCars, "behaviours", Array.CreateInstance(typeof(SmartCarManager).GetNestedType("CarBehaviour", BindingFlags.Public | BindingFlags.NonPublic), 0));
+
+            var traffic = Manager<TrafficManager>();
+            Set(traffic, "simpleCarPresenterPrefab", MissionData.SimpleCarPresenter());
+            Set(traffic, "physicsCarPresenterPrefab", MissionData.PhysicsCarPresenter());
+            Set(traffic, "transportNPCPresenterPrefab", MissionData.TransportNPCPresenter());
+            Set(traffic, "spawnCarRange", new RangedFloat(50f, 150f));
+            Set(traffic, "minDistanceBetweenCarSpawn", 20f);
+            Set(traffic, "checkSpawnCollisionRadius", 3f);
+            Set(traffic, "maxTrySpawnCount", 5);
+            Set(traffic, "maxCarCount", 10);
+            Set(traffic, "checkSpawnLayer", mask);
+            Set(traffic, "sensorLayerMask", mask);
+            Set(traffic, "maxStopWaitingTime", new RangedFloat(3f, 6f));
+            Set(traffic, "maxBumpWaitingTime", new RangedFloat(1f, 3f));
+
+            var special = Manager<SpecialVehicleManager>();
+            Set(special, "tankPresenterPrefab", MissionData.ComplexTankPresenter());
+            Set(special, "helicopterPresenterPrefab", MissionData.ComplexHelicopterPresenter());
+            Set(Manager<DestroyedVehiclesManager>(), "destroyedCarPresenter", MissionData.DestroyedCarPresenter());
+
+            var balloons = Manager<AerostatManager>();
+            balloons.gameObject.AddComponent<LineRenderer>();
+            Set(balloons, "ballonPrefab", MissionData.Ballon());
+            Set(balloons, "bindDistance", 1f);
+            Set(balloons, "bindBreakDistance", 10f);
+
+            Set(Manager<StreetIntersectionManager>(), "changeLineInterval", 35f);
+            var paths = Manager<PathfindManager>();
+            Set(paths, "navMeshAgentsCars", new[] { Add<NavMeshAgent>("CarAgent", paths.transform) });
+            Set(paths, "updateRequestAveryoneFrame", 3);
+            Set(paths, "requestLifetime", 5f);
+
+            var goToCar = Manager<GoToCarPlayerActor>();
+            Set(goToCar, "carPresenterPrefab", MissionData.ComplexCarPresenter());
+            Set(goToCar, "walkSpeed", 2f);
+            Set(goToCar, "reachDistance", 0.5f);
+            Set(goToCar, "maxWalkTime", 5f);
+            Set(goToCar, "maxDoorOpenTime", 1f);
+            var car = Manager<CarPlayerActor>();
+            Set(car, "dropToRagdollDelay", 0.5f);
+            Set(car, "underWaterDPS", 10f);
+            Set(Manager<GetOutFromCarPlayerActor>(), "maxDoorOpenTime", 1f);
+            var tank = Manager<TankPlayerActor>();
+            Set(tank, "tankPresenterPrefab", MissionData.ComplexTankPresenter());
+            Set(tank, "dropToRagdollDelay", 0.5f);
+            Set(tank, "underWaterDPS", 10f);
+            Set(tank, "accelerationRate", 2f);
+            Set(tank, "decelerationRate", 4f);
+            Set(tank, "rotationSpeed", 30f);
+            Set(tank, "aimDistance", 100f);
+            var helicopter = Manager<HelicopterPlayerActor>();
+            Set(helicopter, "dropToRagdollDelay", 0.5f);
+            Set(helicopter, "underWaterDPS", 10f);
+        }
+    }
+}
