@@ -156,7 +156,8 @@ namespace Player
             var ammo = Database<AmmoDatabase, AmmoInfo>(
                 Shop(Info<AmmoInfo>("Ammo/9mm", "ammoName", ("clipSize", 12)), ShopCategory.Ammo, 10));
             var weapons = Database<WeaponDatabase, WeaponInfo>(
-                Weapon<MeleeWeaponInfo>("Weapon/Bat", 0), Weapon<MeleeWeaponInfo>("Weapon/Knife", 50), Pistol("Weapon/Glock", 200));
+                Weapon<MeleeWeaponInfo>("Weapon/Bat", 0), Weapon<MeleeWeaponInfo>("Weapon/Knife", 50), Pistol("Weapon/Glock", 200),
+                MissionData.Grenade(), MissionData.QuestWeapon(), MissionData.VehicleWeapon());
             var statTypes = Database<StatTypeDatabase, StatTypeInfo>(StatType(StatTypes.MaxHP, 100f, 200f),
                 StatType(StatTypes.HPRegen, 1f, 5f), StatType("Stat/Pistol/Damage", 10f, 20f),
                 // The mission's stats: each adds nothing until a skill or cloth raises it.
@@ -166,10 +167,13 @@ namespace Player
                 StatType(StatTypes.CarSpeed, 0f, 1f), StatType(StatTypes.CarAcceleration, 0f, 1f), StatType(StatTypes.CarHealth, 0f, 100f),
                 StatType(StatTypes.BulletsDefence, 0f, 0.5f), StatType(StatTypes.MeleeDefence, 0f, 0.5f), StatType(StatTypes.ExplosionDefence, 0f, 0.5f));
             var items = Database<ItemDatabase, ItemInfo>(Shop(Info<ItemInfo>("Item/SmallMedkit", "itemName", ("maxCount", 3)), ShopCategory.Items, 20));
-            var skills = Database<StatSkillDatabase, StatSkillInfo>(Skill("Skill/MaxHP1", 1, 0.5f, 1), Skill("Skill/MaxHP2", 2, 1f, 2));
+            var skills = Database<StatSkillDatabase, StatSkillInfo>(Skill("Skill/MaxHP1", 1, 0.5f, 1), Skill("Skill/MaxHP2", 2, 1f, 2),
+                Skill("Skill/MaxStamina1", 1, 0.5f, 1, StatTypes.MaxStamina), Skill("Skill/MaxStamina2", 2, 1f, 2, StatTypes.MaxStamina));
             var animations = Database<ShopPreviewAnimationsDatabase, ShopPreviewAnimationInfo>(Animation("General"), Animation("Pistols"));
 
-            Set(manager, "databases", new List<ScriptableObject> { currencies, ammo, weapons, statTypes, skills, animations, items, MissionData.Pickups(), MissionData.Ambient() });
+            var databases = new List<ScriptableObject> { currencies, ammo, weapons, statTypes, skills, animations, items, MissionData.Pickups(), MissionData.Ambient(), VehicleData.Vehicles() };
+            databases.AddRange(PeopleData.Databases());
+            Set(manager, "databases", databases);
             Set(manager, "infos", new List<ScriptableObject>
             {
                 Cloth("Cloth/DefaultBody", ShopCategory.DefaultCloth, 0, 0.1f),
@@ -198,7 +202,7 @@ namespace Player
                 ("maxAmmoStat", StatTypes.PistolMaxAmmo),
                 ("maxAmmo", 120), ("cartridgeClipSize", 12), ("fireRate", 4f), ("reloadSpeed", 1f), ("maxRange", 50f), ("bulletsCount", 1),
                 ("shopPreviewAnim", "Pistols"));
-            return Shop(pistol, ShopCategory.Pistols, price);
+            return Shop(MissionData.Aimed(pistol), ShopCategory.Pistols, price);
         }
 
         private static TDatabase Database<TDatabase, TInfo>(params TInfo[] entries) where TDatabase : Database<TInfo> where TInfo : IInfo
@@ -245,7 +249,8 @@ namespace Player
         private static T Weapon<T>(string name, int price) where T : WeaponInfo
         {
             var weapon = Info<T>(name, "weaponName", ("weaponType", WeaponType.Melee), ("weaponSlot", WeaponSlot.Melee),
-                ("damage", 10f), ("damageStat", StatTypes.MeleeDamage), ("gameplayModelPrefab", MissionData.WeaponModel(name)));
+                ("damage", 10f), ("damageStat", StatTypes.MeleeDamage), ("gameplayModelPrefab", MissionData.WeaponModel(name)),
+                ("meleeFightMoveInfos", new[] { MissionData.Swing() }));
             return Shop(weapon, ShopCategory.Melee, price);
         }
 
@@ -274,9 +279,9 @@ namespace Player
             return Info<StatTypeInfo>(name, "statName", ("titleKey", name), ("valueCurve", AnimationCurve.Linear(0f, from, 1f, to)));
         }
 
-        private static StatSkillInfo Skill(string name, int level, float increase, int price)
+        private static StatSkillInfo Skill(string name, int level, float increase, int price, string stat = null)
         {
-            var skill = Info<StatSkillInfo>(name, "statSkillName", ("statTypeName", StatTypes.MaxHP), ("statLvl", level), ("increaseArg", increase));
+            var skill = Info<StatSkillInfo>(name, "statSkillName", ("statTypeName", stat ?? StatTypes.MaxHP), ("statLvl", level), ("increaseArg", increase));
             return Shop(skill, ShopCategory.SkillPower, price, "Currency/SkillPoints");
         }
 
@@ -295,7 +300,13 @@ namespace Player
                 Sound(SoundType.MenuMusic, SoundChannel.Music, true, 120f),
                 Sound(SoundType.ButtonClick, SoundChannel.Effect, false, 0.2f),
                 Sound(MissionData.AmbientSounds[0], SoundChannel.Sound, true, 60f), Sound(MissionData.AmbientSounds[1], SoundChannel.Sound, true, 60f),
-                Sound(MissionData.AmbientSounds[2], SoundChannel.Sound, true, 60f)
+                Sound(MissionData.AmbientSounds[2], SoundChannel.Sound, true, 60f),
+                // A quest's end and a prop knocked loose.
+                Sound("Quest/Complete", SoundChannel.Effect, false, 1f), Sound("Quest/Fail", SoundChannel.Effect, false, 1f),
+                Sound("Environment/PlasticHit", SoundChannel.Effect, false, 0.5f),
+                // A walker's step and hits on bodies.
+                Sound("Move/Human", SoundChannel.Effect, false, 0.3f), Sound("Hit/Bullet/Body", SoundChannel.Effect, false, 0.3f),
+                Sound("Hit/Melee/Body", SoundChannel.Effect, false, 0.3f)
             };
         }
 
@@ -320,17 +331,25 @@ namespace Player
             Set(effect, "rendererControllerPrefab", Set(sparks.GetComponent<SimplePSController>(), "ParticleSystem", sparks.GetComponent<ParticleSystem>()));
             Set(effect, "lifeTime", 1f);
             Set(effect, "oneshot", true);
-            return new BaseVFX[] { effect };
+            // Sparks aimed along a hit, as a prop knocked loose or a struck car gives.
+            var directed = Asset<SimpleDirectedEffect>(VisualEffectType.DirectedSparks);
+            Set(directed, "effectType", VisualEffectType.DirectedSparks);
+            var directedSparks = Prefab("DirectedSparks", typeof(ParticleSystem), typeof(SimplePSController));
+            Set(directed, "rendererControllerPrefab", Set(directedSparks.GetComponent<SimplePSController>(), "ParticleSystem", directedSparks.GetComponent<ParticleSystem>()));
+            Set(directed, "lifeTime", 1f);
+            Set(directed, "oneshot", true);
+            return new BaseVFX[] { effect, directed };
         }
 
-        /// <summary>The map's marks: for each icon type a blank white sprite in each state.</summary>
+        /// <summary>The map's marks: for each icon type but None a blank white sprite in each state (the icon's named by its type),
+        /// an arrow when offscreen.</summary>
         public static Array MapSpritePacks()
         {
             var flags = System.Reflection.BindingFlags.NonPublic;
             var packType = typeof(MapManager).GetNestedType("MapSpritePack", flags);
             var spriteType = typeof(MapManager).GetNestedType("MapSprite", flags);
             var states = Enum.GetValues(typeof(MapManager).GetNestedType("SpriteState", flags));
-            var iconTypes = (MapIconType[])Enum.GetValues(typeof(MapIconType));
+            var iconTypes = Array.FindAll((MapIconType[])Enum.GetValues(typeof(MapIconType)), type => type != MapIconType.None);
             var packs = Array.CreateInstance(packType, iconTypes.Length);
             for (int i = 0; i < iconTypes.Length; i++)
             {
@@ -339,7 +358,8 @@ namespace Player
                 {
                     object sprite = Activator.CreateInstance(spriteType);
                     Set(sprite, "State", states.GetValue(j));
-                    Set(sprite, "Sprite", Blank<Sprite>(iconTypes[i].ToString()));
+                    var state = states.GetValue(j).ToString();
+                    Set(sprite, "Sprite", Blank<Sprite>(iconTypes[i] + (state == "Icon" ? "" : state)));
                     Set(sprite, "Color", Color.white);
                     Set(sprite, "ExtraColors", new Color[0]);
                     sprites.SetValue(sprite, j);
@@ -347,6 +367,7 @@ namespace Player
                 object pack = Activator.CreateInstance(packType);
                 Set(pack, "Type", iconTypes[i]);
                 Set(pack, "Sprites", sprites);
+                Set(pack, "ArrowWhenOffscreen", true);
                 packs.SetValue(pack, i);
             }
             return packs;

@@ -109,16 +109,34 @@ namespace Player
             foreach (var field in new[] { "mapIconPrefab", "mapCirclePrefab" })
             {
                 var icon = (MapIcon)Get(map, field);
+                // The sprite lies flat on the map, under the map's camera looking down.
                 icon.SpriteRenderer = Add<SpriteRenderer>("Sprite", icon.transform);
+                icon.SpriteRenderer.transform.localEulerAngles = new Vector3(90f, 0f, 0f);
+                Set(icon, "parametrs", Entries(typeof(MapIcon), "IconStateParametrs", ("State", MapIconState.Flat), ("LocalEulerAngels", new Vector3(90f, 0f, 0f))));
             }
-            Manager<VehicleGlobalControlManager>();
-            // The mission's quests and FPS metric ask the tutorial's manager; its scenarios come with the tutorial.
-            Set(Manager<TutorialManager>(), "scenarios", new TutorialScenario[0]);
+            // The map's own camera, orthographic, draws into the texture the map canvases show.
+            Set(map, "renderTexture", MissionData.Blank<RenderTexture>("MapRenderTexture"));
+            var mapCamera = (Camera)Get(map, "mapCameraPrefab");
+            mapCamera.gameObject.SetActive(true);
+            mapCamera.orthographic = true;
+            mapCamera.targetTexture = (RenderTexture)Get(map, "renderTexture");
+            // The vehicles' wheels and their roll-over check take the ground.
+            var vehicleControl = Manager<VehicleGlobalControlManager>();
+            vehicleControl.wheelCastMask = LayerMask.GetMask("Default");
+            vehicleControl.groundMask = LayerMask.GetMask("Default");
+            Set(Manager<TutorialManager>(), "scenarios", QuestData.TutorialScenarios());
             var tutorialView = Manager<TutorialView>();
-            Set(tutorialView, "pointers", ((TutorialPointerType[])Enum.GetValues(typeof(TutorialPointerType))).Select(type => Entries(typeof(TutorialView), "Pointer",
-                ("PointerType", type), ("PointerPanel", Object(type + "Pointer", tutorialView.transform).AddComponent<RectTransform>()),
-                ("PointerImage", Add<UnityEngine.UI.Image>(type + "PointerImage", tutorialView.transform)),
-                ("PlaceForDescription", Object(type + "DescriptionPlace", tutorialView.transform).AddComponent<RectTransform>())).GetValue(0)).ToArray());
+            // A pointer's panel, hidden until its step shows it, holds its image and the place for the description.
+            Set(tutorialView, "pointers", ((TutorialPointerType[])Enum.GetValues(typeof(TutorialPointerType))).Select(type =>
+            {
+                var panel = Object(type + "Pointer", tutorialView.transform).AddComponent<RectTransform>();
+                panel.gameObject.SetActive(false);
+                return Entries(typeof(TutorialView), "Pointer", ("PointerType", type), ("PointerPanel", panel),
+                    ("PointerImage", Object("PointerImage", panel, typeof(RectTransform), typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>()),
+                    ("PlaceForDescription", Object("DescriptionPlace", panel).AddComponent<RectTransform>())).GetValue(0);
+            }).ToArray());
+            ((UnityEngine.UI.Button)Get(tutorialView, "skipTutorialButton")).onClick.AddListener(tutorialView.SkipTutorialClick);
+            ((UnityEngine.UI.Button)Get(tutorialView, "gameTutorialSkipButton")).onClick.AddListener(tutorialView.GameTutorialSkipClick);
             Set(Set(Add<LightInstance>("MenuLight", lights.transform), "lightType", LightType.Menu), "contextType", EventContextType.Global);
 
             BuildCanvas();
@@ -163,7 +181,8 @@ namespace Player
         /// <summary>The world map screen: its map canvas and a sort button for each kind of mark.</summary>
         private static void BuildMap(MapView map)
         {
-            Set(Add<MapCanvas>("MapCanvas", map.transform), "mapRange", 100f);
+            var canvas = Set(Add<MapCanvas>("MapCanvas", map.transform), "mapRange", 100f);
+            Set(Set(canvas, "canScroll", true), "canZoom", true);
             Set(map, "sortButtons", ((IconSortButtonType[])Enum.GetValues(typeof(IconSortButtonType))).Select(type => Entries(typeof(MapView), "SortButton",
                 ("Button", Object(type + "Sort", map.transform, typeof(UnityEngine.UI.Image), typeof(UnityEngine.UI.Button)).GetComponent<UnityEngine.UI.Button>()),
                 ("Type", type)).GetValue(0)).ToArray());

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Brarorix.Top.Common.Map;
 using Brarorix.Top.Global.Light;
+using Brarorix.Top.Global.VFX;
 using Brarorix.Top.Mission.DangerArea;
 using Brarorix.Top.Mission.Fraction;
 using Brarorix.Top.Mission.PDOManager;
@@ -17,11 +18,11 @@ using static Player.SceneParts;
 
 namespace Player
 {
-    public static class LocationScene
+    public static partial class LocationScene
     {
         public static void Build()
         {
-            Add<StaticMapIconsHelper>("StaticMapIconsHelper");
+            BuildMapIcons();
             var helper = Add<LocationLightsHelper>("LocationLightsHelper");
             var light = Add<Light>("Sun", helper.transform);
             var entry = Activator.CreateInstance(typeof(LocationLightsHelper).GetNestedType("LocationLight", System.Reflection.BindingFlags.NonPublic));
@@ -49,6 +50,8 @@ namespace Player
             BuildWater();
             BuildPickups();
             BuildDangerArea();
+            BuildPedestrianRoads();
+            BuildCarRoads();
             BuildProps();
             BuildBatching();
         }
@@ -118,7 +121,7 @@ namespace Player
                     prop.GetComponent<MeshFilter>().sharedMesh = mesh;
                     prop.GetComponent<MeshRenderer>().sharedMaterial = material;
                     var pdo = MissionScene.Own<PseudoDynamicObject>(prop);
-                    var effect = new PDOEffect { OnTurnDynamicVFXType = "", OnTurnDynamicSound = "", OnTurnDynamicVFXPlace = prop.transform };
+                    var effect = new PDOEffect { OnTurnDynamicVFXType = VisualEffectType.DirectedSparks, OnTurnDynamicSound = "Environment/PlasticHit", OnTurnDynamicVFXPlace = prop.transform };
                     Set(pdo, "onTurnDynamicEffects", new[] { effect });
                     return pdo;
                 }).ToArray();

@@ -7,11 +7,13 @@ using Brarorix.Top.Common.Clothes;
 using Brarorix.Top.Common.Weapon;
 using Brarorix.Top.Mission.Aerostat;
 using Brarorix.Top.Mission.Ambient;
+using Brarorix.Top.Common.Stats;
+using Brarorix.Top.Global.Shop;
+using Brarorix.Top.Global.SlotsManager;
 using Brarorix.Top.Mission.Common;
+using Brarorix.Top.Mission.Explosion;
+using Brarorix.Top.Mission.UniversalDialing.HitReceiver;
 using Brarorix.Top.Mission.NPC;
-using Brarorix.Top.Mission.Vehicle.Car;
-using Brarorix.Top.Mission.Vehicle.Helicopter;
-using Brarorix.Top.Mission.Vehicle.Tank;
 using Brarorix.Top.Mission.Pickups;
 using Brarorix.Top.Mission.Pickups.Database;
 using Brarorix.Top.Mission.Player;
@@ -109,6 +111,11 @@ namespace Player
                     // The ragdoll lies on its bodies: its root capsule only answers queries.
                     capsule.isTrigger = true;
                 }
+                else
+                {
+                    // Standing, a shot meets the capsule first: it is the part hit.
+                    hittables.Add(model.AddComponent<Hittable>());
+                }
 
                 helper.BodyBones = new List<BodyBone>();
                 foreach (var pair in bones)
@@ -121,9 +128,9 @@ namespace Player
                 helper.CollisionEnterRouters = routers.ToArray();
                 helper.WeaponPlaceholder = weaponPlaceholder.transform;
 
-                // Two skinned parts of one material: the body and the head slots.
+                // Skinned parts of one material: the body, arms and head slots.
                 var slots = new List<PlayerModelHelper.ClotheObjectsInfo>();
-                foreach (var slot in new[] { ClothesSlot.Body, ClothesSlot.Head })
+                foreach (var slot in new[] { ClothesSlot.Body, ClothesSlot.Arms, ClothesSlot.Head })
                 {
                     var part = Object(slot + "Slot", model.transform, typeof(SkinnedMeshRenderer));
                     var renderer = part.GetComponent<SkinnedMeshRenderer>();
@@ -137,7 +144,7 @@ namespace Player
             });
         }
 
-        private static Dictionary<HumanBodyBones, Transform> Bones(Transform root)
+        public static Dictionary<HumanBodyBones, Transform> Bones(Transform root)
         {
             var bones = new Dictionary<HumanBodyBones, Transform>();
             foreach (var (bone, parent, local) in Skeleton)
@@ -158,13 +165,104 @@ namespace Player
             return model;
         }
 
+        /// <summary>The player's melee swing: its hit half way through a 1 s clip, landing 1 to 1.5 ahead of the right hand.</summary>
+        public static MeleeFightMoveInfo Swing()
+        {
+            return Once("FightMove/Swing", () =>
+            {
+                var swing = Asset<MeleeFightMoveInfo>("Swing");
+                Set(swing, "hitAnimation", Blank<AnimationClip>("Swing"));
+                Set(swing, "idleAnimation", Blank<AnimationClip>("SwingIdle"));
+                Set(swing, "moveTimeInterval", new Brarorix.Top.Mission.Common.Utils.MinMaxPair(0.5f, 1f));
+                Set(swing, "moveShift", 1.5f);
+                Set(swing, "attackBone", HumanBodyBones.RightHand);
+                return swing;
+            });
+        }
+
         public static AnimatorOverrideController AnimatorController(string name)
         {
             return Once("Animator/" + name, () =>
             {
-                var controller = new AnimatorOverrideController(Blank<RuntimeAnimatorController>(name + "Base")) { name = name };
+                // The clips a ranged weapon's controller overrides and the item-use clip the actors play.
+                var clips = new[] { Blank<AnimationClip>("WeaponReload"), Blank<AnimationClip>("ItemUse") };
+                var controller = new AnimatorOverrideController(Set(Blank<RuntimeAnimatorController>(name + "Base"), "m_AnimationClips", clips)) { name = name };
                 return controller;
             });
+        }
+
+        /// <summary>A ranged weapon's parts for the player: its reload clip over the actor's controller,
+        /// and hand IK points held at the chest.</summary>
+        public static T Aimed<T>(T weapon) where T : RangeWeaponInfo
+        {
+            var controller = new AnimatorOverrideController(AnimatorController("DefaultActor").runtimeAnimatorController) { name = weapon.name };
+            controller["WeaponReload"] = Blank<AnimationClip>(weapon.name + "/Reload");
+            Set(weapon, "animatorOverrideControllerForPlayer", controller);
+            var points = Prefab("IKPoints", typeof(WeaponIKPoints)).GetComponent<WeaponIKPoints>();
+            points.WeaponPivot = Object("Pivot", points.transform).transform;
+            points.RightHandPoint = Object("RightHand", points.WeaponPivot).transform;
+            points.RightElbowPoint = Object("RightElbow", points.WeaponPivot).transform;
+            points.LeftHandPoint = Object("LeftHand", points.WeaponPivot).transform;
+            var curve = AnimationCurve.Linear(0f, 1f, 0.2f, 0f);
+            return Set(weapon, "weaponIKSettings", new WeaponIKSettings
+            {
+                IKParent = HumanBodyBones.Chest, RotationLimiter = new RotateLimiter(), IKPointsPrefab = points,
+                ReloadLeftHandIKWeightCurve = curve, ScatterIKWeightCurve = curve
+            });
+        }
+
+        /// <summary>A ranged weapon of the shop's kind: fields by name, a muzzle-tagged model, the player's parts.</summary>
+        private static T Ranged<T>(string name, ShopCategory category, WeaponSlot slot, string ammo, params (string Field, object Value)[] fields) where T : RangeWeaponInfo
+        {
+            var weapon = Asset<T>(name);
+            foreach (var (field, value) in new (string, object)[]
+            {
+                ("weaponName", name), ("weaponType", WeaponType.Range), ("weaponSlot", slot), ("damage", 10f), ("damageType", DamageType.Bullet),
+                ("damageStat", StatTypes.PistolDamage), ("gameplayModelPrefab", WeaponModel(name)), ("ammoType", ammo), ("maxAmmo", 120),
+                ("fireRateStat", StatTypes.PistolFireRate), ("reloadSpeedStat", StatTypes.PistolReloadSpeed), ("cartridgeClipSizeStat", StatTypes.PistolClip),
+                ("maxAmmoStat", StatTypes.PistolMaxAmmo),
+                ("cartridgeClipSize", 12), ("fireRate", 4f), ("reloadSpeed", 1f), ("maxRange", 50f), ("bulletsCount", 1), ("shopCategory", category),
+                ("titleKey", name), ("descriptionKey", name + "/Description"), ("icon", Blank<Sprite>(name)), ("currencyName", "Currency/Money")
+            })
+            {
+                Set(weapon, field, value);
+            }
+            foreach (var (field, value) in fields)
+            {
+                Set(weapon, field, value);
+            }
+            return Aimed(weapon);
+        }
+
+        /// <summary>The hand grenade: thrown one a second from a clip of one, exploding where it lands.</summary>
+        public static ProjectileWeaponInfo Grenade()
+        {
+            return Ranged<ProjectileWeaponInfo>("Weapon/Grenade", ShopCategory.Launcher, WeaponSlot.Launcher, "Ammo/Grenade", ("weaponType", WeaponType.Projectile),
+                ("damage", 20f), ("damageType", DamageType.Fire), ("cartridgeClipSize", 1), ("fireRate", 1f), ("maxRange", 30f), ("currencyPrice", 100),
+                ("projectilePrefab", Projectile<Grenade>("Grenade", ExplosionType.Grenade)));
+        }
+
+        /// <summary>The pistol a quest hands out, with endless ammo while held.</summary>
+        public static RangeWeaponInfo QuestWeapon()
+        {
+            return Ranged<RangeWeaponInfo>("Weapon/QuestPistol", ShopCategory.QuestWeapon, WeaponSlot.Pistol, "Ammo/9mm");
+        }
+
+        /// <summary>The vehicles' gun: rockets, two a second, from the vehicle's muzzles.</summary>
+        public static ProjectileWeaponInfo VehicleWeapon()
+        {
+            return Ranged<ProjectileWeaponInfo>("Weapon/VehicleGun", ShopCategory.VehicleWeapon, WeaponSlot.Launcher, "Ammo/Rocket", ("weaponType", WeaponType.Projectile),
+                ("damage", 50f), ("damageType", DamageType.Fire), ("fireRate", 2f), ("maxRange", 100f), ("projectilePrefab", Projectile<Rocket>("Rocket", ExplosionType.Car)));
+        }
+
+        /// <summary>A projectile: a small ball body (a rocket flies straight, no gravity) exploding as the type.</summary>
+        private static T Projectile<T>(string name, ExplosionType type) where T : Projectile
+        {
+            var projectile = Prefab(name, typeof(Rigidbody), typeof(SphereCollider), typeof(T)).GetComponent<T>();
+            projectile.GetComponent<SphereCollider>().radius = 0.1f;
+            projectile.GetComponent<Rigidbody>().useGravity = typeof(T) != typeof(Rocket);
+            Set(projectile, "controlledRigidbody", projectile.GetComponent<Rigidbody>());
+            return Set(projectile, "type", type);
         }
 
         public static PhysicMaterial Friction(string name)
@@ -172,7 +270,7 @@ namespace Player
             return Once("PhysicMaterial/" + name, () => Blank<PhysicMaterial>(name));
         }
 
-        /// <summary>The pickups: money and ammo that spawners and drops name, a model each with its pivot.</summary>
+        /// <summary>The pickups: money and ammo that spawners and drops name, the notebook a quest asks for, a model each with its pivot.</summary>
         public static PickupDatabase Pickups()
         {
             return Once("Pickups", () =>
@@ -181,7 +279,8 @@ namespace Player
                 Set(database, "entities", new List<PickupInfo>
                 {
                     Pickup<CurrencyPickup>("Pickup/Money", ("currencyName", "Currency/Money")),
-                    Pickup<AmmoPickup>("Pickup/Ammo9mm", ("ammoName", "Ammo/9mm"))
+                    Pickup<AmmoPickup>("Pickup/Ammo9mm", ("ammoName", "Ammo/9mm")),
+                    Pickup<QuestPickup>("Pickup/Quest/Notebook", ("titleKey", "Pickup/Quest/Notebook"))
                 });
                 return database;
             });
@@ -213,23 +312,22 @@ namespace Player
             });
         }
 
-        /// <summary>A vehicle presenter's pool starts with one copy.</summary>
-        private static T Pooled<T>(T presenter) where T : Component
-        {
-            return Set(presenter, "initPoolCount", 1);
-        }
-
+        /// <summary>A walker: an animator and the obstacle sensor the pedestrian manager places ahead of it.</summary>
         public static DummyNPCPresenter DummyNPCPresenter()
         {
-            return Presenter<DummyNPCPresenter>("DummyNPCPresenter", typeof(Animator), typeof(CapsuleCollider));
+            return Once("Presenter/DummyNPCPresenter", () =>
+            {
+                var presenter = MissionScene.Own<DummyNPCPresenter>(Prefab("DummyNPCPresenter", typeof(Animator)));
+                return Set(presenter, "sensorForward", Object("SensorForward", presenter.transform).transform);
+            });
         }
 
-        /// <summary>A smart NPC: a body, a capsule and three sensors (front, left, right) reporting to it.</summary>
+        /// <summary>A smart NPC: a body (its model brings the capsule) and three sensors (front, left, right) reporting to it.</summary>
         public static SmartNPCPresenter SmartNPCPresenter()
         {
             return Once("Presenter/SmartNPCPresenter", () =>
             {
-                var presenter = MissionScene.Own<SmartNPCPresenter>(Prefab("SmartNPCPresenter", typeof(Rigidbody), typeof(Animator), typeof(CapsuleCollider)));
+                var presenter = MissionScene.Own<SmartNPCPresenter>(Prefab("SmartNPCPresenter", typeof(Rigidbody), typeof(Animator)));
                 var sensors = new List<SmartNPCCollisionSensor>();
                 foreach (CollisionSensorType type in Enum.GetValues(typeof(CollisionSensorType)))
                 {
@@ -246,55 +344,12 @@ namespace Player
 
         public static RagdollNPCPresenter RagdollNPCPresenter()
         {
-            return Presenter<RagdollNPCPresenter>("RagdollNPCPresenter", typeof(Animator), typeof(CapsuleCollider));
+            return Presenter<RagdollNPCPresenter>("RagdollNPCPresenter", typeof(Animator));
         }
 
         public static TransportNPCPresenter TransportNPCPresenter()
         {
             return Presenter<TransportNPCPresenter>("TransportNPCPresenter", typeof(Animator), typeof(CapsuleCollider));
-        }
-
-        /// <summary>The car the player or a driver drives: a body, its vehicle source and five sensor triggers.</summary>
-        public static ComplexCarPresenter ComplexCarPresenter()
-        {
-            return Once("Presenter/ComplexCarPresenter", () =>
-            {
-                var presenter = MissionScene.Own<ComplexCarPresenter>(Prefab("ComplexCarPresenter", typeof(Rigidbody)));
-                Pooled(presenter);
-                foreach (var field in new[] { "frontSensor", "leftSensor", "leftSideSensor", "rightSensor", "rightSideSensor" })
-                {
-                    var sensor = (CarSensor)Get(presenter, field);
-                    var trigger = sensor.gameObject.AddComponent<BoxCollider>();
-                    trigger.isTrigger = true;
-                    Set(sensor, "trigger", trigger);
-                }
-                return presenter;
-            });
-        }
-
-        public static SimpleCarPresenter SimpleCarPresenter()
-        {
-            return Pooled(Presenter<SimpleCarPresenter>("SimpleCarPresenter", typeof(BoxCollider)));
-        }
-
-        public static PhysicsCarPresenter PhysicsCarPresenter()
-        {
-            return Pooled(Presenter<PhysicsCarPresenter>("PhysicsCarPresenter", typeof(Rigidbody), typeof(BoxCollider)));
-        }
-
-        public static ComplexTankPresenter ComplexTankPresenter()
-        {
-            return Pooled(Presenter<ComplexTankPresenter>("ComplexTankPresenter", typeof(Rigidbody)));
-        }
-
-        public static ComplexHelicopterPresenter ComplexHelicopterPresenter()
-        {
-            return Pooled(Presenter<ComplexHelicopterPresenter>("ComplexHelicopterPresenter", typeof(Rigidbody)));
-        }
-
-        public static DestroyedCarPresenter DestroyedCarPresenter()
-        {
-            return Pooled(Presenter<DestroyedCarPresenter>("DestroyedCarPresenter", typeof(Rigidbody)));
         }
 
         /// <summary>A balloon: an animator and its rope.</summary>

@@ -87,6 +87,7 @@ namespace Player
             BuildDefaultView(canvas);
             var car = Add<CarView>("CarView", canvas);
             Set(car, "controllPanels", Panels(typeof(CarView), "CarControllPanel", car.transform));
+            QuestData.TutorialAgents(canvas.GetComponentInChildren<DefaultView>(), car);
             var tank = Add<TankView>("TankView", canvas);
             Set(tank, "controllPanels", Panels(typeof(TankView), "TankControllPanel", tank.transform));
             Add<AirView>("AirView", canvas);
@@ -96,18 +97,23 @@ namespace Player
             Add<DialogView>("DialogView", canvas);
             Add<WeaponSelectorView>("WeaponSelectorView", canvas);
             var reward = Add<RewardView>("RewardView", canvas);
-            ((Component)Get(reward, "itemViewPrefab")).gameObject.AddComponent<RectTransform>();
+            // An active item prefab, as the asset is: the view's copies show without being switched on.
+            ((Component)Get(reward, "itemViewPrefab")).gameObject.AddComponent<RectTransform>().gameObject.SetActive(true);
 
             MissionScene.Manager<CommonGameUIController>();
             var defaultUI = MissionScene.Manager<DefaultUIController>();
-            Set(defaultUI, "interactButtonSprites", GlobalScene.Entries(typeof(DefaultUIController), "InteractSprite",
-                ("InteractButtonType", InteractButtonType.Car), ("Sprite", MissionData.Blank<Sprite>("InteractCar"))));
+            Set(defaultUI, "interactButtonSprites", new[] { InteractButtonType.None, InteractButtonType.Car }
+                .Select(type => MissionScene.Nested<DefaultUIController>("InteractSprite", ("InteractButtonType", type), ("Sprite", MissionData.Blank<Sprite>("Interact" + type)))).ToArray());
             MissionScene.Manager<CarUIController>();
             MissionScene.Manager<TankUIController>();
             MissionScene.Manager<AirUIController>();
             var dialog = MissionScene.Manager<DialogUIController>();
             Set(dialog, "dummyCameraFollowTarget", new GameObject("DialogCameraTarget").transform);
             MissionScene.Manager<RewardUIController>();
+
+            var fps = Object("FPSMetricManager", null, typeof(FPSCounter), typeof(FPSMetricManager)).GetComponent<FPSMetricManager>();
+            Set(fps, "changeQualityOnFinish", true);
+            Set(fps, "stopAfterTutorialScenario", true);
         }
 
         private static IList Panels(Type view, string entry, Transform place)
@@ -137,8 +143,9 @@ namespace Player
             Set(blood, "fadeTime", 1f);
             Set(blood, "bloodImagesList", Enumerable.Range(0, 3).Select(i =>
             {
-                var particle = Add<UIPseudoparticle>("Blood" + i, blood.transform);
-                Set(particle, "image", particle.gameObject.AddComponent<Image>());
+                var particle = Object("Blood" + i, blood.transform, typeof(RectTransform), typeof(UIPseudoparticle)).GetComponent<UIPseudoparticle>();
+                // A drop stays hidden until the emitter throws it.
+                Set(particle, "image", particle.gameObject.AddComponent<Image>()).GetComponent<Image>().enabled = false;
                 return particle;
             }).ToList());
             var message = Prefab("InGameMessage", typeof(RectTransform), typeof(CanvasGroup), typeof(InGameMessage));
@@ -146,7 +153,7 @@ namespace Player
             Set(message.GetComponent<InGameMessage>(), "messageRoot", message.GetComponent<RectTransform>());
             Set(view, "inGameMessagePrefab", message);
             Set(view, "messagePresets", MissionScene.TypedList(typeof(CommonGameView).GetNestedType("MessagePreset", BindingFlags.NonPublic),
-                ((MessageType[])Enum.GetValues(typeof(MessageType))).Select(type => Entry(typeof(CommonGameView), "MessagePreset", ("PresetType", type), ("PresetColor", Color.white)))));
+                ((MessageType[])Enum.GetValues(typeof(MessageType))).Select(type => Entry(typeof(CommonGameView), "MessagePreset", ("PresetType", type), ("PresetColor", type == MessageType.Experience ? Color.yellow : Color.white)))));
             Set(view, "maxMessageCount", 3);
             Set(view, "startedShowTime", 0.5f);
             Set(view, "messageLifeTime", 2f);
@@ -157,6 +164,8 @@ namespace Player
             var stamina = Add<PlayerStaminaSliderDisplay>("StaminaSlider", place);
             Set(stamina, "blinkerFirstColor", Color.white);
             Set(stamina, "blinkerSecondColor", Color.red);
+            // The blinker shows only once stamina runs low.
+            ((Image)Get(stamina, "blinker")).gameObject.SetActive(false);
             Add<PlayerArmorSliderDisplay>("ArmorSlider", place);
             Add<PlayerExperienceSliderDisplay>("ExperienceSlider", place);
             Add<PlayerWeaponDisplay>("WeaponDisplay", place);

@@ -86,7 +86,7 @@ namespace Player
             var pedestrians = Manager<PedestrianManager>();
             Set(pedestrians, "spawnNPCRange", new RangedFloat(30f, 150f));
             Set(pedestrians, "minDistanceBetweenNPCSpawn", 15f);
-            Set(pedestrians, "checkSpawnCollisionRadius", 0.5f);
+            Set(pedestrians, "checkSpawnCollisionRadius", 0.2f);
             Set(pedestrians, "maxTrySpawnCount", 5);
             Set(pedestrians, "maxPedestrianCount", 25);
             Set(pedestrians, "maxGuardsCount", 10);
@@ -102,7 +102,7 @@ namespace Player
             Set(npcs, "smartPresenterPrefab", MissionData.SmartNPCPresenter());
             Set(npcs, "ragdollNPCPresenter", MissionData.RagdollNPCPresenter());
             Set(npcs, "defaultSmartAnimatorController", MissionData.AnimatorController("SmartNPC"));
-            Set(npcs, "behaviours", Array.CreateInstance(typeof(NPCManager).GetNestedType("NPCBehaviour", BindingFlags.NonPublic), 0));
+            Set(npcs, "behaviours", PeopleData.Behaviours().Select(b => Nested<NPCManager>("NPCBehaviour", ("Type", b.Type), ("Graph", b.Graph))).ToArray());
             Set(npcs, "waitingAnimators", new[] { NPCWaitingType.FightIdle, NPCWaitingType.LookAround }
                 .Select(type => Nested<NPCManager>("NPCWaitingAnimators", ("Type", type), ("Animator", MissionData.AnimatorController("Waiting" + type)))).ToArray());
             Set(npcs, "highFrictionMaterial", MissionData.Friction("HighFriction"));
@@ -116,11 +116,14 @@ namespace Player
             Set(shots, "visionLayerMask", mask);
 
             var police = Manager<PoliceManager>();
+            // A hit gives a star, a kill two.
             Set(police, "criminalPoints", ((Criminal[])Enum.GetValues(typeof(Criminal)))
-                .Select(crime => new PoliceManager.CriminalPoints { Criminal = crime, Points = crime >= Criminal.KillNPC ? 50 : 10 }).ToArray());
+                .Select(crime => new PoliceManager.CriminalPoints { Criminal = crime, Points = crime >= Criminal.KillNPC ? 100 : 10 }).ToArray());
             Set(police, "starThresholds", new[] { 10, 100, 250, 500, 1000 });
             Set(police, "searchRadius", 50f);
             Set(police, "searchCheckPeriod", 1f);
+            Set(police, "policeNPCPerStar", new[] { "NPC/Police1Weak" });
+            Set(police, "policeCarPerStar", new[] { PeopleData.PoliceCar() });
 
             var fractions = Manager<FractionManager>();
             Set(fractions, "startPlayerRelations", new[] { (FractionType.Civilian, 1f), (FractionType.Gangster, -1f), (FractionType.Police, 0f) }

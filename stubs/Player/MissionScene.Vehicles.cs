@@ -84,28 +84,29 @@ namespace Player
         {
             var mask = (LayerMask)LayerMask.GetMask("Default");
             var smartCars = Manager<SmartCarManager>();
-            Set(smartCars, "carPresenterPrefab", MissionData.ComplexCarPresenter());
+            Set(smartCars, "carPresenterPrefab", VehicleData.ComplexCarPresenter());
             Set(smartCars, "transportNPCPresenterPrefab", MissionData.TransportNPCPresenter());
-            Set(smartCars, "behaviours", Array.CreateInstance(typeof(SmartCarManager).GetNestedType("CarBehaviour", BindingFlags.Public | BindingFlags.NonPublic), 0));
+            Set(smartCars, "behaviours", VehicleData.Behaviours(typeof(SmartCarManager).GetNestedType("CarBehaviour", BindingFlags.Public | BindingFlags.NonPublic)));
 
             var traffic = Manager<TrafficManager>();
-            Set(traffic, "simpleCarPresenterPrefab", MissionData.SimpleCarPresenter());
-            Set(traffic, "physicsCarPresenterPrefab", MissionData.PhysicsCarPresenter());
+            Set(traffic, "simpleCarPresenterPrefab", VehicleData.SimpleCarPresenter());
+            Set(traffic, "physicsCarPresenterPrefab", VehicleData.PhysicsCarPresenter());
             Set(traffic, "transportNPCPresenterPrefab", MissionData.TransportNPCPresenter());
             Set(traffic, "spawnCarRange", new RangedFloat(50f, 150f));
             Set(traffic, "minDistanceBetweenCarSpawn", 20f);
             Set(traffic, "checkSpawnCollisionRadius", 3f);
             Set(traffic, "maxTrySpawnCount", 5);
             Set(traffic, "maxCarCount", 10);
-            Set(traffic, "checkSpawnLayer", mask);
+            // The ground shares the layer Default with cars and people: a spawn's free-space check takes no layer.
+            Set(traffic, "checkSpawnLayer", (LayerMask)0);
             Set(traffic, "sensorLayerMask", mask);
-            Set(traffic, "maxStopWaitingTime", new RangedFloat(3f, 6f));
+            Set(traffic, "maxStopWaitingTime", new RangedFloat(40f, 60f));
             Set(traffic, "maxBumpWaitingTime", new RangedFloat(1f, 3f));
 
             var special = Manager<SpecialVehicleManager>();
-            Set(special, "tankPresenterPrefab", MissionData.ComplexTankPresenter());
-            Set(special, "helicopterPresenterPrefab", MissionData.ComplexHelicopterPresenter());
-            Set(Manager<DestroyedVehiclesManager>(), "destroyedCarPresenter", MissionData.DestroyedCarPresenter());
+            Set(special, "tankPresenterPrefab", VehicleData.ComplexTankPresenter());
+            Set(special, "helicopterPresenterPrefab", VehicleData.ComplexHelicopterPresenter());
+            Set(Manager<DestroyedVehiclesManager>(), "destroyedCarPresenter", VehicleData.DestroyedCarPresenter());
 
             var balloons = Manager<AerostatManager>();
             balloons.gameObject.AddComponent<LineRenderer>();
@@ -120,7 +121,7 @@ namespace Player
             Set(paths, "requestLifetime", 5f);
 
             var goToCar = Manager<GoToCarPlayerActor>();
-            Set(goToCar, "carPresenterPrefab", MissionData.ComplexCarPresenter());
+            Set(goToCar, "carPresenterPrefab", VehicleData.ComplexCarPresenter());
             Set(goToCar, "walkSpeed", 2f);
             Set(goToCar, "reachDistance", 0.5f);
             Set(goToCar, "maxWalkTime", 5f);
@@ -130,7 +131,7 @@ namespace Player
             Set(car, "underWaterDPS", 10f);
             Set(Manager<GetOutFromCarPlayerActor>(), "maxDoorOpenTime", 1f);
             var tank = Manager<TankPlayerActor>();
-            Set(tank, "tankPresenterPrefab", MissionData.ComplexTankPresenter());
+            Set(tank, "tankPresenterPrefab", VehicleData.ComplexTankPresenter());
             Set(tank, "dropToRagdollDelay", 0.5f);
             Set(tank, "underWaterDPS", 10f);
             Set(tank, "accelerationRate", 2f);

@@ -78,22 +78,15 @@ namespace Player
 {
     public static partial class MissionScene
     {
-        /// <summary>Quests, ambient sound, pseudo-dynamic props, batching, mesh combining and the FPS metric.</summary>
+        /// <summary>Quests, ambient sound, pseudo-dynamic props, batching and mesh combining (the FPS metric sits with the HUD).</summary>
         private static void BuildWorld()
         {
             var quests = Manager<QuestManager>();
-            Set(quests, "activateQwestDistance", 50f);
-            Set(quests, "questActorSpawns", new QuestActorSpawn[0]);
+            QuestData.Build(quests, quests.gameObject.scene.name);
             Manager<AmbientManager>();
             Manager<PDOManager>();
             Manager<SemiStaticBatchingManager>();
             Manager<SkinnedMeshCombiner>();
-            var fps = Object("FPSMetricManager", null, typeof(FPSCounter), typeof(FPSMetricManager)).GetComponent<FPSMetricManager>();
-            Set(fps, "sendFPSAnalytics", true);
-            Set(fps, "startTime", 10f);
-            Set(fps, "testTimeInterval", 1);
-            Set(fps, "changeQualityOnFinish", true);
-            Set(fps, "stopAfterTutorialScenario", true);
         }
     }
 }

@@ -175,7 +175,7 @@ namespace Player
         }
 
         /// <summary>The CameraManager with the main camera, the low-city camera and its behaviours
-        /// (third person first: the default mode), and the camera's dummy.</summary>
+        /// (third person first: the default mode), the camera's dummy and its underwater overlay.</summary>
         private static void BuildCamera()
         {
             var manager = Manager<CameraManager>();
@@ -211,6 +211,7 @@ namespace Player
             }
 
             Set(Manager<CameraDummy>(), "obstacleLayerMask", (LayerMask)LayerMask.GetMask("Default"));
+            Set(Manager<UnderwaterVisualEffect>(), "overlay", Object("UnderwaterOverlay", camera.transform));
         }
 
         private static void Behaviour(Component behaviour, AnimationCurve curve, CameraFovControllerSettings fov, params (string Field, object Value)[] fields)
@@ -273,7 +274,6 @@ namespace Player
             Set(water, "swimOffset", 1.2f);
             Set(water, "underwaterOffset", 2f);
             Set(water, "underwaterCameraBackgroundColor", new Color(0f, 0.2f, 0.3f, 1f));
-            Manager<UnderwaterVisualEffect>();
             Manager<TargetMarkManager>();
             Set(Manager<SectorManager>(), "sectorNetBounds", SectorNet);
             Manager<UniversalDialer>();

@@ -5,7 +5,8 @@
 // layer masks and triggers as the query asks. After FixedUpdate each body that is not kinematic
 // takes gravity and the forces added to it, moves by its velocity and stops (sliding along the
 // face) at colliders that are not triggers; there is no bounce, friction, turning (angular velocity
-// is kept, not applied) or joint. Colliders that meet get OnTriggerEnter/Stay/Exit and, once per
+// is kept, not applied) or joint solving, but a body hinged to a body above it moves only with that
+// one. Colliders that meet get OnTriggerEnter/Stay/Exit and, once per
 // pair while they touch, OnCollisionEnter (relative velocity, one contact), sent to the collider's
 // object and to its rigidbody's object as Unity does.
 using System;
@@ -316,7 +317,7 @@ namespace UnityEngine
 
             foreach (var body in bodies.Where(IsLive).ToList())
             {
-                if (body.isKinematic)
+                if (body.isKinematic || HeldByHinge(body))
                 {
                     body.stepVelocity = body.velocity;
                     body.ClearForces();
@@ -351,7 +352,7 @@ namespace UnityEngine
                     own.Add(c);
                 }
             }
-            var freeBodies = bodies.Where(b => b != body && IsLive(b) && !b.isKinematic
+            var freeBodies = bodies.Where(b => b != body && IsLive(b) && !b.isKinematic && !HeldByHinge(b)
                 && b.transform.IsChildOf(body.transform) && !MovesOnItsOwn(b.transform.parent, body)).ToList();
             var start = body.transform.position;
             var move = body.velocity * dt;
@@ -387,6 +388,13 @@ namespace UnityEngine
             foreach (var free in freeBodies) free.transform.position -= moved;
         }
 
+        /// <summary>True for a body hinged to a body above it (a turret on its hull): the hinge keeps it
+        /// where it is on that body, so it moves only with it.</summary>
+        private static bool HeldByHinge(Rigidbody body)
+        {
+            return body.GetComponents<HingeJoint>().Any(j => j.connectedBody != null && body.transform.IsChildOf(j.connectedBody.transform));
+        }
+
         /// <summary>True when a body that is not kinematic, other than top, sits on the transform or
         /// between it and top.</summary>
         private static bool MovesOnItsOwn(Transform transform, Rigidbody top)
@@ -394,7 +402,7 @@ namespace UnityEngine
             for (var t = transform; t != null && t != top.transform; t = t.parent)
             {
                 var b = t.GetComponent<Rigidbody>();
-                if (b != null && !b.isKinematic) return true;
+                if (b != null && !b.isKinematic && !HeldByHinge(b)) return true;
             }
             return false;
         }

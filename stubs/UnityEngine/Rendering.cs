@@ -85,11 +85,12 @@ namespace UnityEngine
             set { sharedMaterials = value; }
         }
 
-        /// <summary>The world-space box of the mesh on this object (its MeshFilter's, or a skinned mesh).</summary>
+        /// <summary>The world-space box of the mesh on this object (its MeshFilter's, or a skinned mesh), or of a sprite.</summary>
         public Bounds bounds
         {
             get
             {
+                if (this is SpriteRenderer drawn && drawn.sprite != null) return Bounds.FromTransform(transform, drawn.sprite.bounds.center, drawn.sprite.bounds.size);
                 var mesh = this is SkinnedMeshRenderer skinned ? skinned.sharedMesh : GetComponent<MeshFilter>()?.sharedMesh;
                 return mesh != null ? Bounds.FromTransform(transform, mesh.bounds.center, mesh.bounds.size) : new Bounds(transform.position, Vector3.zero);
             }

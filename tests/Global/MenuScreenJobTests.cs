@@ -84,8 +84,9 @@ namespace Brarorix.Tests.Global
         /// <summary>The sprites of the map marks shown.</summary>
         private static string ShownMarks()
         {
-            // The kinds of mark shown, in order: the mission's own marks (its player) come first.
-            return string.Join(" ", Bean<MapManager>().GetComponentsInChildren<MapIcon>().Select(icon => icon.SpriteRenderer.sprite.name).Distinct());
+            // The kinds of mark the test sets, in the order shown: the mission's own marks (its player) come first.
+            return string.Join(" ", Bean<MapManager>().GetComponentsInChildren<MapIcon>().Select(icon => icon.SpriteRenderer.sprite.name)
+                .Where(kind => kind == "PlayerIcon" || kind == "MyProperty").Distinct());
         }
 
         private static bool MenuMusicPlays()

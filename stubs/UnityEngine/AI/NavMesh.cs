@@ -1,5 +1,6 @@
-// Stand-in of the Unity engine's navigation (UnityEngine.AI). No navmesh is baked here: a sample
-// finds no point, and an agent keeps its settings and computes no path.
+// Stand-in of the Unity engine's navigation (UnityEngine.AI): a flat open navmesh. A sample finds
+// the point asked for, and an agent's path to a target is the straight line from where it stands,
+// computed at once.
 namespace UnityEngine.AI
 {
     public struct NavMeshHit
@@ -16,7 +17,12 @@ namespace UnityEngine.AI
     {
         public const int AllAreas = -1;
 
-        public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask) { hit = default; return false; }
+        /// <summary>Every point lies on the open navmesh: the hit is the source point.</summary>
+        public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
+        {
+            hit = new NavMeshHit { position = sourcePosition };
+            return true;
+        }
     }
 
     public class NavMeshAgent : Behaviour
@@ -27,7 +33,11 @@ namespace UnityEngine.AI
         public bool pathPending => false;
         public NavMeshPath path { get; set; } = new NavMeshPath();
 
-        /// <summary>With no navmesh the request fails, as Unity's does off the mesh.</summary>
-        public bool SetDestination(Vector3 target) { return false; }
+        /// <summary>The path is the straight line from the agent to the target, ready at once.</summary>
+        public bool SetDestination(Vector3 target)
+        {
+            path.corners = new[] { transform.position, target };
+            return true;
+        }
     }
 }

@@ -18,6 +18,8 @@ namespace UnityEngine
 
     public sealed class Sprite : Object
     {
+        /// <summary>The sprite's box in its own units: a blank sprite is 1x1 (0.2 deep, as Unity gives).</summary>
+        public Bounds bounds { get; } = new Bounds(Vector3.zero, new Vector3(1f, 1f, 0.2f));
     }
 
     public sealed class Font : Object

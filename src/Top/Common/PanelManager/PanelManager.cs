@@ -8,7 +8,7 @@ namespace Brarorix.Top.Common.PanelManager
     /// <summary>
     /// Keeps the open views: one content view at a time, pop-ups stacked over it and toolbars
     /// beside them. The top pop-up that overlaps the focus holds it, else the content view; a
-    /// toolbar never takes it.
+    /// toolbar holds its own beside it.
     /// </summary>
     [Singleton]
     public class PanelManager : MonoBehaviour, IPanelManager
@@ -45,7 +45,9 @@ namespace Brarorix.Top.Common.PanelManager
                 case ViewType.Toolbar:
                     if (!openedToolbars.Contains(view))
                     {
+                        // A toolbar holds its own focus while it is open (the HUD's minimap rests on it).
                         openedToolbars.Add(view);
+                        view.OnFocus();
                     }
                     break;
             }
@@ -80,9 +82,14 @@ namespace Brarorix.Top.Common.PanelManager
                 currentContent = null;
                 wasOpened = true;
             }
+            else if (openedToolbars.Remove(view))
+            {
+                view.OnFocusLost();
+                wasOpened = false;
+            }
             else
             {
-                wasOpened = openedPopUps.Remove(view) | openedToolbars.Remove(view);
+                wasOpened = openedPopUps.Remove(view);
             }
 
             if (wasOpened)

@@ -85,9 +85,7 @@ namespace Brarorix.Top.Mission.Ambient
                 string newAmbientString;
                 if (TryGetCurrentBound(playerPosition, out newAmbientString))
                 {
-                    // The bound branch calls ChangeAmbient directly, unlike the point branch that
-                    // goes back through mainThreadExecutor.
-                    if (newAmbientString != curAmbientString) ChangeAmbient(newAmbientString);
+                    if (newAmbientString != curAmbientString) mainThreadExecutor.Run(() => ChangeAmbient(newAmbientString), EventContextType.Scene);
                 }
                 else
                 {

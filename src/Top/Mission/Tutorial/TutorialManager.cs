@@ -144,6 +144,8 @@ public class TutorialManager : MonoBehaviour, ITutorialManager, IEventController
         // Additive loads never start a scenario; only single-mode loads do.
         if (sceneEvent.LoadMode == LoadSceneMode.Additive) return;
 
+        // A scenario left unfinished in the previous scene does not go on here: its agents are gone.
+        currentScenario = null;
         for (int i = 0; i < scenarios.Length; i++)
         {
             TutorialScenario scenario = scenarios[i];

@@ -10,7 +10,7 @@ namespace Brarorix.Top.Mission.SmartCars.Behaviour.Decisions
         {
             // A missing status array or missing first occupant also counts as dead; only slot 0 is
             // treated as the driver.
-            return controller.Car.Status.NpcStatus == null || controller.Car.Status.NpcStatus[0] == null ||
+            return controller.Car.Status.NpcStatus == null || controller.Car.Status.NpcStatus.Length == 0 || controller.Car.Status.NpcStatus[0] == null ||
                       controller.Car.Status.NpcStatus[0].IsDead;
         }
     }

@@ -14,6 +14,7 @@ using Brarorix.Top.Mission.Camera.Behaviour;
 using Brarorix.Top.Mission.CarUI;
 using Brarorix.Top.Mission.Player;
 using Brarorix.Top.Mission.Police;
+using Brarorix.Top.Mission.QuestManager;
 using Brarorix.Top.Mission.SmartCars;
 using Brarorix.Top.Mission.TrafficManager;
 using Brarorix.Top.Mission.UniversalDialing.HitReceiver;
@@ -72,6 +73,8 @@ namespace Brarorix.Top.Mission.Vehicle.Car.Actor.CarPlayerActor
             PlayEngineSound();
 
             carView.Open();
+            // Told once the player drives, so a quest's next step finds the car driven.
+            questManager.PlayerGetInVehicleAction(status.VehicleID, info.GetName());
         }
 
         /// <summary>
@@ -423,6 +426,7 @@ namespace Brarorix.Top.Mission.Vehicle.Car.Actor.CarPlayerActor
         {
             status.CurrentHealth = Mathf.Clamp(status.CurrentHealth + amount, 0f, info.DefaultHealth);
             currentVehicleHP = maxHP * status.CurrentHealth / info.DefaultHealth;
+            questManager.PlayerCarChangeHPAction(status.CurrentHealth, info.DefaultHealth);
         }
 
         /// <summary>
@@ -517,6 +521,7 @@ namespace Brarorix.Top.Mission.Vehicle.Car.Actor.CarPlayerActor
         {
             currentVehicleHP -= damage;
             status.CurrentHealth = info.DefaultHealth * currentVehicleHP / maxHP;
+            questManager.PlayerCarChangeHPAction(status.CurrentHealth, info.DefaultHealth);
 
             if (currentVehicleHP > 0f || status.IsDead)
             {
@@ -536,6 +541,7 @@ namespace Brarorix.Top.Mission.Vehicle.Car.Actor.CarPlayerActor
             isDestroyed = true;
 
             presenterTransform = destroyedVehiclesManager.DestroyVehicle(status);
+            questManager.VehicleWasDestroy(status.VehicleID);
             cameraManager.SetFollowTarget(presenterTransform, false);
             playerTransform.parent = presenterTransform;
             playerManager.CallDie();
@@ -842,6 +848,7 @@ namespace Brarorix.Top.Mission.Vehicle.Car.Actor.CarPlayerActor
         [Inject] private IStatsManager statsManager;
         [Inject] private ITrafficManager carTrafficManager;
         [Inject] private IPoliceManager policeManager;
+        [Inject] private IQuestManager questManager;
 
         #endregion
 

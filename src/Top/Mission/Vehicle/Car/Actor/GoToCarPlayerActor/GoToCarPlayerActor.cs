@@ -491,7 +491,6 @@ namespace Brarorix.Top.Mission.Vehicle.Car.Actor.GoToCarPlayerActor
             playerTransform.rotation = sitTransform.rotation;
 
             presenterInstance.CloseDoor((int)SitPosition.Driver);
-            questManager.PlayerGetInVehicleAction(status.VehicleID, info.GetName());
 
             var driveStatus = status;
             var drivePresenter = presenterInstance;
