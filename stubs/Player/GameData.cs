@@ -134,7 +134,7 @@ namespace Player
 
         public static Array DefaultEquips()
         {
-            var type = typeof(StorageManager).GetNestedType("DefaultEquip", System.Reflection.BindingFlags.NonPublic);
+            var type = NestedType(typeof(StorageManager), "DefaultEquip");
             var equips = Array.CreateInstance(type, 4);
             var items = new[] { ("Currency/Money", 500, false), ("Currency/Gems", 5, false), ("Cloth/DefaultBody", 1, true), ("Weapon/Bat", 1, true) };
             for (int i = 0; i < items.Length; i++)

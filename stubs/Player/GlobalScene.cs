@@ -112,7 +112,7 @@ namespace Player
                 // The sprite lies flat on the map, under the map's camera looking down.
                 icon.SpriteRenderer = Add<SpriteRenderer>("Sprite", icon.transform);
                 icon.SpriteRenderer.transform.localEulerAngles = new Vector3(90f, 0f, 0f);
-                Set(icon, "parametrs", Entries(typeof(MapIcon), "IconStateParametrs", ("State", MapIconState.Flat), ("LocalEulerAngels", new Vector3(90f, 0f, 0f))));
+                Set(icon, "parametrs", new[] { Nested<MapIcon>("IconStateParametrs", ("State", MapIconState.Flat), ("LocalEulerAngels", new Vector3(90f, 0f, 0f))) });
             }
             // The map's own camera, orthographic, draws into the texture the map canvases show.
             Set(map, "renderTexture", MissionData.Blank<RenderTexture>("MapRenderTexture"));
@@ -131,9 +131,9 @@ namespace Player
             {
                 var panel = Object(type + "Pointer", tutorialView.transform).AddComponent<RectTransform>();
                 panel.gameObject.SetActive(false);
-                return Entries(typeof(TutorialView), "Pointer", ("PointerType", type), ("PointerPanel", panel),
+                return Nested<TutorialView>("Pointer", ("PointerType", type), ("PointerPanel", panel),
                     ("PointerImage", Object("PointerImage", panel, typeof(RectTransform), typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>()),
-                    ("PlaceForDescription", Object("DescriptionPlace", panel).AddComponent<RectTransform>())).GetValue(0);
+                    ("PlaceForDescription", Object("DescriptionPlace", panel).AddComponent<RectTransform>()));
             }).ToArray());
             ((UnityEngine.UI.Button)Get(tutorialView, "skipTutorialButton")).onClick.AddListener(tutorialView.SkipTutorialClick);
             ((UnityEngine.UI.Button)Get(tutorialView, "gameTutorialSkipButton")).onClick.AddListener(tutorialView.GameTutorialSkipClick);
@@ -183,9 +183,9 @@ namespace Player
         {
             var canvas = Set(Add<MapCanvas>("MapCanvas", map.transform), "mapRange", 100f);
             Set(Set(canvas, "canScroll", true), "canZoom", true);
-            Set(map, "sortButtons", ((IconSortButtonType[])Enum.GetValues(typeof(IconSortButtonType))).Select(type => Entries(typeof(MapView), "SortButton",
+            Set(map, "sortButtons", ((IconSortButtonType[])Enum.GetValues(typeof(IconSortButtonType))).Select(type => Nested<MapView>("SortButton",
                 ("Button", Object(type + "Sort", map.transform, typeof(UnityEngine.UI.Image), typeof(UnityEngine.UI.Button)).GetComponent<UnityEngine.UI.Button>()),
-                ("Type", type)).GetValue(0)).ToArray());
+                ("Type", type))).ToArray());
         }
 
         /// <summary>The IAP screen's "watch an ad" item: its button, icons, amount, sand watch and lines.</summary>
@@ -193,25 +193,12 @@ namespace Player
         {
             var item = Object("AdsItem", view.transform);
             var button = Object("AdsButton", item.transform, typeof(UnityEngine.UI.Image), typeof(UnityEngine.UI.Button));
-            Set(view, "adsViewItem", Entries(typeof(IAPView), "AdsViewItem", ("ItemObject", item),
+            Set(view, "adsViewItem", Nested<IAPView>("AdsViewItem", ("ItemObject", item),
                 ("IconImage", Add<UnityEngine.UI.Image>("Icon", item.transform)), ("CurrencyImage", Add<UnityEngine.UI.Image>("Currency", item.transform)),
                 ("CurrencyText", Add<UnityEngine.UI.Text>("Amount", item.transform)), ("Button", button.GetComponent<UnityEngine.UI.Button>()),
-                ("SandWatch", Object("SandWatch", item.transform)), ("LinesAnimation", Object("LinesAnimation", item.transform))).GetValue(0));
+                ("SandWatch", Object("SandWatch", item.transform)), ("LinesAnimation", Object("LinesAnimation", item.transform))));
         }
 
-        /// <summary>Entries of a private serialized struct or class, field values by name.</summary>
-        public static Array Entries(Type owner, string nestedType, params (string Field, object Value)[] fields)
-        {
-            var type = owner.GetNestedType(nestedType, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public);
-            object entry = Activator.CreateInstance(type);
-            foreach (var (field, value) in fields)
-            {
-                entry = Set(entry, field, value);
-            }
-            var entries = Array.CreateInstance(type, 1);
-            entries.SetValue(entry, 0);
-            return entries;
-        }
 
         private static T Manager<T>() where T : Component
         {
@@ -260,7 +247,7 @@ namespace Player
             BuildAdsItem(Object("IAPView", canvas, typeof(IAPView), typeof(IAPUIController)).GetComponent<IAPView>());
             BuildOptions(Add<OptionsUIView>("OptionsUIView", canvas));
             var info = Add<InfoView>("InfoView", canvas);
-            Set(info, "customInfos", Entries(typeof(InfoView), "CustomInfo", ("Text", "Made with Injectro"), ("IsTitle", true)));
+            Set(info, "customInfos", new[] { Nested<InfoView>("CustomInfo", ("Text", "Made with Injectro"), ("IsTitle", true)) });
             BuildMap(Object("MapView", canvas, typeof(MapView), typeof(MapUIController)).GetComponent<MapView>());
             var skills = Object("SkillView", canvas, typeof(SkillView), typeof(SkillUIController)).GetComponent<SkillView>();
             ((GameObject)Get(Get(skills, "skillPanelPrefab"), "buyButton")).AddComponent<UnityEngine.UI.Image>().gameObject.AddComponent<UnityEngine.UI.Button>();

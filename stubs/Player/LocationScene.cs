@@ -4,7 +4,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Brarorix.Top.Common.Map;
 using Brarorix.Top.Global.Light;
 using Brarorix.Top.Global.VFX;
 using Brarorix.Top.Mission.DangerArea;
@@ -25,7 +24,7 @@ namespace Player
             BuildMapIcons();
             var helper = Add<LocationLightsHelper>("LocationLightsHelper");
             var light = Add<Light>("Sun", helper.transform);
-            var entry = Activator.CreateInstance(typeof(LocationLightsHelper).GetNestedType("LocationLight", System.Reflection.BindingFlags.NonPublic));
+            var entry = Nested<LocationLightsHelper>("LocationLight");
             Set(entry, "lightInstance", light);
             var lights = Array.CreateInstance(entry.GetType(), 1);
             lights.SetValue(entry, 0);

@@ -1,77 +1,26 @@
 // Stand-in of the engine's player: the mission scenes' SceneCanvas with the HUD views (see MissionScene.cs).
-using System.Collections.Generic;
 using System.Collections;
 using System.Linq;
-using System.Reflection;
 using System;
-using Brarorix.Injectro.Core;
 using Brarorix.Top.Common.FPSTest;
 using Brarorix.Top.Common.Map;
-using Brarorix.Top.Common.SectorManager;
-using Brarorix.Top.Common.Stats;
 using Brarorix.Top.Global.CanvasManager;
 using Brarorix.Top.Global.MenuUI.Options.Common;
-using Brarorix.Top.Mission.Actor.DefaultActor;
-using Brarorix.Top.Mission.Actor.FreeFallActor;
-using Brarorix.Top.Mission.Actor.RagdollActor;
-using Brarorix.Top.Mission.Actor.SwimmingActor;
-using Brarorix.Top.Mission.Actor;
-using Brarorix.Top.Mission.Aerostat;
 using Brarorix.Top.Mission.AirUI;
-using Brarorix.Top.Mission.Battlefield;
-using Brarorix.Top.Mission.Camera.Behaviour;
-using Brarorix.Top.Mission.Camera;
 using Brarorix.Top.Mission.CarUI;
 using Brarorix.Top.Mission.CommonGameUI.GameMessage;
 using Brarorix.Top.Mission.CommonGameUI.UIBlood;
 using Brarorix.Top.Mission.CommonGameUI.UIYouDied;
 using Brarorix.Top.Mission.CommonGameUI;
-using Brarorix.Top.Mission.DangerArea;
 using Brarorix.Top.Mission.DefaultUI;
 using Brarorix.Top.Mission.Dialog;
-using Brarorix.Top.Mission.District;
-using Brarorix.Top.Mission.Explosion;
 using Brarorix.Top.Mission.FPSMetric;
-using Brarorix.Top.Mission.Fraction;
-using Brarorix.Top.Mission.Inventory;
-using Brarorix.Top.Mission.MeshCombiner;
-using Brarorix.Top.Mission.NPC.NPCShoot;
-using Brarorix.Top.Mission.NPC;
-using Brarorix.Top.Mission.Pathfinding;
-using Brarorix.Top.Mission.Pedestrian;
-using Brarorix.Top.Mission.Pickups;
-using Brarorix.Top.Mission.Player.ExpManager;
 using Brarorix.Top.Mission.Player;
-using Brarorix.Top.Mission.PlayerShoot;
-using Brarorix.Top.Mission.Police;
 using Brarorix.Top.Mission.RewardUI;
-using Brarorix.Top.Mission.RoadSystem;
-using Brarorix.Top.Mission.RuntimeID;
-using Brarorix.Top.Mission.SemiStaticBatching;
-using Brarorix.Top.Mission.SmartCars;
-using Brarorix.Top.Mission.SpecialVehicle;
-using Brarorix.Top.Mission.StreetSignals;
 using Brarorix.Top.Mission.TankUI;
-using Brarorix.Top.Mission.TargetMark;
-using Brarorix.Top.Mission.UniversalDialing.HitReceiver;
-using Brarorix.Top.Mission.UniversalDialing;
-using Brarorix.Top.Mission.Vehicle.Car.Actor.CarPlayerActor;
-using Brarorix.Top.Mission.Vehicle.Car.Actor.GoToCarPlayerActor;
-using Brarorix.Top.Mission.Vehicle.Car.GetOutFromCarPlayerActor;
-using Brarorix.Top.Mission.Vehicle.Helicopter;
-using Brarorix.Top.Mission.Vehicle.Tank.TankPlayerActor;
-using Brarorix.Top.Mission.Vehicle;
-using Brarorix.Top.Mission.WaterManager;
 using Brarorix.Top.Mission.WeaponSelector;
-using Brarorix.Top.Mission;
-using UnityEngine.AI;
 using UnityEngine.UI;
 using UnityEngine;
-using AmbientManager = Brarorix.Top.Mission.Ambient.AmbientManager;
-using PDOManager = Brarorix.Top.Mission.PDOManager.PDOManager;
-using QuestActorSpawn = Brarorix.Top.Mission.QuestManager.QuestSupportElements.QuestActorSpawn;
-using QuestManager = Brarorix.Top.Mission.QuestManager.QuestManager;
-using TrafficManager = Brarorix.Top.Mission.TrafficManager.TrafficManager;
 using static Player.SceneParts;
 
 namespace Player
@@ -103,7 +52,7 @@ namespace Player
             MissionScene.Manager<CommonGameUIController>();
             var defaultUI = MissionScene.Manager<DefaultUIController>();
             Set(defaultUI, "interactButtonSprites", new[] { InteractButtonType.None, InteractButtonType.Car }
-                .Select(type => MissionScene.Nested<DefaultUIController>("InteractSprite", ("InteractButtonType", type), ("Sprite", MissionData.Blank<Sprite>("Interact" + type)))).ToArray());
+                .Select(type => Nested<DefaultUIController>("InteractSprite", ("InteractButtonType", type), ("Sprite", MissionData.Blank<Sprite>("Interact" + type)))).ToArray());
             MissionScene.Manager<CarUIController>();
             MissionScene.Manager<TankUIController>();
             MissionScene.Manager<AirUIController>();
@@ -118,9 +67,9 @@ namespace Player
 
         private static IList Panels(Type view, string entry, Transform place)
         {
-            var type = view.GetNestedType(entry, BindingFlags.Public | BindingFlags.NonPublic);
-            return MissionScene.TypedList(type, new[] { UIVehicleControlType.Joystick, UIVehicleControlType.Buttons }
-                .Select(control => MissionScene.Entry(type, ("controllType", control), ("panel", Object(control + "Panel", place)))));
+            var type = NestedType(view, entry);
+            return TypedList(type, new[] { UIVehicleControlType.Joystick, UIVehicleControlType.Buttons }
+                .Select(control => Entry(type, ("controllType", control), ("panel", Object(control + "Panel", place)))));
         }
 
         /// <summary>The game view: a weapon selector of five 100-wide images spaced 20, the mark, blood,
@@ -152,8 +101,8 @@ namespace Player
             Set(message.GetComponent<InGameMessage>(), "messageCanvas", message.GetComponent<CanvasGroup>());
             Set(message.GetComponent<InGameMessage>(), "messageRoot", message.GetComponent<RectTransform>());
             Set(view, "inGameMessagePrefab", message);
-            Set(view, "messagePresets", MissionScene.TypedList(typeof(CommonGameView).GetNestedType("MessagePreset", BindingFlags.NonPublic),
-                ((MessageType[])Enum.GetValues(typeof(MessageType))).Select(type => Entry(typeof(CommonGameView), "MessagePreset", ("PresetType", type), ("PresetColor", type == MessageType.Experience ? Color.yellow : Color.white)))));
+            Set(view, "messagePresets", TypedList(NestedType(typeof(CommonGameView), "MessagePreset"),
+                ((MessageType[])Enum.GetValues(typeof(MessageType))).Select(type => Nested<CommonGameView>("MessagePreset", ("PresetType", type), ("PresetColor", type == MessageType.Experience ? Color.yellow : Color.white)))));
             Set(view, "maxMessageCount", 3);
             Set(view, "startedShowTime", 0.5f);
             Set(view, "messageLifeTime", 2f);
@@ -191,7 +140,7 @@ namespace Player
             var view = Add<DefaultView>("DefaultView", canvas);
             var place = view.transform;
             Set(view, "rightControllPanels", ((RightControllPanelType[])Enum.GetValues(typeof(RightControllPanelType))).Select(type =>
-                Entry(typeof(DefaultView), "RightControll", ("Type", type), ("Panel", Object(type + "Panel", place)), ("SprintStatus", type == RightControllPanelType.Walking)))
+                Nested<DefaultView>("RightControll", ("Type", type), ("Panel", Object(type + "Panel", place)), ("SprintStatus", type == RightControllPanelType.Walking)))
                 .ToArray());
             Set(view, "hitMark", Object("HitMark", place, typeof(RectTransform), typeof(CanvasGroup)).GetComponent<CanvasGroup>());
             var crosshair = (GameObject)Get(view, "crosshair");
@@ -203,9 +152,5 @@ namespace Player
             }).ToArray());
         }
 
-        private static object Entry(Type owner, string nested, params (string Field, object Value)[] fields)
-        {
-            return MissionScene.Entry(owner.GetNestedType(nested, BindingFlags.Public | BindingFlags.NonPublic), fields);
-        }
     }
 }

@@ -3,78 +3,33 @@
 // player's presenters under the PlayerManager, the camera's behaviours under the CameraManager; the
 // SceneCanvas root holds the HUD views, built active (each view hides itself until opened).
 using System.Collections.Generic;
-using System.Collections;
 using System.Linq;
 using System.Reflection;
 using System;
 using Brarorix.Injectro.Core;
-using Brarorix.Top.Common.FPSTest;
-using Brarorix.Top.Common.Map;
 using Brarorix.Top.Common.SectorManager;
 using Brarorix.Top.Common.Stats;
-using Brarorix.Top.Global.CanvasManager;
-using Brarorix.Top.Global.MenuUI.Options.Common;
 using Brarorix.Top.Mission.Actor.DefaultActor;
 using Brarorix.Top.Mission.Actor.FreeFallActor;
 using Brarorix.Top.Mission.Actor.RagdollActor;
 using Brarorix.Top.Mission.Actor.SwimmingActor;
 using Brarorix.Top.Mission.Actor;
-using Brarorix.Top.Mission.Aerostat;
-using Brarorix.Top.Mission.AirUI;
-using Brarorix.Top.Mission.Battlefield;
 using Brarorix.Top.Mission.Camera.Behaviour;
 using Brarorix.Top.Mission.Camera;
-using Brarorix.Top.Mission.CarUI;
-using Brarorix.Top.Mission.CommonGameUI.GameMessage;
-using Brarorix.Top.Mission.CommonGameUI.UIBlood;
-using Brarorix.Top.Mission.CommonGameUI.UIYouDied;
-using Brarorix.Top.Mission.CommonGameUI;
-using Brarorix.Top.Mission.DangerArea;
-using Brarorix.Top.Mission.DefaultUI;
-using Brarorix.Top.Mission.Dialog;
-using Brarorix.Top.Mission.District;
 using Brarorix.Top.Mission.Explosion;
-using Brarorix.Top.Mission.FPSMetric;
-using Brarorix.Top.Mission.Fraction;
 using Brarorix.Top.Mission.Inventory;
-using Brarorix.Top.Mission.MeshCombiner;
-using Brarorix.Top.Mission.NPC.NPCShoot;
 using Brarorix.Top.Mission.NPC;
-using Brarorix.Top.Mission.Pathfinding;
-using Brarorix.Top.Mission.Pedestrian;
 using Brarorix.Top.Mission.Pickups;
 using Brarorix.Top.Mission.Player.ExpManager;
 using Brarorix.Top.Mission.Player;
 using Brarorix.Top.Mission.PlayerShoot;
-using Brarorix.Top.Mission.Police;
-using Brarorix.Top.Mission.RewardUI;
-using Brarorix.Top.Mission.RoadSystem;
 using Brarorix.Top.Mission.RuntimeID;
-using Brarorix.Top.Mission.SemiStaticBatching;
-using Brarorix.Top.Mission.SmartCars;
-using Brarorix.Top.Mission.SpecialVehicle;
-using Brarorix.Top.Mission.StreetSignals;
-using Brarorix.Top.Mission.TankUI;
 using Brarorix.Top.Mission.TargetMark;
 using Brarorix.Top.Mission.UniversalDialing.HitReceiver;
 using Brarorix.Top.Mission.UniversalDialing;
-using Brarorix.Top.Mission.Vehicle.Car.Actor.CarPlayerActor;
-using Brarorix.Top.Mission.Vehicle.Car.Actor.GoToCarPlayerActor;
-using Brarorix.Top.Mission.Vehicle.Car.GetOutFromCarPlayerActor;
-using Brarorix.Top.Mission.Vehicle.Helicopter;
-using Brarorix.Top.Mission.Vehicle.Tank.TankPlayerActor;
-using Brarorix.Top.Mission.Vehicle;
 using Brarorix.Top.Mission.WaterManager;
-using Brarorix.Top.Mission.WeaponSelector;
-using Brarorix.Top.Mission;
 using UnityEngine.AI;
-using UnityEngine.UI;
 using UnityEngine;
-using AmbientManager = Brarorix.Top.Mission.Ambient.AmbientManager;
-using PDOManager = Brarorix.Top.Mission.PDOManager.PDOManager;
-using QuestActorSpawn = Brarorix.Top.Mission.QuestManager.QuestSupportElements.QuestActorSpawn;
-using QuestManager = Brarorix.Top.Mission.QuestManager.QuestManager;
-using TrafficManager = Brarorix.Top.Mission.TrafficManager.TrafficManager;
 using static Player.SceneParts;
 
 namespace Player
@@ -168,11 +123,6 @@ namespace Player
             return Nested<PlayerManager>("DamageReducer", ("Stat", stat), ("DamageTypes", types));
         }
 
-        /// <summary>An entry of a class or struct nested in TOwner (often private), fields by name.</summary>
-        public static object Nested<TOwner>(string nested, params (string Field, object Value)[] fields)
-        {
-            return Entry(typeof(TOwner).GetNestedType(nested, BindingFlags.Public | BindingFlags.NonPublic), fields);
-        }
 
         /// <summary>The CameraManager with the main camera, the low-city camera and its behaviours
         /// (third person first: the default mode), the camera's dummy and its underwater overlay.</summary>
@@ -230,8 +180,7 @@ namespace Player
         /// <summary>A behaviour's named configs: extra distance each.</summary>
         private static Array Configs(Type behaviour, params (string Name, float Distance)[] configs)
         {
-            var type = behaviour.GetNestedType("Config", BindingFlags.Public | BindingFlags.NonPublic)
-                ?? behaviour.BaseType.GetNestedType("Config", BindingFlags.Public | BindingFlags.NonPublic);
+            var type = NestedType(behaviour, "Config") ?? NestedType(behaviour.BaseType, "Config");
             var array = Array.CreateInstance(type, configs.Length);
             for (int i = 0; i < configs.Length; i++)
             {
@@ -319,31 +268,7 @@ namespace Player
             return component;
         }
 
-        /// <summary>An entry of a serialized class or struct, fields by name.</summary>
-        public static object Entry(Type type, params (string Field, object Value)[] fields)
-        {
-            object entry = Activator.CreateInstance(type, true);
-            foreach (var (field, value) in fields)
-            {
-                entry = Set(entry, field, value);
-            }
-            return entry;
-        }
 
-        public static T Entry<T>(params (string Field, object Value)[] fields)
-        {
-            return (T)Entry(typeof(T), fields);
-        }
 
-        /// <summary>A list of the element type, as a List field of a scene asset holds it.</summary>
-        public static IList TypedList(Type element, IEnumerable<object> items)
-        {
-            var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(element));
-            foreach (var item in items)
-            {
-                list.Add(item);
-            }
-            return list;
-        }
     }
 }

@@ -56,7 +56,7 @@ namespace Player
             return Once("NPCs", () => Database<NPCDatabase, NPCInfo>(
                 NPC("NPC/SimpleMan1", FractionType.Civilian, NPCBehaviourType.Running, 1, "NPCWeapon/Fist"),
                 NPC("NPC/BlackGangster1", FractionType.Gangster, NPCBehaviourType.ChaseAndAttackClosestEnemy, 5, "NPCWeapon/Glock",
-                    ("dropList", new[] { MissionScene.Entry<NPCInfo.DropPickup>(("pickupName", "Pickup/Money"), ("count", 20)) })),
+                    ("dropList", new[] { Entry<NPCInfo.DropPickup>(("pickupName", "Pickup/Money"), ("count", 20)) })),
                 NPC("NPC/Police1Weak", FractionType.Police, NPCBehaviourType.ChaseAndAttackClosestEnemy, 3, "NPCWeapon/Glock"),
                 NPC("NPC/Police1Normal", FractionType.Police, NPCBehaviourType.ChaseAndAttackClosestEnemy, 3, "NPCWeapon/Glock", ("maxHealth", 150f))));
         }

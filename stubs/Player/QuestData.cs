@@ -221,7 +221,7 @@ namespace Player
             {
                 var task = Task<SpawnQuestNPCTask>()(quest);
                 var entry = typeof(SpawnQuestNPCTask).Assembly.GetType("Brarorix.Top.Mission.QuestManager.Tasks.QwestNPCSpawn");
-                Set(task, "spawnsNPC", MissionScene.TypedList(entry, places.Select(place => MissionScene.Entry(entry, ("NPCName", Gangster),
+                Set(task, "spawnsNPC", TypedList(entry, places.Select(place => Entry(entry, ("NPCName", Gangster),
                     ("SpawnPosition", Point(place)(task.transform)), ("BehaviourType", NPCBehaviourType.ChaseAndAttackPlayer)))));
                 return task;
             };

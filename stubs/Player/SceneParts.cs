@@ -5,7 +5,6 @@
 // by name.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using Brarorix.Injectro.Core;
 using UnityEngine;
@@ -71,6 +70,50 @@ namespace Player
         public static object Get(object target, string field)
         {
             return FindField(target.GetType(), field).GetValue(target);
+        }
+
+        /// <summary>A nested type of owner, public or not.</summary>
+        public static Type NestedType(Type owner, string name)
+        {
+            return owner.GetNestedType(name, BindingFlags.Public | BindingFlags.NonPublic);
+        }
+
+        /// <summary>An entry of a serialized struct or class, its fields set by name.</summary>
+        public static object Entry(Type type, params (string Field, object Value)[] fields)
+        {
+            object entry = Activator.CreateInstance(type, true);
+            foreach (var (field, value) in fields)
+            {
+                entry = Set(entry, field, value);
+            }
+            return entry;
+        }
+
+        public static T Entry<T>(params (string Field, object Value)[] fields)
+        {
+            return (T)Entry(typeof(T), fields);
+        }
+
+        /// <summary>An entry of a type nested in owner.</summary>
+        public static object Nested(Type owner, string nested, params (string Field, object Value)[] fields)
+        {
+            return Entry(NestedType(owner, nested), fields);
+        }
+
+        public static object Nested<TOwner>(string nested, params (string Field, object Value)[] fields)
+        {
+            return Nested(typeof(TOwner), nested, fields);
+        }
+
+        /// <summary>A list of the element type, as a List field of a scene asset holds it.</summary>
+        public static System.Collections.IList TypedList(Type element, IEnumerable<object> items)
+        {
+            var list = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(element));
+            foreach (var item in items)
+            {
+                list.Add(item);
+            }
+            return list;
         }
 
         /// <summary>Gives every null object field the object the scene asset would reference.</summary>

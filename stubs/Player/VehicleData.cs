@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using Brarorix.Top.Mission.Player;
 using Brarorix.Top.Mission.PlayerShoot;
-using Brarorix.Top.Mission.SmartCars;
 using Brarorix.Top.Mission.SmartCars.Behaviour;
 using Brarorix.Top.Mission.SmartCars.Behaviour.Actions;
 using Brarorix.Top.Mission.SmartCars.Behaviour.Decisions;
@@ -392,9 +391,9 @@ namespace Player
             return Once("Behaviours", () =>
             {
                 var entries = Array.CreateInstance(entryType, 3);
-                entries.SetValue(MissionScene.Entry(entryType, ("Type", CarBehaviourType.Police), ("Graph", PoliceGraph())), 0);
-                entries.SetValue(MissionScene.Entry(entryType, ("Type", CarBehaviourType.QuestChaseCar), ("Graph", ChaseGraph())), 1);
-                entries.SetValue(MissionScene.Entry(entryType, ("Type", CarBehaviourType.CowardCar), ("Graph", CowardGraph())), 2);
+                entries.SetValue(Entry(entryType, ("Type", CarBehaviourType.Police), ("Graph", PoliceGraph())), 0);
+                entries.SetValue(Entry(entryType, ("Type", CarBehaviourType.QuestChaseCar), ("Graph", ChaseGraph())), 1);
+                entries.SetValue(Entry(entryType, ("Type", CarBehaviourType.CowardCar), ("Graph", CowardGraph())), 2);
                 return entries;
             });
         }

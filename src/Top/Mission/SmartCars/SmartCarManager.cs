@@ -254,7 +254,7 @@ namespace Brarorix.Top.Mission.SmartCars
                 return;
             }
 
-            int sitIndex = GetHitPassengerIndex(car, hitPos, hitDir);
+            int sitIndex = GetHitPassengerIndex(car.Presenter.GetVehicleDoors(), car.NPCSits, car.Status.NpcStatus, hitPos, hitDir);
             if (sitIndex >= 0)
             {
                 EmitHitParticle(damageType, "Hit/Blood", hitPos, hitDir);
@@ -685,15 +685,14 @@ namespace Brarorix.Top.Mission.SmartCars
 
         /// <summary>
         /// The seat of the first living passenger whose damage cylinder the hit ray passes
-        /// through, or -1.
+        /// through, or -1. Traffic cars share it.
         /// </summary>
-        private int GetHitPassengerIndex(CarContainer car, Vector3 hitPos, Vector3 hitDir)
+        public static int GetHitPassengerIndex(VehicleDoor[] doors, SitNPC[] sits, NPCStatus[] npcs, Vector3 hitPos, Vector3 hitDir)
         {
-            VehicleDoor[] doors = car.Presenter.GetVehicleDoors();
-            for (int i = 0; i < car.NPCSits.Length && i < doors.Length; i++)
+            for (int i = 0; i < sits.Length && i < doors.Length; i++)
             {
-                NPCStatus npc = car.Status.NpcStatus[i];
-                if (car.NPCSits[i] == null || npc == null || npc.IsDead)
+                NPCStatus npc = npcs[i];
+                if (sits[i] == null || npc == null || npc.IsDead)
                 {
                     continue;
                 }

@@ -309,7 +309,7 @@ namespace Brarorix.Top.Mission.TrafficManager
 
             MakePhysics(car);
 
-            int sitIndex = GetHitPassengerIndex(car, hitPos, hitDir);
+            int sitIndex = SmartCarManager.GetHitPassengerIndex(car.Presenter.GetVehicleDoors(), car.NPCSits, car.Status.NpcStatus, hitPos, hitDir);
             if (sitIndex >= 0)
             {
                 EmitHitParticle(damageType, "Hit/Blood", hitPos, hitDir);
@@ -1237,78 +1237,6 @@ namespace Brarorix.Top.Mission.TrafficManager
             {
                 DropCrewToRagdoll(car);
             }
-        }
-
-        /// <summary>
-        /// The seat of the first living crew member whose damage cylinder the hit ray passes
-        /// through, or -1.
-        /// </summary>
-        private int GetHitPassengerIndex(TrafficCar car, Vector3 hitPos, Vector3 hitDir)
-        {
-            VehicleDoor[] doors = car.Presenter.GetVehicleDoors();
-            for (int i = 0; i < car.NPCSits.Length && i < doors.Length; i++)
-            {
-                NPCStatus npc = car.Status.NpcStatus[i];
-                if (car.NPCSits[i] == null || npc == null || npc.IsDead)
-                {
-                    continue;
-                }
-
-                Transform check = doors[i].GetDamageCheckSitPosition();
-                if (check == null)
-                {
-                    check = doors[i].GetSitPosition();
-                }
-
-                if (RayCrossesCylinder(hitPos, hitDir, check.position, check.up,
-                    doors[i].GetDamageCheckCylinderRadius(), doors[i].GetDamageCheckCylinderHeight()))
-                {
-                    return i;
-                }
-            }
-
-            return -1;
-        }
-
-        /// <summary>
-        /// Whether the ray comes within radius of the cylinder's axis segment (height centred on
-        /// the centre point).
-        /// </summary>
-        private static bool RayCrossesCylinder(Vector3 origin, Vector3 direction, Vector3 center, Vector3 axis,
-            float radius, float height)
-        {
-            Vector3 rayDir = direction.normalized;
-            if (rayDir == Vector3.zero)
-            {
-                return false;
-            }
-
-            Vector3 segmentStart = center - axis.normalized * (height * 0.5f);
-            Vector3 segment = axis.normalized * height;
-            Vector3 r = origin - segmentStart;
-            float b = Vector3.Dot(rayDir, segment);
-            float c = Vector3.Dot(rayDir, r);
-            float e = Vector3.Dot(segment, segment);
-            float f = Vector3.Dot(segment, r);
-
-            float s;
-            float t;
-            if (e <= Mathf.Epsilon)
-            {
-                t = 0;
-                s = Mathf.Max(0, -c);
-            }
-            else
-            {
-                float denominator = e - b * b;
-                s = denominator > Mathf.Epsilon ? Mathf.Max(0, (b * f - c * e) / denominator) : 0;
-                t = Mathf.Clamp01((b * s + f) / e);
-                s = Mathf.Max(0, b * t - c);
-            }
-
-            Vector3 closestOnRay = origin + rayDir * s;
-            Vector3 closestOnAxis = segmentStart + segment * t;
-            return Vector3.Distance(closestOnRay, closestOnAxis) <= radius;
         }
 
         private void EmitHitParticle(DamageType damageType, string effect, Vector3 hitPos, Vector3 hitDir)
