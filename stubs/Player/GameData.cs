@@ -234,13 +234,6 @@ namespace Player
             return info;
         }
 
-        private static T Blank<T>(string name) where T : UnityEngine.Object
-        {
-            var blank = (T)Activator.CreateInstance(typeof(T), true);
-            blank.name = name;
-            return blank;
-        }
-
         private static CurrencyInfo Currency(string name)
         {
             return Info<CurrencyInfo>(name, "currencyName", ("titleKey", name), ("icon", Blank<Sprite>(name)));

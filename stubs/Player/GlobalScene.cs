@@ -115,7 +115,7 @@ namespace Player
                 Set(icon, "parametrs", new[] { Nested<MapIcon>("IconStateParametrs", ("State", MapIconState.Flat), ("LocalEulerAngels", new Vector3(90f, 0f, 0f))) });
             }
             // The map's own camera, orthographic, draws into the texture the map canvases show.
-            Set(map, "renderTexture", MissionData.Blank<RenderTexture>("MapRenderTexture"));
+            Set(map, "renderTexture", Blank<RenderTexture>("MapRenderTexture"));
             var mapCamera = (Camera)Get(map, "mapCameraPrefab");
             mapCamera.gameObject.SetActive(true);
             mapCamera.orthographic = true;
@@ -198,7 +198,6 @@ namespace Player
                 ("CurrencyText", Add<UnityEngine.UI.Text>("Amount", item.transform)), ("Button", button.GetComponent<UnityEngine.UI.Button>()),
                 ("SandWatch", Object("SandWatch", item.transform)), ("LinesAnimation", Object("LinesAnimation", item.transform))));
         }
-
 
         private static T Manager<T>() where T : Component
         {

@@ -59,18 +59,6 @@ namespace Player
         /// <summary>The material the player's skinned parts and the clothes share.</summary>
         public static Material SkinMaterial => Once("SkinMaterial", () => new Material((Shader)null) { name = "PlayerSkin" });
 
-        private static readonly Dictionary<string, object> built = new Dictionary<string, object>();
-
-        private static T Once<T>(string key, Func<T> build)
-        {
-            if (!built.TryGetValue(key, out var value) || (value is UnityEngine.Object asset && asset == null))
-            {
-                value = build();
-                built[key] = value;
-            }
-            return (T)value;
-        }
-
         /// <summary>The player's model of the type: a capsule on its root routed to the presenter, the
         /// humanoid bones, a weapon placeholder in the right hand, a renderer per clothes slot; the
         /// ragdoll model has a body on each of its main bones.</summary>
@@ -390,11 +378,5 @@ namespace Player
         /// <summary>The sounds the location's ambience plays.</summary>
         public static readonly string[] AmbientSounds = { "Ambient/City", "Ambient/Beach", "Ambient/CityPark1" };
 
-        public static T Blank<T>(string name) where T : UnityEngine.Object
-        {
-            var blank = (T)Activator.CreateInstance(typeof(T), true);
-            blank.name = name;
-            return blank;
-        }
     }
 }

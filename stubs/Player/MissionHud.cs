@@ -52,7 +52,7 @@ namespace Player
             MissionScene.Manager<CommonGameUIController>();
             var defaultUI = MissionScene.Manager<DefaultUIController>();
             Set(defaultUI, "interactButtonSprites", new[] { InteractButtonType.None, InteractButtonType.Car }
-                .Select(type => Nested<DefaultUIController>("InteractSprite", ("InteractButtonType", type), ("Sprite", MissionData.Blank<Sprite>("Interact" + type)))).ToArray());
+                .Select(type => Nested<DefaultUIController>("InteractSprite", ("InteractButtonType", type), ("Sprite", Blank<Sprite>("Interact" + type)))).ToArray());
             MissionScene.Manager<CarUIController>();
             MissionScene.Manager<TankUIController>();
             MissionScene.Manager<AirUIController>();

@@ -75,7 +75,7 @@ namespace Player
                 Stamina(StaminaActionType.Sprint, 0.2f), Stamina(StaminaActionType.Jump, 10f),
                 Stamina(StaminaActionType.Swimming, 0.1f), Stamina(StaminaActionType.FastSwimming, 0.3f)
             });
-            Set(player, "animatorAvatar", MissionData.Blank<Avatar>("PlayerAvatar"));
+            Set(player, "animatorAvatar", Blank<Avatar>("PlayerAvatar"));
             Set(player, "damageReducers", new[]
             {
                 Reducer(StatTypes.BulletsDefence, DamageType.Bullet), Reducer(StatTypes.MeleeDefence, DamageType.Blunt, DamageType.Slice),
@@ -122,7 +122,6 @@ namespace Player
         {
             return Nested<PlayerManager>("DamageReducer", ("Stat", stat), ("DamageTypes", types));
         }
-
 
         /// <summary>The CameraManager with the main camera, the low-city camera and its behaviours
         /// (third person first: the default mode), the camera's dummy and its underwater overlay.</summary>
@@ -229,9 +228,6 @@ namespace Player
             Manager<RuntimeGeneratorID>();
         }
 
-
-
-
         private static void Usable(object usable, string percentField, string item)
         {
             Set(usable, percentField, 0.5f);
@@ -267,8 +263,6 @@ namespace Player
             Fill(component);
             return component;
         }
-
-
 
     }
 }

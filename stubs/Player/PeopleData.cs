@@ -32,18 +32,6 @@ namespace Player
         /// <summary>The location whose districts are listed.</summary>
         public const string Location = "SkyscraperCity";
 
-        private static readonly Dictionary<string, object> built = new Dictionary<string, object>();
-
-        private static T Once<T>(string key, Func<T> build)
-        {
-            if (!built.TryGetValue(key, out var value) || (value is UnityEngine.Object asset && asset == null))
-            {
-                value = build();
-                built[key] = value;
-            }
-            return (T)value;
-        }
-
         /// <summary>The catalogues Global's DatabaseManager lists for the people.</summary>
         public static IEnumerable<ScriptableObject> Databases()
         {
@@ -68,7 +56,7 @@ namespace Player
             Set(info, "npcName", name);
             Set(info, "modelPrefab", Model(false));
             Set(info, "ragdollPrefab", Model(true));
-            Set(info, "animatorAvatar", MissionData.Blank<Avatar>("NPCAvatar"));
+            Set(info, "animatorAvatar", Blank<Avatar>("NPCAvatar"));
             Set(info, "fraction", fraction);
             Set(info, "npcShootOffset", new Vector3(0f, 1.2f, 0f));
             // The walker's obstacle box: ahead of its capsule, above the ground.
@@ -149,8 +137,8 @@ namespace Player
             {
                 var fist = NPCWeapon<NPCMeleeWeaponInfo>("NPCWeapon/Fist", WeaponType.Melee, 5f, DamageType.Blunt);
                 var punch = Asset<MeleeFightMoveInfo>("Punch");
-                Set(punch, "hitAnimation", MissionData.Blank<AnimationClip>("Punch"));
-                Set(punch, "idleAnimation", MissionData.Blank<AnimationClip>("IdleFist"));
+                Set(punch, "hitAnimation", Blank<AnimationClip>("Punch"));
+                Set(punch, "idleAnimation", Blank<AnimationClip>("IdleFist"));
                 Set(punch, "moveTimeInterval", new MinMaxPair(0.5f, 1f));
                 Set(punch, "attackBone", HumanBodyBones.RightHand);
                 Set(fist, "meleeFightMoveInfos", new[] { punch });
@@ -203,8 +191,8 @@ namespace Player
                 {
                     var set = Asset<PedestrianAnimationSetInfo>(name);
                     Set(set, "animSetName", name);
-                    Set(set, "idleClip", MissionData.Blank<AnimationClip>(name + "Idle"));
-                    Set(set, "walkClip", MissionData.Blank<AnimationClip>(name + "Walk"));
+                    Set(set, "idleClip", Blank<AnimationClip>(name + "Idle"));
+                    Set(set, "walkClip", Blank<AnimationClip>(name + "Walk"));
                     return set;
                 }).ToArray()));
         }

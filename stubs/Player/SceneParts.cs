@@ -72,6 +72,32 @@ namespace Player
             return FindField(target.GetType(), field).GetValue(target);
         }
 
+        /// <summary>A blank asset (art is blank) with its name.</summary>
+        public static T Blank<T>(string name) where T : UnityEngine.Object
+        {
+            return (T)Blank(typeof(T), name);
+        }
+
+        private static UnityEngine.Object Blank(Type type, string name)
+        {
+            var blank = (UnityEngine.Object)Activator.CreateInstance(type, true);
+            blank.name = name;
+            return blank;
+        }
+
+        private static readonly Dictionary<string, object> built = new Dictionary<string, object>();
+
+        /// <summary>An asset that several scenes share, built once by key (again once destroyed).</summary>
+        public static T Once<T>(string key, Func<T> build)
+        {
+            if (!built.TryGetValue(key, out var value) || (value is UnityEngine.Object asset && asset == null))
+            {
+                value = build();
+                built[key] = value;
+            }
+            return (T)value;
+        }
+
         /// <summary>A nested type of owner, public or not.</summary>
         public static Type NestedType(Type owner, string name)
         {
@@ -170,9 +196,7 @@ namespace Player
             bool prefab = name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
             if (type == typeof(Sprite) || type == typeof(AudioClip) || type == typeof(Texture2D) || type == typeof(Material) || type == typeof(Font))
             {
-                var blank = (UnityEngine.Object)Activator.CreateInstance(type, true);
-                blank.name = name;
-                return blank;
+                return Blank(type, name);
             }
 
             if (type == typeof(GameObject))

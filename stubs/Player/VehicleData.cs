@@ -31,18 +31,6 @@ namespace Player
         /// <summary>A car's body: 2 wide, 1.5 high, 4.5 long, its pivot under its middle.</summary>
         public static readonly Vector3 CarSize = new Vector3(2f, 1.5f, 4.5f);
 
-        private static readonly Dictionary<string, object> built = new Dictionary<string, object>();
-
-        private static T Once<T>(string key, Func<T> build)
-        {
-            if (!built.TryGetValue(key, out var value) || (value is UnityEngine.Object asset && asset == null))
-            {
-                value = build();
-                built[key] = value;
-            }
-            return (T)value;
-        }
-
         /// <summary>The vehicles: a civilian and a police car, a tank and a helicopter.</summary>
         public static VehicleDatabase Vehicles()
         {
