@@ -148,14 +148,7 @@ namespace Brarorix.Top.Mission.Police
         /// </summary>
         public bool NeedSpawnPoliceCar(out CarForSpawn carForSpawn)
         {
-            if (policeCarRequests.Count > 0)
-            {
-                carForSpawn = policeCarRequests.Dequeue();
-                return true;
-            }
-
-            carForSpawn = null;
-            return false;
+            return policeCarRequests.TryDequeue(out carForSpawn);
         }
 
         /// <summary>
@@ -163,14 +156,7 @@ namespace Brarorix.Top.Mission.Police
         /// </summary>
         public bool NeedSpawnPolicePedestrian(out string pedestrianId)
         {
-            if (policePedestrianRequests.Count > 0)
-            {
-                pedestrianId = policePedestrianRequests.Dequeue();
-                return true;
-            }
-
-            pedestrianId = null;
-            return false;
+            return policePedestrianRequests.TryDequeue(out pedestrianId);
         }
 
         public void AddListener<TA>(Action<PoliceEventParametrs> action,
