@@ -53,7 +53,10 @@ using Brarorix.Top.Mission.SkillUIPanel;
 using Brarorix.Top.Mission.Tutorial;
 using Brarorix.Top.Mission.VehicleControl;
 using Brarorix.Top.UI.IAP;
+using UnityEditor.Events;
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using static Player.SceneParts;
 
 namespace Player
@@ -135,31 +138,36 @@ namespace Player
                     ("PointerImage", Object("PointerImage", panel, typeof(RectTransform), typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>()),
                     ("PlaceForDescription", Object("DescriptionPlace", panel).AddComponent<RectTransform>()));
             }).ToArray());
-            ((UnityEngine.UI.Button)Get(tutorialView, "skipTutorialButton")).onClick.AddListener(tutorialView.SkipTutorialClick);
-            ((UnityEngine.UI.Button)Get(tutorialView, "gameTutorialSkipButton")).onClick.AddListener(tutorialView.GameTutorialSkipClick);
+            UnityEventTools.AddVoidPersistentListener(((UnityEngine.UI.Button)Get(tutorialView, "skipTutorialButton")).onClick, tutorialView.SkipTutorialClick);
+            UnityEventTools.AddVoidPersistentListener(((UnityEngine.UI.Button)Get(tutorialView, "gameTutorialSkipButton")).onClick, tutorialView.GameTutorialSkipClick);
             Set(Set(Add<LightInstance>("MenuLight", lights.transform), "lightType", LightType.Menu), "contextType", EventContextType.Global);
 
             BuildCanvas();
         }
 
-        /// <summary>A button under the view for each handler it names, sounding a click.</summary>
-        private static void Buttons(Component view, params string[] handlers)
-        {
-            foreach (var handler in handlers)
-            {
-                var method = view.GetType().GetMethod(handler);
-                var button = Object(handler, view.transform, typeof(UnityEngine.UI.Image), typeof(UnityEngine.UI.Button), typeof(ButtonClickSound));
-                Set(button.GetComponent<ButtonClickSound>(), "sound", SoundType.ButtonClick);
-                button.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(() => method.Invoke(view, null));
-            }
-        }
-
-        /// <summary>The options screen: two car and two tank control layouts, a tab for each kind.</summary>
+        /// <summary>The options screen: two car and two tank control layouts, a tab for each kind; each
+        /// control joined to its handler, with +/- buttons beside each slider.</summary>
         private static void BuildOptions(OptionsUIView options)
         {
             var place = options.transform;
             Set(options, "selectables", new[] { "soundVolume", "musicVolume", "radioVolume", "voicesVolume", "effectsVolume" }
                 .Select(slider => (UnityEngine.UI.Selectable)Get(options, slider)).ToArray());
+            // The saved default, so that the range set on open does not clamp the value and save it.
+            ((UnityEngine.UI.Slider)Get(options, "cameraSensitivity")).value = 1f;
+            foreach (var (name, handler) in new (string, UnityAction)[] { ("soundVolume", options.SetSoundVolumeValue), ("musicVolume", options.SetMusicVolumeValue),
+                ("radioVolume", options.SetRadioVolumeValue), ("voicesVolume", options.SetVoicesVolumeValue), ("effectsVolume", options.SetEffectsVolumeValue),
+                ("cameraSensitivity", options.SetCameraSensitivity), ("controlSensitivity", options.SetControlSensitivity) })
+            {
+                var slider = (UnityEngine.UI.Slider)Get(options, name);
+                UnityEventTools.AddVoidPersistentListener(slider.onValueChanged, handler);
+                UnityEventTools.AddObjectPersistentListener(Button("Increase", slider.transform).onClick, options.IncreaseSliderValue, slider);
+                UnityEventTools.AddObjectPersistentListener(Button("Decrease", slider.transform).onClick, options.DecreaseSliderValue, slider);
+            }
+            var autoUse = (UnityEngine.UI.Slider)Get(options, "autoUseConsumables");
+            UnityEventTools.AddObjectPersistentListener(autoUse.onValueChanged, options.SetAutoUseConsumablesEnabled, autoUse);
+            UnityEventTools.AddPersistentListener(((UnityEngine.UI.Slider)Get(options, "aimAssistSlider")).onValueChanged, options.ToggleUseAutoAim);
+            UnityEventTools.AddVoidPersistentListener(((UnityEngine.UI.Dropdown)Get(options, "languageDropdown")).onValueChanged, options.SetLanguage);
+            Buttons(options, "EnableSound", "CarTabClicked", "TankTabClicked");
             Set(options, "pointPrefab", Prefab("Point", typeof(UnityEngine.UI.Image)));
             Set(options, "tabs", new[] { "Game", "Sound", "Controls" }.Select(name =>
             {
@@ -178,9 +186,13 @@ namespace Player
                 }).ToArray());
         }
 
-        /// <summary>The world map screen: its map canvas and a sort button for each kind of mark.</summary>
+        /// <summary>The world map screen: its map canvas, a sort button for each kind of mark, a tap on the
+        /// map and the info panels' buttons.</summary>
         private static void BuildMap(MapView map)
         {
+            Trigger(((RectTransform)Get(map, "mapRectTransform")).gameObject, (EventTriggerType.PointerClick, map.OnMapPointerClick));
+            Buttons(map, "CloseInfoPanelButtonClick", "StartMissionButonClick", "BuyPropertyButtonClick", "WatchAdsButtonClick");
+            UnityEventTools.AddVoidPersistentListener(((UnityEngine.UI.Button)Get(Get(map, "propertyCollectMapInfoPanel"), "collectButton")).onClick, map.CollectPropertyButtonClick);
             var canvas = Set(Add<MapCanvas>("MapCanvas", map.transform), "mapRange", 100f);
             Set(Set(canvas, "canScroll", true), "canZoom", true);
             Set(map, "sortButtons", ((IconSortButtonType[])Enum.GetValues(typeof(IconSortButtonType))).Select(type => Nested<MapView>("SortButton",
@@ -197,6 +209,7 @@ namespace Player
                 ("IconImage", Add<UnityEngine.UI.Image>("Icon", item.transform)), ("CurrencyImage", Add<UnityEngine.UI.Image>("Currency", item.transform)),
                 ("CurrencyText", Add<UnityEngine.UI.Text>("Amount", item.transform)), ("Button", button.GetComponent<UnityEngine.UI.Button>()),
                 ("SandWatch", Object("SandWatch", item.transform)), ("LinesAnimation", Object("LinesAnimation", item.transform))));
+            UnityEventTools.AddVoidPersistentListener(button.GetComponent<UnityEngine.UI.Button>().onClick, view.ADSItemClick);
         }
 
         private static T Manager<T>() where T : Component
@@ -213,7 +226,7 @@ namespace Player
             Set(loading, "hintPanels", new[] { Object("HintPanel", loading.transform) });
 
             var toolbar = Add<MenuToolbarView>("MenuToolbarView", canvas);
-            Buttons(toolbar, "PlayButtonClick", "GoToMenuButtonClick", "AddMoneyButtonClick", "AddGemsButtonClick");
+            Buttons(toolbar, "PlayButtonClick", "GoToMenuButtonClick", "AddMoneyButtonClick", "AddGemsButtonClick", "WatchAdsButtonClick");
             foreach (var currency in new[] { "Currency/Money", "Currency/Gems" })
             {
                 var display = Add<AmountDisplay>(currency, toolbar.transform);
@@ -226,6 +239,7 @@ namespace Player
             Buttons(main.GetComponent<MainUIView>(), "ContinueGameButtonClick", "ShopButtonClick", "SkillsButtonClick", "DailyTasksButtonClick",
                 "SettingsButtonClick", "InfoButtonClick", "ExitButtonClick");
             Set(main.GetComponent<MainUIView>(), "mannequinPrefab", GameData.Mannequin());
+            UnityEventTools.AddVoidPersistentListener(((UnityEngine.UI.Button)Get(main.GetComponent<MainUIView>(), "mapButton")).onClick, main.GetComponent<MainUIView>().MapButtonClick);
             // A drag over the player place turns the preview; pressing it holds the preview still.
             var touchPad = Object("TouchPad", (Transform)Get(main.GetComponent<MainUIView>(), "playerPlace"), typeof(InputTouchPad)).GetComponent<InputTouchPad>();
             Set(touchPad, "downAndUpInputType", InputType.TouchPadPress);
@@ -250,6 +264,7 @@ namespace Player
             BuildMap(Object("MapView", canvas, typeof(MapView), typeof(MapUIController)).GetComponent<MapView>());
             var skills = Object("SkillView", canvas, typeof(SkillView), typeof(SkillUIController)).GetComponent<SkillView>();
             ((GameObject)Get(Get(skills, "skillPanelPrefab"), "buyButton")).AddComponent<UnityEngine.UI.Image>().gameObject.AddComponent<UnityEngine.UI.Button>();
+            Buttons((Component)Get(skills, "skillPanelPrefab"), "ShowInfo");
             Add<DailyTasksView>("DailyTasksView", canvas);
             var yesNo = Add<YesNoView>("YesNoView", canvas);
             Buttons(yesNo, "FirstButtonClick", "SecondButtonClick");
@@ -258,7 +273,7 @@ namespace Player
                 // A button's icon sits in its own holder, which the view shows only with a sprite.
                 ((Component)Get(Get(yesNo, staff), "ButtonImage")).transform.SetParent(Object(staff + "Icon", yesNo.transform).transform, false);
             }
-            Buttons(Add<PrivacyPolicyView>("PrivacyPolicyView", canvas), "AcceptButtonClicked", "CloseButtonClicked");
+            Buttons(Add<PrivacyPolicyView>("PrivacyPolicyView", canvas), "AcceptButtonClicked", "CloseButtonClicked", "ShowPrivatePolicyClicked");
         }
     }
 }

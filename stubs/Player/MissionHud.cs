@@ -19,6 +19,8 @@ using Brarorix.Top.Mission.Player;
 using Brarorix.Top.Mission.RewardUI;
 using Brarorix.Top.Mission.TankUI;
 using Brarorix.Top.Mission.WeaponSelector;
+using UnityEditor.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityEngine;
 using static Player.SceneParts;
@@ -36,16 +38,19 @@ namespace Player
             BuildDefaultView(canvas);
             var car = Add<CarView>("CarView", canvas);
             Set(car, "controllPanels", Panels(typeof(CarView), "CarControllPanel", car.transform));
+            Buttons(car, "NextStation");
             QuestData.TutorialAgents(canvas.GetComponentInChildren<DefaultView>(), car);
             var tank = Add<TankView>("TankView", canvas);
             Set(tank, "controllPanels", Panels(typeof(TankView), "TankControllPanel", tank.transform));
+            Buttons(tank, "NextStation");
             Add<AirView>("AirView", canvas);
             var died = Add<YouDiedView>("YouDiedView", canvas);
             Set(died, "messageKey", "Mission/YouDied");
             Set(died, "youDiedTexts", new[] { Add<Text>("YouDiedText", died.transform) });
-            Add<DialogView>("DialogView", canvas);
+            Buttons(Add<DialogView>("DialogView", canvas), "ContinueClick", "ExitClick");
             Add<WeaponSelectorView>("WeaponSelectorView", canvas);
             var reward = Add<RewardView>("RewardView", canvas);
+            Buttons(reward, "OkButtonClick");
             // An active item prefab, as the asset is: the view's copies show without being switched on.
             ((Component)Get(reward, "itemViewPrefab")).gameObject.AddComponent<RectTransform>().gameObject.SetActive(true);
 
@@ -72,12 +77,17 @@ namespace Player
                 .Select(control => Entry(type, ("controllType", control), ("panel", Object(control + "Panel", place)))));
         }
 
-        /// <summary>The game view: a weapon selector of five 100-wide images spaced 20, the mark, blood,
-        /// messages, quest timer, the player's widgets and the minimap.</summary>
+        /// <summary>The game view: a weapon selector of five 100-wide images spaced 20, pressed on the
+        /// change-weapon button, the mark, blood, messages, quest timer, the player's widgets, the minimap
+        /// and the pause, map and free gems buttons.</summary>
         private static void BuildCommonGameView(Transform canvas)
         {
             var view = Add<CommonGameView>("CommonGameView", canvas);
             var place = view.transform;
+            Buttons(view, "OnPause", "MapClick");
+            UnityEventTools.AddVoidPersistentListener(((Button)Get(view, "freeGemsButton")).onClick, view.FreeGemsClick);
+            Trigger(((RectTransform)Get(view, "changeWeaponButtonTransform")).gameObject,
+                (EventTriggerType.PointerDown, view.WeaponSelectorPointerDown), (EventTriggerType.PointerUp, view.WeaponSelectorPointerUp));
             var selector = (RectTransform)Get(view, "scrollableSelector");
             ((HorizontalLayoutGroup)Get(view, "scrollableSelectorLayoutGroup")).spacing = 20f;
             Set(view, "selectorImages", Enumerable.Range(0, 5).Select(i =>
@@ -134,11 +144,13 @@ namespace Player
             Set(map, "drawArrowsWhenOffscreen", true);
         }
 
-        /// <summary>The on-foot controls: the right panels Walking, Swimming and Ragdoll, a crosshair of four parts.</summary>
+        /// <summary>The on-foot controls: the right panels Walking, Swimming and Ragdoll, a crosshair of four
+        /// parts, the touch pad.</summary>
         private static void BuildDefaultView(Transform canvas)
         {
             var view = Add<DefaultView>("DefaultView", canvas);
             var place = view.transform;
+            Trigger(Object("TouchPad", place, typeof(RectTransform)), (EventTriggerType.PointerDown, view.TouchPadPointerDown), (EventTriggerType.PointerUp, view.TouchPadPointerUp));
             Set(view, "rightControllPanels", ((RightControllPanelType[])Enum.GetValues(typeof(RightControllPanelType))).Select(type =>
                 Nested<DefaultView>("RightControll", ("Type", type), ("Panel", Object(type + "Panel", place)), ("SprintStatus", type == RightControllPanelType.Walking)))
                 .ToArray());

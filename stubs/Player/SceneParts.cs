@@ -2,12 +2,17 @@
 // fills a component's serialized fields from the asset; here Fill gives each field that is still
 // null the object the asset would reference (a child carrying the UI component or helper the field
 // names, a blank prefab for a "...Prefab" field, a blank sprite or clip), and Set writes a field
-// by name.
+// by name. Buttons and Trigger join controls to their handlers, as the asset's persistent calls do.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
 using Brarorix.Injectro.Core;
+using Brarorix.Top.Global.Sound;
+using UnityEditor.Events;
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 namespace Player
 {
@@ -142,6 +147,35 @@ namespace Player
             return list;
         }
 
+        /// <summary>A button under the parent, sounding a click.</summary>
+        public static Button Button(string name, Transform parent)
+        {
+            var button = Object(name, parent, typeof(Image), typeof(Button), typeof(ButtonClickSound));
+            Set(button.GetComponent<ButtonClickSound>(), "sound", SoundType.ButtonClick);
+            return button.GetComponent<Button>();
+        }
+
+        /// <summary>A button under the view for each handler it names, calling it.</summary>
+        public static void Buttons(Component view, params string[] handlers)
+        {
+            foreach (var handler in handlers)
+            {
+                UnityEventTools.AddVoidPersistentListener(Button(handler, view.transform).onClick, (UnityAction)Delegate.CreateDelegate(typeof(UnityAction), view, handler));
+            }
+        }
+
+        /// <summary>An EventTrigger on the object, an entry for each pointer event with its handler.</summary>
+        public static void Trigger(GameObject target, params (EventTriggerType Id, UnityAction<BaseEventData> Handler)[] entries)
+        {
+            var trigger = target.AddComponent<EventTrigger>();
+            foreach (var (id, handler) in entries)
+            {
+                var entry = new EventTrigger.Entry { eventID = id };
+                UnityEventTools.AddPersistentListener(entry.callback, handler);
+                trigger.triggers.Add(entry);
+            }
+        }
+
         /// <summary>Gives every null object field the object the scene asset would reference.</summary>
         public static void Fill(Component component)
         {
@@ -216,7 +250,7 @@ namespace Player
             if ((ui && !type.IsAbstract) || helper || type == typeof(Animator) || type == typeof(Camera))
             {
                 // A control is drawn by the Image on its own object.
-                var types = typeof(UnityEngine.UI.Selectable).IsAssignableFrom(type) ? new[] { typeof(UnityEngine.UI.Image), type } : new[] { type };
+                var types = typeof(Selectable).IsAssignableFrom(type) ? new[] { typeof(Image), type } : new[] { type };
                 var go = prefab ? Prefab(name, types) : Object(name, owner, types);
                 return go.GetComponent(type);
             }

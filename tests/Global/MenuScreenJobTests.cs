@@ -169,7 +169,7 @@ namespace Brarorix.Tests.Global
         }
 
         [UnityTest]
-        public IEnumerator Options_pick_the_listed_language_switch_sound_controls_off_and_keep_the_vehicle_layout()
+        public IEnumerator Options_pick_the_listed_language_switch_sound_off_and_on_switch_control_tabs_and_keep_the_vehicle_layout()
         {
             yield return StartGame();
             var main = Bean<MainUIView>();
@@ -178,11 +178,16 @@ namespace Brarorix.Tests.Global
             Click(main, "SettingsButtonClick");
 
             Child<Dropdown>(options, "languageDropdown").value = 1;
-            options.SetLanguage();
             Assert.AreEqual(localization.GetAvaibleLanguages()[1], localization.GetCurrentLanguageType());
-            options.EnableSound();
+            Click(options, "EnableSound");
             Assert.IsFalse(Child<Slider>(options, "musicVolume").interactable);
             Assert.IsFalse(Bean<ISoundManager>().GetEnableSoundStatus());
+            Click(options, "EnableSound");
+            Assert.IsTrue(Bean<ISoundManager>().GetEnableSoundStatus());
+            Click(options, "TankTabClicked");
+            Assert.IsTrue(Shown(options, "TankTab") && !Shown(options, "CarTab"));
+            Click(options, "CarTabClicked");
+            Assert.IsTrue(Shown(options, "CarTab") && !Shown(options, "TankTab"));
             options.SetControlPanel(-1);
 
             Click(Bean<MenuToolbarView>(), "GoToMenuButtonClick");

@@ -67,22 +67,6 @@ namespace Brarorix.Tests.Global
         }
 
         [UnityTest]
-        public IEnumerator Menu_music_plays_from_the_start_and_its_volume_set_in_the_options_is_kept()
-        {
-            yield return StartGame();
-            Assert.AreEqual(1f, MenuMusic().volume);
-
-            Bean<MainUIView>().SettingsButtonClick();
-            var options = Bean<OptionsUIView>();
-            Child<Slider>(options, "musicVolume").value = 0.4f;
-            options.SetMusicVolumeValue();
-            Assert.AreEqual(0.4f, MenuMusic().volume, 1e-5f);
-
-            yield return Restart();
-            Assert.AreEqual(0.4f, MenuMusic().volume, 1e-5f);
-        }
-
-        [UnityTest]
         public IEnumerator Next_station_shows_the_following_station_wraps_around_and_plays_its_track_at_radio_volume()
         {
             yield return StartGame();
@@ -222,7 +206,7 @@ namespace Brarorix.Tests.Global
             var view = Bean<IAPView>();
             Assert.IsFalse(view.transform.Find("AdsItem/AdsButton").GetComponent<Button>().interactable);
             int gems = Bean<IStorageManager>().Gems;
-            view.ADSItemClick();
+            view.transform.Find("AdsItem/AdsButton").GetComponent<Button>().onClick.Invoke();
             Bean<YesNoView>().FirstButtonClick();
             yield return Frames(2);
             Assert.AreEqual(gems, Bean<IStorageManager>().Gems);

@@ -190,7 +190,6 @@ namespace Brarorix.Tests.Global
             var dropdown = Field<Dropdown>(options, "languageDropdown");
 
             dropdown.value = dropdown.options.FindIndex(o => o.text == "Русский");
-            options.SetLanguage();
             Assert.AreEqual("ИГРАТЬ", Label("PlayLabel"));
 
             yield return Restart();
@@ -201,13 +200,14 @@ namespace Brarorix.Tests.Global
         public IEnumerator Options_sliders_set_channel_volumes_that_are_kept()
         {
             yield return StartGame();
+            Assert.AreEqual(1f, MenuMusic().volume);
             Bean<MainUIView>().SettingsButtonClick();
             var options = Bean<OptionsUIView>();
             Field<Slider>(options, "musicVolume").value = 0.4f;
             Field<Slider>(options, "effectsVolume").value = 0.3f;
-            options.SetMusicVolumeValue();
-            options.SetEffectsVolumeValue();
             Assert.AreEqual(0.4f, MenuMusic().volume, 1e-6f);
+            Bean<MenuToolbarView>().transform.Find("GoToMenuButtonClick").GetComponent<Button>().onClick.Invoke();
+            Assert.AreEqual(0.3f, Bean<SoundManager>().GetComponentsInChildren<AudioSource>().Single(s => s.isPlaying && s.clip.name == SoundType.ButtonClick).volume, 1e-6f);
 
             yield return Restart();
             Assert.AreEqual(0.4f, Bean<ISoundManager>().GetMusicVolume());

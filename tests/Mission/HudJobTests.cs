@@ -86,6 +86,12 @@ namespace Brarorix.Tests.Mission
 
         private static PointerEventData Press(float x) => new PointerEventData { pointerId = 0, position = new Vector2(x, 0f), pressPosition = Vector2.zero };
 
+        /// <summary>A click on the button the scene joins to the view's handler.</summary>
+        private static void Click(object view, string handler) => UI<Button>(view, handler).onClick.Invoke();
+
+        /// <summary>The change-weapon button's pointer events.</summary>
+        private static EventTrigger WeaponButton(CommonGameView hud) => UI<EventTrigger>(hud, "changeWeaponButtonTransform");
+
         /// <summary>Bat and a bought Glock with 30 rounds, equipped in the menu before the mission.</summary>
         private static void EquipGlock()
         {
@@ -122,8 +128,8 @@ namespace Brarorix.Tests.Mission
             var hud = (CommonGameView)Scene<ICommonGameView>();
             var inventory = Scene<IInventoryManager>();
 
-            hud.WeaponSelectorPointerDown(Press(0f));
-            hud.WeaponSelectorPointerUp(Press(0f));
+            WeaponButton(hud).OnPointerDown(Press(0f));
+            WeaponButton(hud).OnPointerUp(Press(0f));
             var selector = (WeaponSelectorView)Scene<IWeaponSelectorView>();
             Assert.IsTrue(selector.gameObject.activeSelf);
             Assert.IsTrue(Bean<IPanelManager>().IsHaveOpenedPopup());
@@ -146,19 +152,19 @@ namespace Brarorix.Tests.Mission
             Scene<IInventoryManager>().AddListener<ChangeCurrentWeaponEvent>(e => switches++);
             var drag = Press(0f);
             drag.dragging = true;
-            hud.WeaponSelectorPointerDown(drag);
+            WeaponButton(hud).OnPointerDown(drag);
             foreach (var (x, expected) in new[] { (50f, 0), (70f, 1), (170f, 1), (190f, 2) })
             {
                 drag.position = new Vector2(x, 0f);
                 yield return null;
                 Assert.AreEqual(expected, switches, "after a drag of " + x);
             }
-            hud.WeaponSelectorPointerUp(drag);
+            WeaponButton(hud).OnPointerUp(drag);
             Assert.IsFalse(View<IWeaponSelectorView>().activeSelf);
 
             Scene<IQuestManager>().EquipQuestWeapon("Weapon/QuestPistol");
-            hud.WeaponSelectorPointerDown(Press(0f));
-            hud.WeaponSelectorPointerUp(Press(0f));
+            WeaponButton(hud).OnPointerDown(Press(0f));
+            WeaponButton(hud).OnPointerUp(Press(0f));
             Assert.IsFalse(View<IWeaponSelectorView>().activeSelf);
         }
 
@@ -236,13 +242,17 @@ namespace Brarorix.Tests.Mission
             Assert.AreSame(Bean<ISkillView>(), Content());
             var panels = Bean<SkillView>().GetComponentsInChildren<SkillInfoPanel>();
             var maxHP = Bean<IStatsManager>().GetStatValue(StatTypes.MaxHP);
-            panels[0].GetComponentInChildren<Button>().onClick.Invoke();
+            Click(panels[0], "buyButton");
             Assert.AreEqual(4, storage.SkillPoints);
             Assert.Greater(Bean<IStatsManager>().GetStatValue(StatTypes.MaxHP), maxHP);
-            panels[0].GetComponentInChildren<Button>().onClick.Invoke();
+            Click(panels[0], "buyButton");
             Assert.AreEqual(2, storage.SkillPoints);
-            Assert.IsNull(panels[0].GetComponentInChildren<Button>(), "the last level hides buy");
-            Assert.IsNotNull(panels[1].GetComponentInChildren<Button>());
+            Assert.IsFalse(UI<Button>(panels[0], "buyButton").gameObject.activeSelf, "the last level hides buy");
+            Assert.IsTrue(UI<Button>(panels[1], "buyButton").gameObject.activeSelf);
+            var info = UI<Transform>(panels[1], "infoPanel").gameObject;
+            bool shown = info.activeSelf;
+            Click(panels[1], "ShowInfo");
+            Assert.AreNotEqual(shown, info.activeSelf, "the info button toggles its own panel's info");
         }
 
         [UnityTest]
@@ -265,7 +275,7 @@ namespace Brarorix.Tests.Mission
             yield return EnterMission();
             var car = (Component)Scene<ICarView>();
             var tank = (Component)Scene<ITankView>();
-            ((CommonGameView)Scene<ICommonGameView>()).OnPause();
+            Click(Scene<ICommonGameView>(), "OnPause");
             Bean<MainUIView>().SettingsButtonClick();
             foreach (var (step, type) in new[] { (1, UIVehicleControlType.Buttons), (-1, UIVehicleControlType.Joystick) })
             {
@@ -277,7 +287,7 @@ namespace Brarorix.Tests.Mission
                 }
             }
 
-            ((CarView)car).NextStation();
+            Click(car, "NextStation");
             Assert.AreEqual("Radio/Rock", UI<Text>(car, "radioName").text);
         }
 
@@ -322,9 +332,9 @@ namespace Brarorix.Tests.Mission
             Assert.IsFalse(View<ICommonGameView>().activeSelf);
             Assert.AreEqual("DialogCameraBehaviour", camera.GetCurrentMode().GetName());
             Assert.AreEqual("<color=#FF9402>Mike:</color> Hello", UI<Text>(view, "dialogText").text);
-            view.ContinueClick();
+            Click(view, "ContinueClick");
             Assert.AreEqual("<color=#FF9402>Anna:</color> Bye", UI<Text>(view, "dialogText").text);
-            view.ContinueClick();
+            Click(view, "ContinueClick");
 
             Assert.AreSame(Scene<IDefaultView>(), Content());
             Assert.IsTrue(View<ICommonGameView>().activeSelf);
@@ -350,7 +360,7 @@ namespace Brarorix.Tests.Mission
             yield return null;
             Assert.AreEqual(new[] { "50" }, Amounts());
 
-            view.OkButtonClick();
+            Click(view, "OkButtonClick");
             Assert.IsFalse(view.gameObject.activeSelf);
             var hud = (Component)Scene<ICommonGameView>();
             Assert.AreEqual(1, hud.GetComponentsInChildren<Image>().Count(image => image.sprite == icon));
@@ -359,10 +369,12 @@ namespace Brarorix.Tests.Mission
         }
 
         [UnityTest]
-        public IEnumerator The_pause_menu_opens_the_daily_tasks()
+        public IEnumerator The_pause_button_opens_the_menu_over_the_paused_game_and_it_opens_the_daily_tasks()
         {
             yield return EnterMission();
-            ((CommonGameView)Scene<ICommonGameView>()).OnPause();
+            Click(Scene<ICommonGameView>(), "OnPause");
+            Assert.AreSame(Bean<MainUIView>(), Content());
+            Assert.IsTrue(Bean<ITimeScaleManager>().IsPause());
             Bean<MainUIView>().DailyTasksButtonClick();
             Assert.AreSame(Bean<DailyTasksView>(), Content());
         }
@@ -422,7 +434,7 @@ namespace Brarorix.Tests.Mission
             Assert.Throws<Exception>(() => view.Open());
 
             view.OpenWithDialog(dialog, () => calls++);
-            view.ExitClick();
+            Click(view, "ExitClick");
             Assert.AreSame(Scene<IDefaultView>(), Content());
             Assert.IsFalse(Bean<ITimeScaleManager>().IsPause());
             Assert.AreNotEqual("DialogCameraBehaviour", Scene<ICameraManager>().GetCurrentMode().GetName());

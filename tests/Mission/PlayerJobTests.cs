@@ -8,6 +8,8 @@ using Brarorix.Top.Common.Input;
 using Brarorix.Top.Common.Map;
 using Brarorix.Top.Global.CanvasManager;
 using Brarorix.Top.Global.LoadScene;
+using Brarorix.Top.Global.MainUIPanel;
+using Brarorix.Top.Global.MenuUI.Options.OptionsUIPanel;
 using Brarorix.Top.Global.Preference;
 using Brarorix.Top.Global.SlotsManager;
 using Brarorix.Top.Global.Storage;
@@ -26,7 +28,9 @@ using Brarorix.Top.Mission.UniversalDialing.HitReceiver;
 using Brarorix.Top.Mission.WaterManager;
 using NUnit.Framework;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.TestTools;
+using UnityEngine.UI;
 
 namespace Brarorix.Tests.Mission
 {
@@ -276,7 +280,7 @@ namespace Brarorix.Tests.Mission
         }
 
         [UnityTest]
-        public IEnumerator Settings_the_sensitivity_saved_in_the_pause_menu_scales_the_camera_turn_and_a_tap_on_an_NPC_turns_to_it()
+        public IEnumerator Settings_the_sensitivity_stepped_down_in_the_pause_menu_scales_the_camera_turn_and_a_tap_on_an_NPC_turns_to_it()
         {
             yield return EnterMission();
             var camera = Scene<ICameraManager>();
@@ -284,9 +288,14 @@ namespace Brarorix.Tests.Mission
             var full = turned;
             Assert.Greater(Mathf.Abs(full), 5f);
             Bean<ICanvasManager>().OpenGlobalView(GlobalView.Menu);
-            Bean<IPreferenceManager>().SaveValue("CameraSensitivity", 0.5f);
+            Bean<MainUIView>().SettingsButtonClick();
+            var decrease = Bean<OptionsUIView>().GetComponentsInChildren<Button>(true).First(button => button.name == "Decrease" && button.transform.parent.name == "cameraSensitivity");
+            for (int i = 0; i < 5; i++)
+            {
+                decrease.onClick.Invoke();
+            }
             Bean<ICanvasManager>().OpenSceneView();
-            Assert.AreEqual(0.5f, camera.GetCameraSensitivity());
+            Assert.AreEqual(0.5f, camera.GetCameraSensitivity(), 1e-5f);
             yield return Turn(camera);
             Assert.AreEqual(full / 2f, turned, 0.5f);
 
@@ -294,7 +303,10 @@ namespace Brarorix.Tests.Mission
             yield return Frames(2);
             var target = Scene<INPCManager>().GetTargetTransform(npc).position;
             var start = Vector3.Angle(camera.GetGameCameraForward(), target - camera.GetGameCameraPosition());
-            Scene<IDefaultUIController>().OnScreenClick(camera.WorldToScreenPoint(target + Vector3.up));
+            var touchPad = ((Component)Scene<IDefaultView>()).GetComponentsInChildren<EventTrigger>(true).Single(trigger => trigger.name == "TouchPad");
+            var tap = new PointerEventData { position = camera.WorldToScreenPoint(target + Vector3.up) };
+            touchPad.OnPointerDown(tap);
+            touchPad.OnPointerUp(tap);
             yield return Seconds(0.5f);
             Assert.Less(Vector3.Angle(camera.GetGameCameraForward(), target - camera.GetGameCameraPosition()), start / 2f, "the aim assist turns to the tapped NPC");
         }

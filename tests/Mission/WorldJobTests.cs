@@ -91,6 +91,9 @@ namespace Brarorix.Tests.Mission
 
         private static void Raise(InputType type, float value) => Bean<IInputManager>().RaiseInputEvent(type, value);
 
+        /// <summary>A click on the button under the owner, named as the scene names it.</summary>
+        private static void Click(Component owner, string name) => owner.GetComponentsInChildren<Button>(true).First(button => button.name == name).onClick.Invoke();
+
         /// <summary>A finger down and up on the object, to each of its handlers.</summary>
         private static void Press(Component target)
         {
@@ -171,7 +174,7 @@ namespace Brarorix.Tests.Mission
         public IEnumerator The_world_map_zooms_between_50_and_350_and_a_city_unload_clears_its_static_icons()
         {
             yield return EnterMission();
-            Object.FindObjectOfType<CommonGameView>().MapClick();
+            Click(Object.FindObjectOfType<CommonGameView>(), "MapClick");
             Raise(InputType.MapZoom, 1f);
             yield return Frames(60);
             Assert.AreEqual(350f, MapCamera.orthographicSize);
@@ -188,8 +191,8 @@ namespace Brarorix.Tests.Mission
         public IEnumerator World_map_click_on_the_main_line_shows_its_quest_and_start_runs_it()
         {
             yield return EnterMission();
-            Object.FindObjectOfType<CommonGameView>().OnPause();
-            Bean<MainUIView>().MapButtonClick();
+            Click(Object.FindObjectOfType<CommonGameView>(), "OnPause");
+            Click(Bean<MainUIView>(), "mapButton");
             yield return null;
 
             // A click where the main line's mark is drawn: its place in the map's rect.
@@ -197,10 +200,10 @@ namespace Brarorix.Tests.Mission
             var rect = (RectTransform)view.transform.Find("mapRectTransform");
             var onMap = (Vector2)MapCamera.WorldToViewportPoint(MainStart) - new Vector2(0.5f, 0.5f);
             var screen = (Vector2)rect.position + Vector2.Scale(onMap, rect.rect.size);
-            view.OnMapPointerClick(new PointerEventData { position = screen, pressPosition = screen });
+            rect.GetComponent<EventTrigger>().OnPointerClick(new PointerEventData { position = screen, pressPosition = screen });
             CollectionAssert.Contains(view.GetComponentsInChildren<Text>().Where(text => text.name == "nameText").Select(text => text.text), "The ride");
 
-            view.StartMissionButonClick();
+            Click(view, "StartMissionButonClick");
             yield return null;
             Assert.AreEqual("MainLine0/Quest0", Running().GetQuestId());
             LogAssert.NoUnexpectedReceived();

@@ -85,13 +85,5 @@ namespace Brarorix.Top.Mission.DailyTasksUIPanel
         {
             return true;
         }
-
-        /// <summary>
-        /// Back button of the screen.
-        /// </summary>
-        public void CloseButtonClick()
-        {
-            Close();
-        }
     }
 }

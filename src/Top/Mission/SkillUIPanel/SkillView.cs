@@ -105,14 +105,6 @@ namespace Brarorix.Top.Mission.SkillUIPanel
         }
 
         /// <summary>
-        /// Back button of the screen.
-        /// </summary>
-        public void CloseButtonClick()
-        {
-            Close();
-        }
-
-        /// <summary>
         /// The first Button under the panel, in hierarchy order, is its buy button; it asks the
         /// controller to upgrade the skill the panel shows at the time of the click.
         /// </summary>
