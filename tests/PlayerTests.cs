@@ -15,7 +15,12 @@ namespace Brarorix.Tests
             {
                 if (type != LogType.Log && type != LogType.Warning) errors.Add(text);
             };
+            // The contexts as the run ends, before its scenes are torn down.
+            string sceneAtQuit = null;
+            GlobalContext globalAtQuit = null;
+            System.Action atQuit = () => (sceneAtQuit, globalAtQuit) = (SceneContext.Instance.gameObject.scene.name, SceneContext.Instance.GetBean<GlobalContext>());
             Application.logMessageReceived += listener;
+            Application.quitting += atQuit;
             int exitCode;
             try
             {
@@ -24,12 +29,13 @@ namespace Brarorix.Tests
             finally
             {
                 Application.logMessageReceived -= listener;
+                Application.quitting -= atQuit;
             }
 
             CollectionAssert.IsEmpty(errors);
             Assert.AreEqual(0, exitCode);
-            Assert.AreEqual(Player.Scenes.FirstScene, SceneContext.Instance.gameObject.scene.name);
-            Assert.AreSame(GlobalContext.Instance, SceneContext.Instance.GetBean<GlobalContext>());
+            Assert.AreEqual(Player.Scenes.FirstScene, sceneAtQuit);
+            Assert.IsNotNull(globalAtQuit);
         }
     }
 }

@@ -53,12 +53,14 @@ namespace UnityEngine
         }
 
         /// <summary>Ends the application as the engine does when its player exits: every live
-        /// behaviour gets OnApplicationQuit, then Application.quitting is raised. A later frame
-        /// starts a new run.</summary>
+        /// behaviour gets OnApplicationQuit, then Application.quitting is raised, then the scenes are
+        /// torn down (every object but the hidden ones is destroyed: OnDisable, OnDestroy). A later
+        /// load starts a new run.</summary>
         public static void EndApplication()
         {
             foreach (var b in behaviours.Where(b => b.awoken && !b.destroyed).ToList()) Send(b, "OnApplicationQuit");
             Application.RaiseQuitting();
+            foreach (var root in SceneManager.AllLoadedRoots().Where(go => (go.hideFlags & HideFlags.DontSave) != HideFlags.DontSave).ToList()) Object.DestroyImmediate(root);
             Application.QuitRequested = false;
         }
 

@@ -3,13 +3,13 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Brarorix.Injectro.Core;
 using Brarorix.Top.Common.YesNo;
 using Brarorix.Top.Global.Ads;
 using Brarorix.Top.Global.Analytics;
 using Brarorix.Top.Global.IAP;
 using Brarorix.Top.Global.Localization;
 using Brarorix.Top.Global.MainUIPanel;
-using Brarorix.Top.Global.MenuUI.Options.OptionsUIPanel;
 using Brarorix.Top.Global.MenuUIToolbar;
 using Brarorix.Top.Global.NetworkResources;
 using Brarorix.Top.Global.Preference;
@@ -149,7 +149,11 @@ namespace Brarorix.Tests.Global
             yield return Until(() => LoggedSince(logged, AnalyticsEventType.TimeInGame1m).Count > 0);
             Assert.AreEqual(1, LoggedSince(logged, AnalyticsEventType.TimeInGame20s).Count);
 
-            yield return Restart();
+            // The player stops, and the next start is a new run.
+            var run = GlobalContext.Instance;
+            EngineStandIn.EndApplication();
+            yield return StartGame();
+            Assert.AreNotSame(run, GlobalContext.Instance);
             Assert.That(Bean<IPreferenceManager>().LoadValue("TotalPlayTime", 0), Is.GreaterThanOrEqualTo(60));
             logged = FirebaseAnalytics.Events.Count;
             Bean<MainUIView>().ContinueGameButtonClick();
