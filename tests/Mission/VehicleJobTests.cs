@@ -294,7 +294,7 @@ namespace Brarorix.Tests.Mission
         }
 
         [UnityTest]
-        public IEnumerator Helicopter_spools_up_flies_pitched_forward_and_keeps_its_engine_force_after_the_exit()
+        public IEnumerator Helicopter_spools_up_flies_pitched_forward_keeps_its_engine_force_after_the_exit_and_the_pilot_can_take_a_car()
         {
             yield return EnterMission();
             var id = SpawnSpecial(Data.Helicopter, Lot);
@@ -309,6 +309,12 @@ namespace Brarorix.Tests.Mission
             Raise(InputType.Interact, 1f);
             yield return Until(OnFoot, 100);
             Assert.GreaterOrEqual(((HelicopterStatus)Scene<ISpecialVehicleManager>().GetSpecialVehicleStatus(id)).EngineForce, 10f);
+
+            // On foot again, his colliders are back: the car's trigger finds him.
+            Raise(InputType.Interact, 0f);
+            var car = Lot + new Vector3(0f, 0f, -10f);
+            ParkCar(car);
+            yield return GetIn(car, Driving);
         }
 
         [UnityTest]

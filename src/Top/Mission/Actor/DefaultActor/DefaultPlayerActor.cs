@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Brarorix.Injectro.Core;
 using Brarorix.Top.Common.EventController;
 using Brarorix.Top.Common.Input;
@@ -66,6 +67,7 @@ namespace Brarorix.Top.Mission.Actor.DefaultActor
         [Inject] private ISoundManager soundManager;
 
         private readonly SimpleDirectedVFXParameters hitVFXParams = new SimpleDirectedVFXParameters();
+        private List<Collider> playerColliders = new List<Collider>();
 
         private PlayerMovementController movementController;
         private PlayerFightController fightController;
@@ -108,6 +110,13 @@ namespace Brarorix.Top.Mission.Actor.DefaultActor
             var rigidbody = playerPresenter.GetRigidbody();
             rigidbody.useGravity = true;
             rigidbody.isKinematic = false;
+            // A vehicle that seated the player switched his colliders off; on foot they are on.
+            playerColliders.Clear();
+            playerPresenter.GetPlayerColliders(ref playerColliders);
+            for (int i = 0; i < playerColliders.Count; i++)
+            {
+                playerColliders[i].enabled = true;
+            }
 
             movementController.Init(rigidbody, playerPresenter.GetTransform(), playerPresenter.GetMainCollider(),
                 playerPresenter.GetAnimator());
