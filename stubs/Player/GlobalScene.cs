@@ -102,8 +102,9 @@ namespace Player
             var container = Prefab("PreviewContainer");
             Object("VerticalPivot", Object("HorizontalPivot", container.transform).transform);
             Set(preview, "containerPrefab", container.transform);
-            preview.HorizontalSpeedCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
-            preview.VerticalSpeedCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+            // A released model's turn slows to a stop; the reset and idle curves are slerp fractions.
+            preview.HorizontalSpeedCurve = AnimationCurve.Linear(0f, 1f, 1f, 0f);
+            preview.VerticalSpeedCurve = AnimationCurve.Linear(0f, 1f, 1f, 0f);
             preview.ResetSpeedCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
             preview.IdleSpeedCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
             // The menu canvas lies 100 units in front of the UI camera (the canvas plane distance).

@@ -209,14 +209,17 @@ namespace Brarorix.Tests.Common
         }
 
         [UnityTest]
-        public IEnumerator Horizontal_input_turns_the_preview_which_then_resets_and_sways_a_little()
+        public IEnumerator Horizontal_input_turns_the_preview_slower_and_slower_which_then_resets_and_sways_a_little()
         {
             yield return StartMenu();
             var pivot = PreviewModel().transform.parent.parent;
 
             Bean<IInputManager>().RaiseInputEvent(InputType.Horizontal, 1f);
-            yield return Frames(45);
-            Assert.Greater(Quaternion.Angle(pivot.localRotation, Quaternion.identity), 10f);
+            yield return Frames(25);
+            float firstHalf = Quaternion.Angle(pivot.localRotation, Quaternion.identity);
+            Assert.Greater(firstHalf, 10f);
+            yield return Frames(20);
+            Assert.Less(Quaternion.Angle(pivot.localRotation, Quaternion.identity) - firstHalf, firstHalf / 2f);
 
             yield return Frames(60);
             float largest = 0f;
