@@ -1,5 +1,7 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
 using Brarorix.Injectro.Core;
 using UnityEngine;
 
@@ -11,10 +13,34 @@ namespace Brarorix.Tests
     /// </summary>
     public abstract class GameTest : SceneTest
     {
+        /// <summary>The messages logged since the test began.</summary>
+        private static readonly List<string> logged = new List<string>();
+
+        static GameTest()
+        {
+            Application.logMessageReceived += (text, stack, type) =>
+            {
+                lock (logged) logged.Add(text);
+            };
+        }
+
+        /// <summary>What the localisation manager logs for a key that has no translation.</summary>
+        protected static readonly string[] Untranslated = { "Not found treanslation" };
+
+        /// <summary>Starts of log messages that fail any test of the class.</summary>
+        protected virtual string[] Unwanted => new string[0];
+
         [NUnit.Framework.SetUp]
         public void FreshPreferences()
         {
             PlayerPrefs.DeleteAll();
+            lock (logged) logged.Clear();
+        }
+
+        [NUnit.Framework.TearDown]
+        public void NothingUnwantedLogged()
+        {
+            lock (logged) NUnit.Framework.CollectionAssert.IsEmpty(logged.Where(text => Unwanted.Any(start => text.StartsWith(start, StringComparison.Ordinal))));
         }
 
         protected static T Bean<T>() where T : IBean

@@ -32,6 +32,9 @@ namespace Brarorix.Tests.Global
     /// <summary>The menu screens: shop, main menu, toolbar, options, credits, world map, currency label.</summary>
     public class MenuScreenJobTests : GameTest
     {
+        /// <summary>Every text the screens show has its translation.</summary>
+        protected override string[] Unwanted => Untranslated;
+
         /// <summary>A quit the test asked for ends the run, as the player does.</summary>
         [TearDown]
         public void EndRequestedQuit()
@@ -275,7 +278,7 @@ namespace Brarorix.Tests.Global
 
             Click(prompt, "FirstButtonClick");
             var listed = Child<RectTransform>(Bean<IAPView>(), "contentPlace").GetComponentsInChildren<IAPViewItem>();
-            CollectionAssert.AreEqual(new[] { "Gems" }, listed.Select(item => Child<Text>(item, "nameText").text));
+            CollectionAssert.AreEqual(new[] { "Gem pack" }, listed.Select(item => Child<Text>(item, "nameText").text));
         }
 
         [UnityTest]

@@ -29,6 +29,9 @@ namespace Brarorix.Tests.Global
     /// <summary>The global services behind the menu: sound, radio, ads, analytics, play time, purchases, downloads.</summary>
     public class MenuServiceJobTests : GameTest
     {
+        /// <summary>Every text the screens show has its translation.</summary>
+        protected override string[] Unwanted => Untranslated;
+
         /// <summary>A serialized field's object: the scene builds it as a child named after the field.</summary>
         private static T Child<T>(Component owner, string field) where T : Component
         {
@@ -105,7 +108,7 @@ namespace Brarorix.Tests.Global
             Assert.AreEqual(Bean<ILocalizationManager>().Translate("No Ads push"), Child<Text>(yesNo, "messageText").text);
             yesNo.FirstButtonClick();
             Assert.IsTrue(Bean<IAPView>().gameObject.activeSelf);
-            CollectionAssert.AreEqual(new[] { "Credits" }, ListedIAPs());
+            CollectionAssert.AreEqual(new[] { "Money pack" }, ListedIAPs());
 
             int logged = FirebaseAnalytics.Events.Count;
             Bean<MainUIView>().ShopButtonClick();
@@ -183,7 +186,7 @@ namespace Brarorix.Tests.Global
             Assert.IsTrue(Bean<IPreferenceManager>().LoadValue("IsAdsFree", false));
 
             Bean<IAPView>().Open(IAPViewTab.Packages);
-            CollectionAssert.AreEqual(new[] { "StarterPack" }, ListedIAPs());
+            CollectionAssert.AreEqual(new[] { "Starter pack" }, ListedIAPs());
             StandInStore.AllowNextPurchase("StarterPack");
             BuyListed(0);
             yield return null;
@@ -203,7 +206,7 @@ namespace Brarorix.Tests.Global
             var toolbar = Bean<MenuToolbarView>();
             toolbar.AddGemsButtonClick();
             yield return null;
-            CollectionAssert.AreEqual(new[] { "Gems" }, ListedIAPs());
+            CollectionAssert.AreEqual(new[] { "Gem pack" }, ListedIAPs());
             Assert.AreEqual("openedIAPViewSprite", Child<Image>(toolbar, "gemsIAPImage").sprite.name);
             Assert.AreEqual("closedIAPViewSprite", Child<Image>(toolbar, "moneyIAPImage").sprite.name);
 

@@ -28,6 +28,9 @@ namespace Brarorix.Tests.Global
 {
     public class ServiceJobTests : GameTest
     {
+        /// <summary>Every text the screens show has its translation.</summary>
+        protected override string[] Unwanted => Untranslated;
+
         /// <summary>A serialized field of a scene object, as the scene asset set it.</summary>
         private static T Field<T>(object owner, string name)
         {
