@@ -27,6 +27,9 @@ namespace Brarorix.Tests
         /// <summary>What the localisation manager logs for a key that has no translation.</summary>
         protected static readonly string[] Untranslated = { "Not found treanslation" };
 
+        /// <summary>What the sound and effect managers log for a type that has no entry.</summary>
+        protected static readonly string[] NoEntry = { "SoundManager: no sound entry", "Effect of type" };
+
         /// <summary>Starts of log messages that fail any test of the class.</summary>
         protected virtual string[] Unwanted => new string[0];
 

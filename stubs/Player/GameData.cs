@@ -299,7 +299,14 @@ namespace Player
                 Sound("Environment/PlasticHit", SoundChannel.Effect, false, 0.5f),
                 // A walker's step and hits on bodies.
                 Sound("Move/Human", SoundChannel.Effect, false, 0.3f), Sound("Hit/Bullet/Body", SoundChannel.Effect, false, 0.3f),
-                Sound("Hit/Melee/Body", SoundChannel.Effect, false, 0.3f)
+                Sound("Hit/Melee/Body", SoundChannel.Effect, false, 0.3f),
+                // The player's own: warning loops, swimming, death, a swing.
+                Sound("Player/HealthLow", SoundChannel.Effect, true, 2f), Sound("Player/StaminaLow", SoundChannel.Effect, true, 2f),
+                Sound("Player/Swim", SoundChannel.Effect, true, 2f), Sound("Player/Death", SoundChannel.Effect, false, 2f),
+                Sound("Attack/Melee", SoundChannel.Effect, false, 0.3f),
+                // A vehicle's crash, light or hard, and a balloon's rope shot.
+                Sound("Hit/Car/Light", SoundChannel.Effect, false, 0.5f), Sound("Hit/Car/Hard", SoundChannel.Effect, false, 0.5f),
+                Sound("Attack/Aerostat/ShootRope", SoundChannel.Effect, false, 0.5f)
             };
         }
 
@@ -318,20 +325,28 @@ namespace Player
 
         public static BaseVFX[] Effects()
         {
-            var effect = Asset<SimplePointEffect>(VisualEffectType.ElectricSparks);
-            Set(effect, "effectType", VisualEffectType.ElectricSparks);
-            var sparks = Prefab("Sparks", typeof(ParticleSystem), typeof(SimplePSController));
-            Set(effect, "rendererControllerPrefab", Set(sparks.GetComponent<SimplePSController>(), "ParticleSystem", sparks.GetComponent<ParticleSystem>()));
+            return new BaseVFX[]
+            {
+                Effect<SimplePointEffect>(VisualEffectType.ElectricSparks), Effect<SimplePointEffect>(VisualEffectType.ExplosionFire),
+                // Aimed along a hit: a prop knocked loose or a struck car, a body, the ground, metal; a swimmer's splash, a balloon's rope.
+                Effect<SimpleDirectedEffect>(VisualEffectType.DirectedSparks), Effect<SimpleDirectedEffect>(VisualEffectType.HitBlood),
+                Effect<SimpleDirectedEffect>(VisualEffectType.HitDust), Effect<SimpleDirectedEffect>(VisualEffectType.HitSparks),
+                Effect<SimpleDirectedEffect>(VisualEffectType.SwimWaterEffect), Effect<SimpleDirectedEffect>(VisualEffectType.RopeBreakEffect),
+                // On the player leveling up, on a damaged vehicle.
+                Effect<SimpleParentedEffect>(VisualEffectType.LevelUpPlayer), Effect<SimpleParentedEffect>(VisualEffectType.VehicleLightSmoke)
+            };
+        }
+
+        /// <summary>An effect of the type that lives a second: a blank particle system.</summary>
+        private static T Effect<T>(string type) where T : BaseVFX
+        {
+            var effect = Asset<T>(type);
+            Set(effect, "effectType", type);
+            var particles = Prefab(type, typeof(ParticleSystem), typeof(SimplePSController));
+            Set(effect, "rendererControllerPrefab", Set(particles.GetComponent<SimplePSController>(), "ParticleSystem", particles.GetComponent<ParticleSystem>()));
             Set(effect, "lifeTime", 1f);
             Set(effect, "oneshot", true);
-            // Sparks aimed along a hit, as a prop knocked loose or a struck car gives.
-            var directed = Asset<SimpleDirectedEffect>(VisualEffectType.DirectedSparks);
-            Set(directed, "effectType", VisualEffectType.DirectedSparks);
-            var directedSparks = Prefab("DirectedSparks", typeof(ParticleSystem), typeof(SimplePSController));
-            Set(directed, "rendererControllerPrefab", Set(directedSparks.GetComponent<SimplePSController>(), "ParticleSystem", directedSparks.GetComponent<ParticleSystem>()));
-            Set(directed, "lifeTime", 1f);
-            Set(directed, "oneshot", true);
-            return new BaseVFX[] { effect, directed };
+            return effect;
         }
 
         /// <summary>The map's marks: for each icon type but None a blank white sprite in each state (the icon's named by its type),

@@ -3,6 +3,7 @@
 // code once, in the plainest form; art is blank.
 using System;
 using System.Collections.Generic;
+using Brarorix.Top.Global.VFX;
 using Brarorix.Top.Mission.Player;
 using Brarorix.Top.Mission.PlayerShoot;
 using Brarorix.Top.Mission.SmartCars.Behaviour;
@@ -55,7 +56,7 @@ namespace Player
             var damage = Asset<VehicleDamageEffectParametrs>(name + "/Damage");
             // Past two thirds of the health lost, the vehicle smokes.
             damage.DamageProcentToEffectCurve = AnimationCurve.Linear(0f, 0f, 1f, 1.5f);
-            damage.EffectType = new[] { "None", "Vehicle/Smoke" };
+            damage.EffectType = new[] { "None", VisualEffectType.VehicleLightSmoke };
             Set(info, "damageEffectParametrs", damage);
             Set(info, "dropRagdollImpulseThreshold", 20000f);
             Set(info, "dropRagdollNPCIfDie", true);

@@ -37,6 +37,9 @@ namespace Brarorix.Tests.Mission
     /// <summary>The player in a mission: actors, movement, health, model, experience and camera.</summary>
     public class PlayerJobTests : GameTest
     {
+        /// <summary>Every sound and effect the player sets off has its entry.</summary>
+        protected override string[] Unwanted => NoEntry;
+
         private readonly List<string> actors = new List<string>();
 
         private static T Scene<T>() where T : IBean => SceneContext.Instance.GetBean<T>();

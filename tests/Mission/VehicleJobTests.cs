@@ -43,6 +43,9 @@ namespace Brarorix.Tests.Mission
 {
     public class VehicleJobTests : GameTest
     {
+        /// <summary>Every sound and effect the vehicles set off has its entry.</summary>
+        protected override string[] Unwanted => NoEntry;
+
         /// <summary>Where the tests park their vehicles: west of the spawn, facing north.</summary>
         private static readonly Vector3 Lot = new Vector3(-20f, 0f, 0f);
 

@@ -36,6 +36,9 @@ namespace Brarorix.Tests.Mission
     /// <summary>The player's weapons and items and the mission's services (issue 8's jobs, second half).</summary>
     public class WeaponJobTests : GameTest
     {
+        /// <summary>Every sound and effect the weapons set off has its entry.</summary>
+        protected override string[] Unwanted => NoEntry;
+
         private readonly List<string> actors = new List<string>();
 
         private static T Mission<T>() where T : IBean => SceneContext.Instance.GetBean<T>();
