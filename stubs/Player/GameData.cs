@@ -135,8 +135,8 @@ namespace Player
         public static Array DefaultEquips()
         {
             var type = NestedType(typeof(StorageManager), "DefaultEquip");
-            var equips = Array.CreateInstance(type, 4);
-            var items = new[] { ("Currency/Money", 500, false), ("Currency/Gems", 5, false), ("Cloth/DefaultBody", 1, true), ("Weapon/Bat", 1, true) };
+            var items = new[] { ("Currency/Money", 500, false), ("Currency/Gems", 5, false), ("Cloth/DefaultBody", 1, true), ("Cloth/DefaultArms", 1, true), ("Weapon/Bat", 1, true) };
+            var equips = Array.CreateInstance(type, items.Length);
             for (int i = 0; i < items.Length; i++)
             {
                 object equip = Activator.CreateInstance(type);
@@ -176,9 +176,9 @@ namespace Player
             Set(manager, "databases", databases);
             Set(manager, "infos", new List<ScriptableObject>
             {
-                Cloth("Cloth/DefaultBody", ShopCategory.DefaultCloth, 0, 0.1f),
+                Cloth("Cloth/DefaultBody", ShopCategory.DefaultCloth, 0, 0.1f), Cloth("Cloth/DefaultArms", ShopCategory.DefaultCloth, 0, 0f, ClothesSlot.Arms),
                 Cloth("Cloth/Jacket", ShopCategory.Body, 100, 0.2f, ClothesSlot.Body, ClothesSlot.Arms),
-                Shop(Cloth("Cloth/Crown", ShopCategory.Head, 0), ShopCategory.Head, 30, "Currency/Gems"),
+                Shop(Cloth("Cloth/Crown", ShopCategory.Head, 0, 0f, ClothesSlot.Head), ShopCategory.Head, 30, "Currency/Gems"),
                 Radio("Turn off"), Radio("Radio/Rock", "Rock1", "Rock2"), Radio("Radio/Jazz", "Jazz1")
             });
         }

@@ -212,15 +212,23 @@ namespace Brarorix.Tests.Mission
         }
 
         [UnityTest]
-        public IEnumerator Clothes_an_equipped_jacket_is_shown_by_the_body_slot_renderer_and_hides_the_arms()
+        public IEnumerator Clothes_a_jacket_shows_on_the_body_and_hides_the_arms_the_default_body_shows_them_again_and_a_crown_keeps_it()
         {
             yield return EnterMission();
             Bean<ISlotsManager>().EquipItem("Cloth/Jacket");
             yield return null;
             var jacket = Bean<IDatabaseManager>().GetInfo<ClothesInfo>("Cloth/Jacket");
             var body = Player.GetCurrentPlayerPresenter().GetModelHelper().GetRenderer(ClothesSlot.Body);
+            var arms = Player.GetCurrentPlayerPresenter().GetModelHelper().GetRenderer(ClothesSlot.Arms);
             Assert.AreSame(jacket.RiggedModelPrefab.GetComponent<SkinnedMeshRenderer>().sharedMesh, body.sharedMesh);
-            Assert.IsFalse(Player.GetCurrentPlayerPresenter().GetModelHelper().GetRenderer(ClothesSlot.Arms).gameObject.activeSelf);
+            Assert.IsFalse(arms.gameObject.activeSelf);
+
+            Bean<ISlotsManager>().EquipItem("Cloth/DefaultBody");
+            yield return null;
+            Assert.IsTrue(arms.gameObject.activeSelf);
+            Bean<ISlotsManager>().EquipItem("Cloth/Crown");
+            yield return null;
+            Assert.AreEqual("Cloth/DefaultBody", body.sharedMesh.name);
         }
 
         [UnityTest]
