@@ -30,14 +30,16 @@ namespace Player
             lights.SetValue(entry, 0);
             Set(helper, "lights", lights);
 
-            // The ground: its top at height 0 over the whole sector grid, around the pool's basin.
+            // The ground: its top at height 0 over the whole sector grid, around the pool's basin, but
+            // for a shore 5 m deep along the pool's north side, its top below where a swimmer floats.
             var ground = new GameObject("Ground");
             ground.layer = LayerMask.NameToLayer("Default");
             var net = MissionScene.SectorNet;
             Box("West", ground.transform, new Vector3(net.min.x, -1f, net.min.z), new Vector3(Pool.min.x, 0f, net.max.z));
             Box("East", ground.transform, new Vector3(Pool.max.x, -1f, net.min.z), new Vector3(net.max.x, 0f, net.max.z));
             Box("South", ground.transform, new Vector3(Pool.min.x, -1f, net.min.z), new Vector3(Pool.max.x, 0f, Pool.min.z));
-            Box("North", ground.transform, new Vector3(Pool.min.x, -1f, Pool.max.z), new Vector3(Pool.max.x, 0f, net.max.z));
+            Box("Shore", ground.transform, new Vector3(Pool.min.x, -2f, Pool.max.z), new Vector3(Pool.max.x, Shore, Pool.max.z + 5f));
+            Box("North", ground.transform, new Vector3(Pool.min.x, -1f, Pool.max.z + 5f), new Vector3(Pool.max.x, 0f, net.max.z));
             Box("PoolFloor", ground.transform, new Vector3(Pool.min.x, Pool.min.y - 1f, Pool.min.z), new Vector3(Pool.max.x, Pool.min.y, Pool.max.z));
 
             var wall = Add<BoxCollider>("Wall");
@@ -57,6 +59,10 @@ namespace Player
 
         /// <summary>The pool east of the spawn: its basin 3 deep, the water's top 0.5 above the ground.</summary>
         private static readonly Bounds Pool = new Bounds(MissionScene.PlayerStart + new Vector3(60f, -1f, 0f), new Vector3(20f, 3f, 20f));
+
+        /// <summary>The top of the pool's shore: below the swimmer, who floats 1.2 under the water's top,
+        /// so he swims out onto it.</summary>
+        public const float Shore = -1.2f;
 
         /// <summary>A box collider of the layer Default spanning min to max.</summary>
         private static BoxCollider Box(string name, Transform parent, Vector3 min, Vector3 max)

@@ -123,10 +123,10 @@ namespace Brarorix.Tests.Mission
         }
 
         [UnityTest]
-        public IEnumerator Swim_in_the_pool_spends_stamina_then_hurts_5_HP_a_second_and_shallow_water_gives_back_the_default_actor()
+        public IEnumerator Swim_in_the_pool_spends_stamina_then_hurts_5_HP_a_second_and_out_on_the_shore_gives_back_the_default_actor()
         {
             yield return EnterMission();
-            Teleport(60f, -1f, 0f);
+            Teleport(60f, -1f, -9.5f);
             yield return Seconds(1f);
             Assert.AreEqual("SwimmingPlayerActor", LastActor);
             Assert.AreEqual(95f, Player.GetPlayerStamina(), 0.5f, "0.1 a physics step");
@@ -137,8 +137,12 @@ namespace Brarorix.Tests.Mission
             yield return Seconds(1f);
             Assert.AreEqual(hp - 5f, Player.GetPlayerHP(), 0.5f);
 
-            Teleport(66f, 0.2f, 0f);
-            yield return Until(() => LastActor == "DefaultPlayerActor", 5);
+            Raise(InputType.VerticalMove, 1f);
+            yield return Until(() => LastActor == "DefaultPlayerActor", 500);
+            yield return Seconds(0.5f);
+            var feet = Player.GetCurrentPlayerPresenter().GetTransform().position;
+            Assert.Greater(feet.z, 10f, "swum out north");
+            Assert.AreEqual(global::Player.LocationScene.Shore, feet.y, 0.05f, "standing on the shore");
         }
 
         [UnityTest]
