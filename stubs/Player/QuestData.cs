@@ -82,7 +82,8 @@ namespace Player
                 QuestFailCondition.PlayerDeath, QuestFailCondition.QuestVehicleIsDestroyed);
         }
 
-        /// <summary>Chase a crewed car along its way, then get away from another.</summary>
+        /// <summary>Chase a crewed car along its way, then get away from another, spawned beside the way's first
+        /// waypoint, within reach of the player near its end.</summary>
         public static readonly Vector3[] ChaseWay = { ChaseStart + new Vector3(0f, 0f, 20f), ChaseStart + new Vector3(0f, 0f, 40f) };
 
         private static Quest ChaseQuest()
@@ -90,7 +91,7 @@ namespace Player
             return Quest("MainLine0/Quest1", ChaseStart, 10, 100,
                 Task<ChaseCarTask>(("vehicleName", QuestCar), ("npcNames", new[] { Gangster }), ("spawnPosition", Point(ChaseStart + new Vector3(0f, 0f, 8f))),
                     ("wayPoints", ChaseWay.Select(Point).ToArray())),
-                Task<AvoidingChaseCarTask>(("vehicleName", QuestCar), ("npcNames", new[] { Gangster }), ("spawnPosition", Point(ChaseStart + new Vector3(10f, 0f, 0f))),
+                Task<AvoidingChaseCarTask>(("vehicleName", QuestCar), ("npcNames", new[] { Gangster }), ("spawnPosition", Point(ChaseStart + new Vector3(10f, 0f, 20f))),
                     ("avoidDistance", 30f)));
         }
 

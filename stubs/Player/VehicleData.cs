@@ -373,8 +373,8 @@ namespace Player
         }
 
         /// <summary>The smart cars' graphs, each for a car with a living driver: the police chase the
-        /// wanted player and get out near him, a quest car follows the player, a coward drives off to
-        /// the far roads.</summary>
+        /// wanted player and get out near him, a quest car drives the quest's waypoints and then follows
+        /// the player, a coward drives off to the far roads.</summary>
         public static Array Behaviours(Type entryType)
         {
             return Once("Behaviours", () =>
@@ -446,13 +446,17 @@ namespace Player
 
         private static CarBehaviourGraph ChaseGraph()
         {
+            var questWay = State("QuestWay");
+            var drive = State("DriveQuestWay");
             var request = State("RequestPath");
             var wait = State("WaitPath");
             var chase = State("Chase");
+            Go(questWay, Step<GetPathFromQuestManager>(), drive);
+            Go(drive, Step<TargetWayPointReached>(), request);
             Go(request, Step<CreatePathRequestToPlayer>(), wait);
             Go(wait, Step<GetPathToPlayer>(), chase);
             Go(chase, Step<WaitTimeDecision>(("waitTime", 1f)), request);
-            return Graph("QuestChaseCarGraph", Parked(request));
+            return Graph("QuestChaseCarGraph", Parked(questWay));
         }
 
         private static CarBehaviourGraph CowardGraph()

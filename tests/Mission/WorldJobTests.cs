@@ -566,7 +566,7 @@ namespace Brarorix.Tests.Mission
         private static Transform EnemyCar() => Object.FindObjectsOfType<ComplexCarPresenter>().Single(car => car.ID == Scene<IQuestManager>().GetIDSpawnedEnemyCar()).transform;
 
         [UnityTest]
-        public IEnumerator Chase_quest_marks_the_crewed_car_which_ends_it_at_the_last_waypoint_then_the_player_gets_away_from_another()
+        public IEnumerator Chase_quest_marks_the_crewed_car_which_drives_its_way_and_ends_it_at_the_last_waypoint_then_the_player_gets_away_from_another()
         {
             yield return ToTheChase();
             var quests = Scene<IQuestManager>();
@@ -576,8 +576,11 @@ namespace Brarorix.Tests.Mission
             Assert.IsTrue(arrow.gameObject.activeSelf);
             Assert.AreEqual(EnemyCar().position, arrow.position);
 
-            EnemyCar().position = ChaseWay[1];
-            yield return Frames(2);
+            // The player follows 5 m behind the car.
+            yield return Until(() => Running().CurrentTask is AvoidingChaseCarTask
+                || !Scene<IPlayerManager>().TeleportPlayer(EnemyCar().position + new Vector3(0f, 0f, -5f), Quaternion.identity), 500);
+            Assert.IsInstanceOf<AvoidingChaseCarTask>(Running().CurrentTask);
+            yield return Seconds(1f);
             Assert.IsInstanceOf<AvoidingChaseCarTask>(Running().CurrentTask);
             yield return Teleport(EnemyCar().position + new Vector3(0f, 0f, -31f));
             Assert.IsTrue(quests.IsQuestFinished("MainLine0/Quest1"));
