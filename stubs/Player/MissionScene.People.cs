@@ -23,7 +23,7 @@ namespace Player
         /// areas, districts and roads.</summary>
         private static void BuildPeople()
         {
-            var mask = (LayerMask)LayerMask.GetMask("Default");
+            var mask = Solid;
             var pedestrians = Manager<PedestrianManager>();
             Set(pedestrians, "spawnNPCRange", new RangedFloat(30f, 150f));
             Set(pedestrians, "minDistanceBetweenNPCSpawn", 15f);

@@ -24,7 +24,6 @@ namespace Player
         /// lights, car paths, and the player's vehicle actors.</summary>
         private static void BuildVehicles()
         {
-            var mask = (LayerMask)LayerMask.GetMask("Default");
             var smartCars = Manager<SmartCarManager>();
             Set(smartCars, "carPresenterPrefab", VehicleData.ComplexCarPresenter());
             Set(smartCars, "transportNPCPresenterPrefab", MissionData.TransportNPCPresenter());
@@ -39,9 +38,9 @@ namespace Player
             Set(traffic, "checkSpawnCollisionRadius", 3f);
             Set(traffic, "maxTrySpawnCount", 5);
             Set(traffic, "maxCarCount", 10);
-            // The ground shares the layer Default with cars and people: a spawn's free-space check takes no layer.
-            Set(traffic, "checkSpawnLayer", (LayerMask)0);
-            Set(traffic, "sensorLayerMask", mask);
+            // A spawn's free-space check looks for vehicles: the ground under the road points is on Default.
+            Set(traffic, "checkSpawnLayer", (LayerMask)(1 << VehicleData.VehicleLayer));
+            Set(traffic, "sensorLayerMask", Solid);
             Set(traffic, "maxStopWaitingTime", new RangedFloat(40f, 60f));
             Set(traffic, "maxBumpWaitingTime", new RangedFloat(1f, 3f));
 

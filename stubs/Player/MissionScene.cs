@@ -40,6 +40,10 @@ namespace Player
         /// <summary>Where the player starts, on the location's ground inside its sector grid.</summary>
         public static readonly Vector3 PlayerStart = new Vector3(0f, 0f, 0f);
 
+        /// <summary>What the mission's queries meet: the layer Default (the ground, walls, props, people)
+        /// and the vehicles' bodies.</summary>
+        private static readonly LayerMask Solid = LayerMask.GetMask("Default") | 1 << VehicleData.VehicleLayer;
+
         /// <summary>The sector grid both the mission and its location lie in.</summary>
         public static readonly Bounds SectorNet = new Bounds(Vector3.zero, new Vector3(500f, 100f, 500f));
 
@@ -82,7 +86,7 @@ namespace Player
                 Reducer(StatTypes.BulletsDefence, DamageType.Bullet), Reducer(StatTypes.MeleeDefence, DamageType.Blunt, DamageType.Slice),
                 Reducer(StatTypes.ExplosionDefence)
             });
-            Set(player, "groundedLayerMask", (LayerMask)LayerMask.GetMask("Default"));
+            Set(player, "groundedLayerMask", Solid);
 
             var complex = Own<ComplexPlayerPresenter>(Object("ComplexPlayerPresenter", player.transform, typeof(Rigidbody), typeof(NavMeshAgent), typeof(Animator), typeof(IKReceiver)));
             var sensors = new List<PlayerCollisionSensor>();
@@ -135,7 +139,7 @@ namespace Player
             var overlay = Add<Camera>("LowCityCamera", camera.transform);
             manager.UnityCamera = camera;
             manager.UnityLowCityCamera = overlay;
-            Set(manager, "focusLayerMask", (LayerMask)LayerMask.GetMask("Default"));
+            Set(manager, "focusLayerMask", Solid);
             Set(manager, "transparancyProcessInfo", new TransparencyProcessInfo { OpaqueDistance = 2f, FadedDistance = 0.5f, MinAlpha = 0.2f });
 
             var curve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
@@ -160,7 +164,7 @@ namespace Player
                 Behaviour(vehicle, curve, fov, ("cameraTargetOffset", new Vector3(0f, 2f, 0f)), ("maxSpeedForElongation", 30f), ("speedMult", 1f));
             }
 
-            Set(Manager<CameraDummy>(), "obstacleLayerMask", (LayerMask)LayerMask.GetMask("Default"));
+            Set(Manager<CameraDummy>(), "obstacleLayerMask", Solid);
             Set(Manager<UnderwaterVisualEffect>(), "overlay", Object("UnderwaterOverlay", camera.transform));
         }
 
@@ -198,7 +202,7 @@ namespace Player
             Usable(Get(inventory, "usableRepairKit"), "repairProcent", "Item/RepairKit");
             Usable(Get(inventory, "usableArmor"), "addArmorProcent", "Item/Armor");
             Usable(Get(inventory, "usableMedKit"), "restoreHPProcent", "Item/SmallMedkit");
-            Set(Manager<PlayerShootManager>(), "shootLayerMask", (LayerMask)LayerMask.GetMask("Default"));
+            Set(Manager<PlayerShootManager>(), "shootLayerMask", Solid);
             var exp = Manager<ExpManager>();
             Set(exp, "skillPointsPerLevel", 5);
             Set(exp, "expToLevelCurve", AnimationCurve.Linear(0f, 1f, 1000f, 11f));
@@ -212,8 +216,8 @@ namespace Player
             Set(pickups, "pickThreshold", 1f);
             Set(pickups, "pickupVisibleRange", 100f);
             var explosions = Manager<ExplosionManager>();
-            Set(explosions, "explosionLayerMask", (LayerMask)LayerMask.GetMask("Default"));
-            Set(explosions, "checkHidingLayerMask", (LayerMask)LayerMask.GetMask("Default"));
+            Set(explosions, "explosionLayerMask", Solid);
+            Set(explosions, "checkHidingLayerMask", Solid);
             Set(explosions, "explosionParametrs", new[] { ExplosionType.Grenade, ExplosionType.Car, ExplosionType.Aerostat }
                 .Select(type => Nested<ExplosionManager>("ExplosionParametrs", ("Type", type), ("Range", 8f), ("MaxDamage", 100f), ("MaxForce", 500f),
                     ("ApplyForceMode", ForceMode.Impulse), ("DmgType", DamageType.Fire), ("EffectType", VisualEffectType.ExplosionFire), ("SoundType", ""))).ToArray());

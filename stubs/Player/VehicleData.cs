@@ -29,6 +29,9 @@ namespace Player
         public const string Tank = "Vehicle/Special/Tank";
         public const string Helicopter = "Vehicle/Special/HelicopterShark";
 
+        /// <summary>The vehicles' bodies' own layer (the first user layer), apart from the ground's Default.</summary>
+        public const int VehicleLayer = 8;
+
         /// <summary>A car's body: 2 wide, 1.5 high, 4.5 long, its pivot under its middle.</summary>
         public static readonly Vector3 CarSize = new Vector3(2f, 1.5f, 4.5f);
 
@@ -136,10 +139,11 @@ namespace Player
             return Set(new VehiclePart(), "root", root);
         }
 
-        /// <summary>A solid body part routing its collisions: a box over the pivot.</summary>
+        /// <summary>A solid body part routing its collisions: a box over the pivot, on the vehicles' layer.</summary>
         private static GameObject Body(string name, Transform parent, Vector3 size, List<Collider> colliders, List<CollisionEnterRouter> routers)
         {
             var body = Child(name, parent, Vector3.zero);
+            body.layer = VehicleLayer;
             body.AddComponent<Hittable>();
             body.AddComponent<CollisionEnterRouter>();
             colliders.Add(Box(body, new Vector3(0f, size.y * 0.5f, 0f), size));

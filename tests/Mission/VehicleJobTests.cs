@@ -163,9 +163,17 @@ namespace Brarorix.Tests.Mission
         }
 
         [UnityTest]
-        public IEnumerator Traffic_drives_from_its_spawners_waits_at_the_closed_lane_and_brings_police_with_stars()
+        public IEnumerator Traffic_drives_from_its_free_spawners_waits_at_the_closed_lane_and_brings_police_with_stars()
         {
             yield return EnterMission();
+            // A car parked on each spawner: none is used until the cars are moved to the lot.
+            var parked = Location.CarSpawners.Select(i => Presenter<ComplexCarPresenter>(ParkCar(Location.CarRoad[i]))).ToList();
+            yield return Seconds(2f);
+            Assert.IsFalse(Traffic().Any());
+            for (int i = 0; i < parked.Count; i++)
+            {
+                parked[i].transform.position = Lot + new Vector3(5f * i, 0f, 0f);
+            }
             yield return Until(() => Traffic().Any(), 300);
             var car = Traffic().First();
             var spawner = Location.CarSpawners.Single(i => Vector3.Distance(Location.CarRoad[i], car.GetPosition()) < 0.01f);
