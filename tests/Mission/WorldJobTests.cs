@@ -576,9 +576,12 @@ namespace Brarorix.Tests.Mission
             Assert.IsTrue(arrow.gameObject.activeSelf);
             Assert.AreEqual(EnemyCar().position, arrow.position);
 
-            // The player follows 5 m behind the car.
-            yield return Until(() => Running().CurrentTask is AvoidingChaseCarTask
-                || !Scene<IPlayerManager>().TeleportPlayer(EnemyCar().position + new Vector3(0f, 0f, -5f), Quaternion.identity), 500);
+            // The player follows 5 m behind the car until it reaches its last waypoint.
+            for (int i = 0; i < 500 && !(Running().CurrentTask is AvoidingChaseCarTask); i++)
+            {
+                Scene<IPlayerManager>().TeleportPlayer(EnemyCar().position + new Vector3(0f, 0f, -5f), Quaternion.identity);
+                yield return null;
+            }
             Assert.IsInstanceOf<AvoidingChaseCarTask>(Running().CurrentTask);
             yield return Seconds(1f);
             Assert.IsInstanceOf<AvoidingChaseCarTask>(Running().CurrentTask);
