@@ -174,8 +174,16 @@ namespace Player
             {
                 var tab = Object(name + "Tab", Object(name + "Page", place).transform, typeof(UnityEngine.UI.Image));
                 Object("Label", tab.transform, typeof(UnityEngine.UI.Text));
+                UnityEventTools.AddObjectPersistentListener(Button(tab).onClick, options.ControlTabs, tab);
                 return tab;
             }).ToArray());
+            // The pagers' arrows step one layout back or on.
+            foreach (var (arrow, handler, step) in new (string, UnityAction<int>, int)[] {
+                ("choosePrewControlPanelButton", options.SetControlPanel, -1), ("chooseNextControlPanelButton", options.SetControlPanel, 1),
+                ("choosePrewTankControlPanelButton", options.SetTankControlPanel, -1), ("chooseNextTankControlPanelButton", options.SetTankControlPanel, 1) })
+            {
+                UnityEventTools.AddIntPersistentListener(Button((GameObject)Get(options, arrow)).onClick, handler, step);
+            }
             Set(options, "uiVehicleControls", new[] { UIVehicleControlType.Joystick, UIVehicleControlType.Buttons }
                 .Select(type => Set(Add<UIVehicleControl>("Car" + type, place), "uiVehicleControlType", type)).ToArray());
             Set(options, "uiTankControls", new[] { UITankControlType.CameraDependent, UITankControlType.VehicleDependend }
@@ -192,7 +200,7 @@ namespace Player
         private static void BuildMap(MapView map)
         {
             Trigger(((RectTransform)Get(map, "mapRectTransform")).gameObject, (EventTriggerType.PointerClick, map.OnMapPointerClick));
-            Buttons(map, "CloseInfoPanelButtonClick", "StartMissionButonClick", "BuyPropertyButtonClick", "WatchAdsButtonClick");
+            Buttons(map, "PlayButtonClick", "CloseInfoPanelButtonClick", "StartMissionButonClick", "BuyPropertyButtonClick", "WatchAdsButtonClick");
             UnityEventTools.AddVoidPersistentListener(((UnityEngine.UI.Button)Get(Get(map, "propertyCollectMapInfoPanel"), "collectButton")).onClick, map.CollectPropertyButtonClick);
             var canvas = Set(Add<MapCanvas>("MapCanvas", map.transform), "mapRange", 100f);
             Set(Set(canvas, "canScroll", true), "canZoom", true);

@@ -86,6 +86,7 @@ namespace Player
             var place = view.transform;
             Buttons(view, "OnPause", "MapClick");
             UnityEventTools.AddVoidPersistentListener(((Button)Get(view, "freeGemsButton")).onClick, view.FreeGemsClick);
+            UnityEventTools.AddVoidPersistentListener(Button((GameObject)Get(view, "levelUpButton")).onClick, view.OnLevelUp);
             Trigger(((RectTransform)Get(view, "changeWeaponButtonTransform")).gameObject,
                 (EventTriggerType.PointerDown, view.WeaponSelectorPointerDown), (EventTriggerType.PointerUp, view.WeaponSelectorPointerUp));
             var selector = (RectTransform)Get(view, "scrollableSelector");

@@ -150,9 +150,21 @@ namespace Player
         /// <summary>A button under the parent, sounding a click.</summary>
         public static Button Button(string name, Transform parent)
         {
-            var button = Object(name, parent, typeof(Image), typeof(Button), typeof(ButtonClickSound));
-            Set(button.GetComponent<ButtonClickSound>(), "sound", SoundType.ButtonClick);
-            return button.GetComponent<Button>();
+            return Button(Object(name, parent));
+        }
+
+        /// <summary>The object a view holds made a button (its image, the button, a click sound).</summary>
+        public static Button Button(GameObject target)
+        {
+            foreach (var type in new[] { typeof(Image), typeof(Button), typeof(ButtonClickSound) })
+            {
+                if (target.GetComponent(type) == null)
+                {
+                    Fill(target.AddComponent(type));
+                }
+            }
+            Set(target.GetComponent<ButtonClickSound>(), "sound", SoundType.ButtonClick);
+            return target.GetComponent<Button>();
         }
 
         /// <summary>A button under the view for each handler it names, calling it.</summary>

@@ -172,7 +172,7 @@ namespace Brarorix.Tests.Global
         }
 
         [UnityTest]
-        public IEnumerator Options_pick_the_listed_language_switch_sound_off_and_on_switch_control_tabs_and_keep_the_vehicle_layout()
+        public IEnumerator Options_pick_the_listed_language_switch_sound_off_and_on_switch_tabs_and_keep_the_vehicle_layout()
         {
             yield return StartGame();
             var main = Bean<MainUIView>();
@@ -191,7 +191,10 @@ namespace Brarorix.Tests.Global
             Assert.IsTrue(Shown(options, "TankTab") && !Shown(options, "CarTab"));
             Click(options, "CarTabClicked");
             Assert.IsTrue(Shown(options, "CarTab") && !Shown(options, "TankTab"));
-            options.SetControlPanel(-1);
+            Click(options, "ControlsPage/ControlsTab");
+            CollectionAssert.AreEqual(new[] { "tabSpriteDisabled", "tabSpriteDisabled", "tabSpriteEnabled" },
+                new[] { "Game", "Sound", "Controls" }.Select(tab => Child<Image>(options, tab + "Page/" + tab + "Tab").sprite.name));
+            Click(options, "choosePrewControlPanelButton");
 
             Click(Bean<MenuToolbarView>(), "GoToMenuButtonClick");
             Click(main, "SettingsButtonClick");
@@ -330,21 +333,28 @@ namespace Brarorix.Tests.Global
         }
 
         [UnityTest]
-        public IEnumerator The_control_pagers_step_within_their_layouts_and_save_the_chosen_ones()
+        public IEnumerator The_control_pagers_arrows_step_within_their_layouts_and_save_the_chosen_ones()
         {
             yield return StartGame();
             Bean<MainUIView>().SettingsButtonClick();
             var options = Bean<OptionsUIView>();
-            options.SetControlPanel(1);
-            Assert.IsTrue(Shown(options, "CarButtons") && !Shown(options, "CarJoystick"));
+            // The car starts on its default Buttons layout, the last; the tank on its first.
+            Assert.IsFalse(Shown(options, "chooseNextControlPanelButton") || Shown(options, "choosePrewTankControlPanelButton"));
+            Click(options, "choosePrewControlPanelButton");
+            Assert.IsTrue(Shown(options, "CarJoystick") && !Shown(options, "CarButtons"));
+            Assert.IsFalse(Shown(options, "choosePrewControlPanelButton"));
+            Click(options, "chooseNextControlPanelButton");
+            Assert.IsTrue(Shown(options, "CarButtons") && Shown(options, "choosePrewControlPanelButton"));
             Assert.IsFalse(Shown(options, "chooseNextControlPanelButton"));
-            Assert.IsTrue(Shown(options, "choosePrewControlPanelButton"));
+            Assert.AreEqual(UIVehicleControlType.Buttons, Bean<IVehicleGlobalControlManager>().GetCurrentControlType());
 
-            options.SetTankControlPanel(1);
+            Click(options, "chooseNextTankControlPanelButton");
             Assert.IsTrue(Shown(options, "TankVehicleDependend") && !Shown(options, "TankCameraDependent"));
+            Assert.IsFalse(Shown(options, "chooseNextTankControlPanelButton"));
             Assert.IsFalse(Bean<IPreferenceManager>().LoadValue("IsTankInputsAboutCameraKey", true));
-            options.SetTankControlPanel(-5);
+            Click(options, "choosePrewTankControlPanelButton");
             Assert.IsTrue(Shown(options, "TankCameraDependent"));
+            Assert.IsFalse(Shown(options, "choosePrewTankControlPanelButton"));
             Assert.IsTrue(Bean<IPreferenceManager>().LoadValue("IsTankInputsAboutCameraKey", false));
         }
     }

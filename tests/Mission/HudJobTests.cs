@@ -227,7 +227,7 @@ namespace Brarorix.Tests.Mission
         }
 
         [UnityTest]
-        public IEnumerator A_level_up_lights_the_button_whose_skills_screen_sells_levels_for_skill_points()
+        public IEnumerator A_level_up_lights_the_button_whose_skills_screen_over_the_paused_game_sells_levels_for_skill_points()
         {
             yield return EnterMission();
             var hud = (CommonGameView)Scene<ICommonGameView>();
@@ -238,8 +238,9 @@ namespace Brarorix.Tests.Mission
             Assert.IsTrue(button.activeSelf);
             Assert.AreEqual(5, storage.SkillPoints);
 
-            hud.OnLevelUp();
+            Click(hud, "levelUpButton");
             Assert.AreSame(Bean<ISkillView>(), Content());
+            Assert.IsTrue(Bean<ITimeScaleManager>().IsPause());
             var panels = Bean<SkillView>().GetComponentsInChildren<SkillInfoPanel>();
             var maxHP = Bean<IStatsManager>().GetStatValue(StatTypes.MaxHP);
             Click(panels[0], "buyButton");
@@ -277,9 +278,9 @@ namespace Brarorix.Tests.Mission
             var tank = (Component)Scene<ITankView>();
             Click(Scene<ICommonGameView>(), "OnPause");
             Bean<MainUIView>().SettingsButtonClick();
-            foreach (var (step, type) in new[] { (1, UIVehicleControlType.Buttons), (-1, UIVehicleControlType.Joystick) })
+            foreach (var (arrow, type) in new[] { ("chooseNextControlPanelButton", UIVehicleControlType.Buttons), ("choosePrewControlPanelButton", UIVehicleControlType.Joystick) })
             {
-                Bean<OptionsUIView>().SetControlPanel(step);
+                Click(Bean<OptionsUIView>(), arrow);
                 foreach (var view in new[] { car, tank })
                 {
                     Assert.AreEqual(new[] { type.ToString() + "Panel" }, view.GetComponentsInChildren<Transform>(true)

@@ -14,6 +14,7 @@ using Brarorix.Top.Global.Map;
 using Brarorix.Top.Global.Preference;
 using Brarorix.Top.Global.SlotsManager;
 using Brarorix.Top.Global.Sound;
+using Brarorix.Top.Global.TimeScale;
 using Brarorix.Top.Global.Storage;
 using Brarorix.Top.Global.VFX;
 using Brarorix.Top.Mission.CommonGameUI.GameMessage;
@@ -171,7 +172,7 @@ namespace Brarorix.Tests.Mission
         }
 
         [UnityTest]
-        public IEnumerator The_world_map_zooms_between_50_and_350_and_a_city_unload_clears_its_static_icons()
+        public IEnumerator The_world_map_zooms_between_50_and_350_its_play_button_resumes_and_a_city_unload_clears_its_static_icons()
         {
             yield return EnterMission();
             Click(Object.FindObjectOfType<CommonGameView>(), "MapClick");
@@ -181,6 +182,9 @@ namespace Brarorix.Tests.Mission
             Raise(InputType.MapZoom, -1f);
             yield return Frames(60);
             Assert.AreEqual(50f, MapCamera.orthographicSize);
+            Click(Bean<MapView>(), "PlayButtonClick");
+            Assert.IsFalse(Bean<MapView>().gameObject.activeSelf || Bean<ITimeScaleManager>().IsPause());
+            Assert.IsTrue(Object.FindObjectOfType<CommonGameView>().gameObject.activeInHierarchy);
 
             Bean<ILoadSceneManager>().UnloadScene("SkyscraperCity");
             yield return Until(() => !Bean<ILoadSceneManager>().IsLocationSceneLoaded("SkyscraperCity"));

@@ -15,8 +15,8 @@ namespace UnityEngine.Events
     [Serializable]
     public abstract class UnityEventBase
     {
-        /// <summary>A call the asset holds: the target's method, given the fixed argument, the
-        /// event's own argument (dynamic) or none.</summary>
+        /// <summary>A call the asset holds: the target's method, given the fixed argument (an object
+        /// or an int), the event's own argument (dynamic) or none.</summary>
         [Serializable]
         private class PersistentCall
         {
@@ -24,6 +24,8 @@ namespace UnityEngine.Events
             public string methodName;
             public Object argument;
             public bool dynamic;
+            public bool intMode;
+            public int intArgument;
         }
 
         [SerializeField] private List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
@@ -37,19 +39,20 @@ namespace UnityEngine.Events
 
         public void RemoveAllListeners() { Listeners.Clear(); }
 
-        internal void AddPersistentCall(Delegate call, Object argument, bool dynamic)
+        internal void AddPersistentCall(Delegate call, Object argument, bool dynamic, bool intMode = false, int intArgument = 0)
         {
             var target = call.Target as Object ?? throw new ArgumentException("a persistent call needs a UnityEngine.Object target");
-            m_PersistentCalls.Add(new PersistentCall { target = target, methodName = call.Method.Name, argument = argument, dynamic = dynamic });
+            m_PersistentCalls.Add(new PersistentCall { target = target, methodName = call.Method.Name, argument = argument, dynamic = dynamic,
+                intMode = intMode, intArgument = intArgument });
         }
 
         protected void InvokePersistent(object eventArgument)
         {
             foreach (var call in m_PersistentCalls.ToArray())
             {
-                bool takesArgument = call.dynamic || call.argument != null;
+                bool takesArgument = call.dynamic || call.intMode || call.argument != null;
                 var method = call.target.GetType().GetMethods().First(m => m.Name == call.methodName && m.GetParameters().Length == (takesArgument ? 1 : 0));
-                method.Invoke(call.target, takesArgument ? new[] { call.dynamic ? eventArgument : call.argument } : null);
+                method.Invoke(call.target, takesArgument ? new[] { call.dynamic ? eventArgument : call.intMode ? call.intArgument : call.argument } : null);
             }
         }
     }
@@ -102,6 +105,12 @@ namespace UnityEditor.Events
         public static void AddObjectPersistentListener<T>(UnityEventBase unityEvent, UnityAction<T> call, T argument) where T : UnityEngine.Object
         {
             unityEvent.AddPersistentCall(call, argument, false);
+        }
+
+        /// <summary>The handler takes the int the asset names.</summary>
+        public static void AddIntPersistentListener(UnityEventBase unityEvent, UnityAction<int> call, int argument)
+        {
+            unityEvent.AddPersistentCall(call, null, false, true, argument);
         }
     }
 }
