@@ -306,7 +306,9 @@ namespace Player
                 Sound("Attack/Melee", SoundChannel.Effect, false, 0.3f),
                 // A vehicle's crash, light or hard, and a balloon's rope shot.
                 Sound("Hit/Car/Light", SoundChannel.Effect, false, 0.5f), Sound("Hit/Car/Hard", SoundChannel.Effect, false, 0.5f),
-                Sound("Attack/Aerostat/ShootRope", SoundChannel.Effect, false, 0.5f)
+                Sound("Attack/Aerostat/ShootRope", SoundChannel.Effect, false, 0.5f),
+                // An explosion's blast.
+                Sound(SoundType.FireExplosion, SoundChannel.Effect, false, 1f)
             };
         }
 

@@ -9,6 +9,7 @@ using System;
 using Brarorix.Injectro.Core;
 using Brarorix.Top.Common.SectorManager;
 using Brarorix.Top.Common.Stats;
+using Brarorix.Top.Global.Sound;
 using Brarorix.Top.Global.VFX;
 using Brarorix.Top.Mission.Actor.DefaultActor;
 using Brarorix.Top.Mission.Actor.FreeFallActor;
@@ -220,7 +221,7 @@ namespace Player
             Set(explosions, "checkHidingLayerMask", Solid);
             Set(explosions, "explosionParametrs", new[] { ExplosionType.Grenade, ExplosionType.Car, ExplosionType.Aerostat }
                 .Select(type => Nested<ExplosionManager>("ExplosionParametrs", ("Type", type), ("Range", 8f), ("MaxDamage", 100f), ("MaxForce", 500f),
-                    ("ApplyForceMode", ForceMode.Impulse), ("DmgType", DamageType.Fire), ("EffectType", VisualEffectType.ExplosionFire), ("SoundType", ""))).ToArray());
+                    ("ApplyForceMode", ForceMode.Impulse), ("DmgType", DamageType.Fire), ("EffectType", VisualEffectType.ExplosionFire), ("SoundType", SoundType.FireExplosion))).ToArray());
             var water = Manager<WaterManager>();
             Set(water, "findWaterOnStart", true);
             Set(water, "walkOffset", 0.5f);

@@ -11,6 +11,7 @@ using Brarorix.Top.Global.CanvasManager;
 using Brarorix.Top.Global.LoadScene;
 using Brarorix.Top.Global.Preference;
 using Brarorix.Top.Global.SlotsManager;
+using Brarorix.Top.Global.Sound;
 using Brarorix.Top.Global.Storage;
 using Brarorix.Top.Mission.Actor;
 using Brarorix.Top.Mission.Battlefield;
@@ -234,7 +235,7 @@ namespace Brarorix.Tests.Mission
         }
 
         [UnityTest]
-        public IEnumerator Projectile_a_thrown_grenade_lands_explodes_and_goes_back_to_the_pool()
+        public IEnumerator Projectile_a_thrown_grenade_lands_explodes_with_its_sound_and_goes_back_to_the_pool()
         {
             yield return EnterMission(("Weapon/Grenade", 1), ("Ammo/Grenade", 3));
             Press(InputType.ChangeWeapon);
@@ -245,6 +246,7 @@ namespace Brarorix.Tests.Mission
             yield return Until(() => !grenade.gameObject.activeSelf, 200);
             Assert.Less(grenade.transform.position.y, 0.5f);
             Assert.Greater(grenade.transform.position.z, 3f);
+            Assert.IsTrue(Bean<SoundManager>().GetComponentsInChildren<AudioSource>().Any(source => source.isPlaying && source.clip.name == SoundType.FireExplosion));
             Assert.IsTrue(Object.FindObjectsOfType<PseudoDynamicObject>().Any(c => c.IsAlreadyDynamic));
             Assert.AreEqual(2, Stored("Ammo/Grenade"));
         }
