@@ -282,7 +282,10 @@ namespace Player
                 // A button's icon sits in its own holder, which the view shows only with a sprite.
                 ((Component)Get(Get(yesNo, staff), "ButtonImage")).transform.SetParent(Object(staff + "Icon", yesNo.transform).transform, false);
             }
-            Buttons(Add<PrivacyPolicyView>("PrivacyPolicyView", canvas), "AcceptButtonClicked", "CloseButtonClicked", "ShowPrivatePolicyClicked");
+            var privacy = Add<PrivacyPolicyView>("PrivacyPolicyView", canvas);
+            Buttons(privacy, "AcceptButtonClicked", "CloseButtonClicked", "ShowPrivatePolicyClicked");
+            // A placeholder: the policy's own address is not in the sources.
+            Set(privacy, "policyLink", "https://example.com/privacy-policy");
         }
     }
 }

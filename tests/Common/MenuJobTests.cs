@@ -144,11 +144,13 @@ namespace Brarorix.Tests.Common
         }
 
         [UnityTest]
-        public IEnumerator The_privacy_policy_quits_when_closed_and_enters_the_tutorial_once_accepted()
+        public IEnumerator The_privacy_policy_shows_its_link_quits_when_closed_and_enters_the_tutorial_once_accepted()
         {
             yield return StartGame();
             var policy = Bean<PrivacyPolicyView>();
             Assert.IsTrue(policy.gameObject.activeSelf, "shown on the first start");
+            policy.transform.Find("ShowPrivatePolicyClicked").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            Assert.AreEqual("https://example.com/privacy-policy", Application.LastOpenedURL);
             policy.CloseButtonClicked();
             Assert.IsTrue(Application.QuitRequested);
 
