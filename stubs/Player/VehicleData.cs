@@ -293,6 +293,8 @@ namespace Player
             return Once("Model/Wreck", () =>
             {
                 var model = Prefab("WreckModel");
+                // On the vehicles' layer, as their bodies: traffic does not spawn onto a wreck.
+                model.layer = VehicleLayer;
                 Box(model, new Vector3(0f, CarSize.y * 0.4f, 0f), new Vector3(CarSize.x, CarSize.y * 0.8f, CarSize.z));
                 return model;
             });

@@ -165,15 +165,21 @@ namespace Brarorix.Tests.Mission
         [UnityTest]
         public IEnumerator Traffic_drives_from_its_free_spawners_waits_at_the_closed_lane_and_brings_police_with_stars()
         {
-            yield return EnterMission();
-            // A car parked on each spawner: none is used until the cars are moved to the lot.
-            var parked = Location.CarSpawners.Select(i => Presenter<ComplexCarPresenter>(ParkCar(Location.CarRoad[i]))).ToList();
+            yield return StartGame();
+            Bean<IPreferenceManager>().SaveValue("TutorialIsPassedKey", true);
+            Bean<ICanvasManager>().OpenSceneView();
+            yield return Until(() => Bean<ILoadSceneManager>().IsLocationSceneLoaded("SkyscraperCity"));
+            // A car parked on each spawner as soon as the city is in, before traffic spawns, then wrecked there:
+            // none is used until the wrecks go back to the pool, 5 s on.
+            var parked = Location.CarSpawners.Select(i => ParkCar(Location.CarRoad[i])).ToList();
             yield return Seconds(2f);
             Assert.IsFalse(Traffic().Any());
             for (int i = 0; i < parked.Count; i++)
             {
-                parked[i].transform.position = Lot + new Vector3(5f * i, 0f, 0f);
+                Hit(parked[i], Location.CarRoad[Location.CarSpawners[i]] + new Vector3(0f, 4f, 2f), Vector3.down, 1000f);
             }
+            yield return Seconds(4.5f);
+            Assert.IsFalse(Traffic().Any());
             yield return Until(() => Traffic().Any(), 300);
             var car = Traffic().First();
             var spawner = Location.CarSpawners.Single(i => Vector3.Distance(Location.CarRoad[i], car.GetPosition()) < 0.01f);
