@@ -57,8 +57,9 @@ namespace Brarorix.Tests.Mission
 
         private static void Raise(InputType type, float value) => Bean<IInputManager>().RaiseInputEvent(type, value);
 
-        /// <summary>The program's way into Mission0: the menu, past the tutorial, opens the scene view.</summary>
-        private static IEnumerator EnterMission(bool start = true)
+        /// <summary>The program's way into Mission0: the menu, past the tutorial, opens the scene view
+        /// (settle: the mission runs two frames more).</summary>
+        private static IEnumerator EnterMission(bool start = true, bool settle = true)
         {
             if (start)
             {
@@ -68,7 +69,10 @@ namespace Brarorix.Tests.Mission
             Bean<ICanvasManager>().OpenSceneView();
             yield return Until(() => Bean<ILoadSceneManager>().IsLocationSceneLoaded("SkyscraperCity"));
             Assert.IsTrue(Bean<ILoadSceneManager>().IsMissionSceneLoaded("Mission0"));
-            yield return Frames(2);
+            if (settle)
+            {
+                yield return Frames(2);
+            }
         }
 
         private static T Presenter<T>(int id) where T : Component, IVehiclePresenter
@@ -165,10 +169,7 @@ namespace Brarorix.Tests.Mission
         [UnityTest]
         public IEnumerator Traffic_drives_from_its_free_spawners_waits_at_the_closed_lane_and_brings_police_with_stars()
         {
-            yield return StartGame();
-            Bean<IPreferenceManager>().SaveValue("TutorialIsPassedKey", true);
-            Bean<ICanvasManager>().OpenSceneView();
-            yield return Until(() => Bean<ILoadSceneManager>().IsLocationSceneLoaded("SkyscraperCity"));
+            yield return EnterMission(settle: false);
             // A car parked on each spawner as soon as the city is in, before traffic spawns, then wrecked there:
             // none is used until the wrecks go back to the pool, 5 s on.
             var parked = Location.CarSpawners.Select(i => ParkCar(Location.CarRoad[i])).ToList();
