@@ -493,6 +493,16 @@ namespace Brarorix.Injectro.Core
 
                 gameObjectToLocalContexts.Remove(beanObject);
                 itemsInUse.Remove(beanObject);
+                GameObject master;
+                if (childToMaster.TryGetValue(beanObject, out master))
+                {
+                    childToMaster.Remove(beanObject);
+                    LinkedList<GameObject> siblings;
+                    if (master != null && masterToChild.TryGetValue(master, out siblings))
+                    {
+                        siblings.Remove(beanObject);
+                    }
+                }
                 // The object goes back to the end of its pool list, and GetFromPool takes from the
                 // end, so it is the next one reused.
                 storage[poolItemName].Add(beanObject);
@@ -549,7 +559,7 @@ namespace Brarorix.Injectro.Core
         /// </summary>
         public bool ReturnBeanWithDelay(GameObject o, float timeDelay)
         {
-            if (itemsInUse.ContainsKey(o))
+            if (o != null && itemsInUse.ContainsKey(o))
             {
                 StartCoroutine(ReturnBeanEnumerator(o, timeDelay));
                 return true;
@@ -1568,7 +1578,7 @@ namespace Brarorix.Injectro.Core
             LinkedList<GameObject> children;
             if (masterToChild.TryGetValue(o, out children))
             {
-                foreach (var masterChild in children)
+                foreach (var masterChild in children.ToArray())
                 {
                     ReturnBean(masterChild);
                     childToMaster.Remove(masterChild);
