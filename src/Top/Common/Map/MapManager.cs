@@ -167,11 +167,12 @@ namespace Brarorix.Top.Common.Map
 
         public void SetCenterTarget(int id)
         {
-            if (centerTargetID != id)
+            if (centerTargetID != id || centerMapMark == null || centerMapMark.MapIconInstance == null)
             {
                 centerTargetID = id;
-                // Finds the mark by id once; if it does not exist yet, centerMapMark stays null
-                // and the camera and marks are not updated until the id is set again.
+                // Finds the mark by id again when the id changes or the found mark was removed;
+                // if it does not exist yet, centerMapMark stays null and the camera and marks are
+                // not updated until the id is set again.
                 TryGetMapIconByID(id, out centerMapMark);
             }
         }
@@ -190,6 +191,7 @@ namespace Brarorix.Top.Common.Map
             if (mapMark.MapIconInstance == null)
             {
                 mapMark.MapIconInstance = poolManager.GetFromPool<MapIcon>(mapIconPrefab);
+                mapMark.IsActive = mapMark.MapIconInstance.gameObject.activeSelf;
                 mapMark.MapIconInstance.gameObject.layer = mapLayerNumber;
                 var iconTransform = mapMark.MapIconInstance.transform;
                 iconTransform.SetParent(transform);
@@ -527,7 +529,7 @@ namespace Brarorix.Top.Common.Map
             }
             else
             {
-                forwardPosition = Vector3.back;
+                forwardPosition = Vector3.back * (MapRange / 2f + MeshCameraAdditionalCenterOffset);
                 rotation.y = 0;
             }
             
@@ -886,6 +888,7 @@ namespace Brarorix.Top.Common.Map
             }
             else
             {
+                mapPlaneRenderer.gameObject.SetActive(false);
                 CreateMeshMap(sceneEvent.SceneContainer.MeshMapPrefab);
             }
             
