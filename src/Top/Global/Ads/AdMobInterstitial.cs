@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using GoogleMobileAds.Api;
 
 namespace Brarorix.Top.Global.Ads
@@ -12,6 +13,7 @@ namespace Brarorix.Top.Global.Ads
         private readonly string id;
         private readonly string testDeviceID;
         private InterstitialAd interstitial, interstitialBackground;
+        private readonly HashSet<InterstitialAd> failedAds = new HashSet<InterstitialAd>();
 
         public AdMobInterstitial(string id, string testDeviceId = null)
         {
@@ -44,8 +46,10 @@ namespace Brarorix.Top.Global.Ads
             // On later calls the background ad is promoted and a fresh background ad is requested;
             // closing any ad triggers this rotation again.
             interstitial.Destroy();
+            failedAds.Remove(interstitial);
             interstitial = interstitialBackground;
             interstitialBackground = GetNew((sender, args) => { LoadNew(); });
+            if (failedAds.Contains(interstitial)) isFailedToLoad = true;
         }
 
         private InterstitialAd GetNew(EventHandler<EventArgs> onAdClosed)
@@ -55,7 +59,7 @@ namespace Brarorix.Top.Global.Ads
             isFailedToLoad = false;
             var newInterstitial = new InterstitialAd(id);
             newInterstitial.OnAdClosed += onAdClosed;
-            newInterstitial.OnAdFailedToLoad += (sender, args) => { isFailedToLoad = true; };
+            newInterstitial.OnAdFailedToLoad += (sender, args) => { failedAds.Add(newInterstitial); isFailedToLoad = true; };
             newInterstitial.LoadAd(CreateAdRequest(testDeviceID));
             return newInterstitial;
         }
