@@ -130,7 +130,7 @@ namespace Brarorix.Top.Global.Localization
                 }
 
                 //split group to key and translation
-                var keyAndTranslation = line.Split(';');
+                var keyAndTranslation = line.Split(new[] { ';' }, 2);
                 var key = keyAndTranslation[0];
                 var translation = keyAndTranslation.Length > 1 ? keyAndTranslation[1] : string.Empty;
 
