@@ -27,13 +27,15 @@ namespace Brarorix.Top.Global.MainThread
 			{
 				case EventContextType.Scene:
 				{
-					sceneRunnables.Enqueue(runnable);
+					lock (sceneRunnables)
+						sceneRunnables.Enqueue(runnable);
 					break;
 				}
 
 				case EventContextType.Global:
 				{
-					globalRunnables.Enqueue(runnable);
+					lock (globalRunnables)
+						globalRunnables.Enqueue(runnable);
 					break;
 				}
 			}
@@ -55,19 +57,35 @@ namespace Brarorix.Top.Global.MainThread
 			{
 				// Scene actions always run before global ones, so a steady stream of scene work
 				// can hold global work back.
-				if (sceneRunnables.Count > 0)
+				Action runnable = null;
+				var found = false;
+				lock (sceneRunnables)
+				{
+					if (sceneRunnables.Count > 0)
+					{
+						runnable = sceneRunnables.Dequeue();
+						found = true;
+					}
+				}
+				if (found)
 				{
 					// Null scene actions are skipped, while a null global action throws.
-					sceneRunnables.Dequeue()?.Invoke();
+					runnable?.Invoke();
+					continue;
 				}
-				else if (globalRunnables.Count > 0)
+				lock (globalRunnables)
 				{
-					globalRunnables.Dequeue().Invoke();
+					if (globalRunnables.Count > 0)
+					{
+						runnable = globalRunnables.Dequeue();
+						found = true;
+					}
 				}
-				else
+				if (!found)
 				{
 					break;
 				}
+				runnable.Invoke();
 			}
 		}
 		
@@ -75,7 +93,8 @@ namespace Brarorix.Top.Global.MainThread
 		{
 			// Scene actions left over from the unloaded scene are dropped, while global ones keep
 			// running.
-			sceneRunnables.Clear();
+			lock (sceneRunnables)
+				sceneRunnables.Clear();
 		}
 	}
 }
