@@ -108,6 +108,7 @@ namespace Brarorix.Top.Global.Map
 				}
 				else
 				{
+					mapView.CloseInfoPanel();
 					// Info only comes from the quest manager, so a marker of any other kind, such
 					// as property, reaches this error.
 					Debug.LogError($"Logic for interact with icon type '{iconType}' not found, but this type in allowedToClick array.");
