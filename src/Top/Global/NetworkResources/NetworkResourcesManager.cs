@@ -138,7 +138,7 @@ namespace Brarorix.Top.Global.NetworkResources
                 }
 
                 loadingProgress = contentBundle.WebRequest.downloadProgress;
-                return contentBundle.WebRequest.isDone;
+                return false;
             }
 
             if (autoStartDownload)
@@ -210,12 +210,19 @@ namespace Brarorix.Top.Global.NetworkResources
                 throw new Exception("Bundle with name '" + bundleName + "' doesn't exist.");
             }
 
-            // Loads the file again on every call.
-            LoadBundleFromDisk(contentBundle);
+            // Loads the file again on every call, unless the bundle is already loaded.
+            bool wasLoaded = contentBundle.LoadedBundle != null;
+            if (!wasLoaded)
+            {
+                LoadBundleFromDisk(contentBundle);
+            }
 
             var result = contentBundle.LoadedBundle.LoadAsset<T>(objectName);
             // Unload(false) releases the bundle but keeps the loaded asset alive for the caller.
-            contentBundle.LoadedBundle.Unload(false);
+            if (!wasLoaded)
+            {
+                contentBundle.LoadedBundle.Unload(false);
+            }
 
             if (result == null)
             {
@@ -308,8 +315,8 @@ namespace Brarorix.Top.Global.NetworkResources
 
         /// <summary>
         /// Runs for every scene load. It reacts only to the path last returned by
-        /// GetSceneFromBundle. Content bundles unload with true, which also destroys their loaded
-        /// assets.
+        /// GetSceneFromBundle. Content bundles unload with false, which keeps their loaded
+        /// assets alive for the scene.
         /// </summary>
         private void SceneLoad(Scene scene, LoadSceneMode loadSceneMode)
         {
@@ -322,7 +329,7 @@ namespace Brarorix.Top.Global.NetworkResources
                     for (int i = 0; i < lastLoadedSceneBundle.ContentBundlesNames.Length; i++)
                     {
                         var bundleName = lastLoadedSceneBundle.ContentBundlesNames[i];
-                        contentBundlesDict[bundleName].LoadedBundle.Unload(true);
+                        contentBundlesDict[bundleName].LoadedBundle.Unload(false);
                     }
 
                     lastLoadedScene = null;
