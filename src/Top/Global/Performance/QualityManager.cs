@@ -63,8 +63,8 @@ namespace Brarorix.Top.Global.Performance
                 preloadShaders.WarmUp();
             }
 
-            // Throws IndexOutOfRangeException if the saved index no longer fits the configs list.
-            SetConfig(currentIndex);
+            // A saved or default index that no longer fits the configs list is clamped into range.
+            SetConfig(Mathf.Clamp(currentIndex, 0, configs.Count - 1));
         }
 
         public void AddListener<TA>(System.Action<QualityChangeEventParametrs> action, EventContextType eventContextType = EventContextType.Scene) where TA : QualityChangeEvent
