@@ -31,6 +31,7 @@ namespace Brarorix.Top.Global.RemoteConfig
 					if (dependencyStatus == DependencyStatus.Available)
 					{
 						InitializeFirebase(defaultValues);
+						FetchData();
 					}
 					else
 					{
@@ -41,9 +42,8 @@ namespace Brarorix.Top.Global.RemoteConfig
 			else
 			{
 				InitializeFirebase(defaultValues);
+				FetchData();
 			}
-			
-			FetchData();
 		}
 
 		/// <summary>
