@@ -12,6 +12,7 @@ namespace Brarorix.Top.Global.TimeScale
     public class TimeScaleManager : MonoBehaviour, ITimeScaleManager, IPostResolved
     {
         private readonly List<ITimeScaleChanger> changers = new List<ITimeScaleChanger>();
+        private readonly List<ITimeScaleChanger> pausers = new List<ITimeScaleChanger>();
         private float currentTimeScale = 1f;
         private float reduceTimeScale = 0.5f;
         private bool isPause;
@@ -29,6 +30,7 @@ namespace Brarorix.Top.Global.TimeScale
             // The same changer may be added more than once, and each Resume removes only one
             // entry.
             changers.Add(changer);
+            pausers.Add(changer);
             ChangeTimeScale(0f);
             isPause = true;
         }
@@ -38,13 +40,18 @@ namespace Brarorix.Top.Global.TimeScale
             if (changers.Contains(changer))
             {
                 changers.Remove(changer);
+                pausers.Remove(changer);
             }
 
-            // Any remaining changer, even one that only reduced speed, keeps the current scale
-            // untouched.
+            // Remaining changers that only reduced speed keep the reduced scale.
             if (changers.Count == 0)
             {
                 ChangeTimeScale(1f);
+                isPause = false;
+            }
+            else if (pausers.Count == 0)
+            {
+                ChangeTimeScale(reduceTimeScale);
                 isPause = false;
             }
         }
@@ -52,9 +59,11 @@ namespace Brarorix.Top.Global.TimeScale
         public void ReduceTimeScale(ITimeScaleChanger changer)
         {
             changers.Add(changer);
-            // Does not change isPause, so a reduce issued during a pause makes the game run at
-            // half speed while IsPause still returns true.
-            ChangeTimeScale(reduceTimeScale);
+            // A reduce issued during a pause leaves the game paused.
+            if (pausers.Count == 0)
+            {
+                ChangeTimeScale(reduceTimeScale);
+            }
         }
         
         public bool IsPause()
