@@ -88,9 +88,9 @@ namespace Brarorix.Top.Global.VFX {
 
             InstanceInfo.RendererController.Stop();
 
-            // Only oneshot effects go back to the pool on stop; others stay registered and are
-            // reused on the next play.
-            if (oneshot) {
+            // Oneshot and instantiating effects go back to the pool on stop; others stay registered
+            // and are reused on the next play.
+            if (oneshot || instantiate) {
                 RemoveVFXInstance(instanceKey);
             }
         }
