@@ -167,7 +167,7 @@ namespace Brarorix.Top.Global.VFX.Test {
             // With this far plane, UI effects sit at depth 50.
             mockpool.GetFarClipPlane().Returns(100f);
             mockpool.ViewportToWorldPoint(Arg.Any<Vector3>()).Returns(info => Camera.main.ViewportToWorldPoint((Vector3)info[0]));
-            Mocks.Add<ICameraManager>(mockpool);
+            Mocks.Add<IUICameraManager>(mockpool);
         }
     }
 }
