@@ -116,7 +116,7 @@ namespace Brarorix.Top.Mission.Actor.DefaultActor
             {
                 // Records how far the actual hit direction strays from the aim direction; UpdateIK
                 // blends this offset in after a shot to tilt the weapon toward the hit.
-                lookAtDirectionOffset = lookAtDirection.normalized - (lastHitPostion - ikPoints.WeaponPivot.position).normalized;
+                lookAtDirectionOffset = (lastHitPostion - ikPoints.WeaponPivot.position).normalized - lookAtDirection.normalized;
             }
         }
 
@@ -153,12 +153,15 @@ namespace Brarorix.Top.Mission.Actor.DefaultActor
             WeaponLayerWeightUpdate();
             UpdateIK();
 
-            // Only while the item-use curve runs; afterwards doActionWeight keeps its last sampled
-            // value, which is 0 once the curve has settled at its end.
+            // Only while the item-use curve runs; afterwards doActionWeight is reset to 0.
             if (Time.time <= itemUseWeightSmoothStartTime + itemUseWeightSmoothTime)
             {
                 doActionWeight =
                     itemUseWeightSmoothCurve.Evaluate(Time.time - itemUseWeightSmoothStartTime);
+            }
+            else
+            {
+                doActionWeight = 0.0f;
             }
         }
 
