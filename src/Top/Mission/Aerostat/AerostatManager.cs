@@ -273,6 +273,7 @@ namespace Brarorix.Top.Mission.Aerostat
             // The mover is told to stop following before the bind fields are cleared.
             bindedMover?.StopFollow(bindedId);
             bindedId = -1;
+            bindBreakTimer = 0;
             bindedObject = null;
             bindedMover = null;
             lineRenderer.enabled = false;
