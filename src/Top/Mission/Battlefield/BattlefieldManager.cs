@@ -389,13 +389,13 @@ namespace Brarorix.Top.Mission.Battlefield
             Vector3 endPoint1 = cntr2 + toCenter * r2;
             Vector3 endPoint2 = cntr2 - toCenter * r2;
  
-            float d1 = Vector3.Distance(cntr1, startPoint1);
-            float distance = Vector3.Distance(cntr1, endPoint1);
+            float d1 = Vector3.Dot(startPoint1 - cntr2, toCenter);
+            float distance = Vector3.Dot(endPoint1 - cntr2, toCenter);
             Vector3 point1 = d1 >= distance ? startPoint1 : endPoint1;
  
-            float d2 = Vector3.Distance(cntr1, startPoint2);
-            distance = Vector3.Distance(cntr1, endPoint2);
-            Vector3 point2 = d2 >= distance ? startPoint2 : endPoint2;
+            float d2 = Vector3.Dot(startPoint2 - cntr2, toCenter);
+            distance = Vector3.Dot(endPoint2 - cntr2, toCenter);
+            Vector3 point2 = d2 <= distance ? startPoint2 : endPoint2;
 
             newCenter = (point1 + point2) / 2f;
             newRadius = Vector3.Distance(newCenter, point1);
