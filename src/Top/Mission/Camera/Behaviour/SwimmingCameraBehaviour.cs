@@ -26,8 +26,8 @@ namespace Brarorix.Top.Mission.Camera.Behaviour
         public override CameraPosture ProceedCameraPosture(Transform target, CameraPosture currentPosture, Vector2 input,
             bool useRawInput = false)
         {
-            // The raw-input flag is not passed on, so the base always uses the input curves here.
-            var posture = base.ProceedCameraPosture(target, currentPosture, input);
+            // The raw-input flag is passed on, so the base decides whether to use the input curves.
+            var posture = base.ProceedCameraPosture(target, currentPosture, input, useRawInput);
             var interation = waterManager.GetWaterInteractionType(TargetTransform.position, out var waterSurfaceY);
             if (interation == WaterInteractionType.Underwater)
             {
