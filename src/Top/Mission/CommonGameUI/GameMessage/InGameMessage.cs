@@ -8,7 +8,7 @@ namespace Brarorix.Top.Mission.CommonGameUI.GameMessage
     /// </summary>
     public class InGameMessage : MonoBehaviour
     {
-        [SerializeField] private AnimationCurve yOffsetByTime = AnimationCurve.Linear(0.0f, 0.0f, 1.0f, 100.0f);
+        [SerializeField] private AnimationCurve yOffsetByTime = AnimationCurve.Linear(0.0f, 0.0f, 1.0f, 1.0f);
         [SerializeField] private float yOffsetScale = 300.0f;
         [SerializeField] private AnimationCurve alphaByTime = AnimationCurve.Linear(0.0f, 1.0f, 1.0f, 0.0f);
         [SerializeField] private RectTransform messageBody;
@@ -55,8 +55,8 @@ namespace Brarorix.Top.Mission.CommonGameUI.GameMessage
         private void Animate()
         {
             messageCanvas.alpha = alphaByTime.Evaluate(CurrentAnimationProgress);
-            // Vertical offset is the curve value times yOffsetScale. With the defaults that is 100
-            // × 300, 30000 units at the end.
+            // Vertical offset is the curve value times yOffsetScale. With the defaults that is 1
+            // × 300, 300 units at the end.
             messageBody.anchoredPosition = Vector2.up * yOffsetByTime.Evaluate(CurrentAnimationProgress) *
                                            yOffsetScale;
         }
