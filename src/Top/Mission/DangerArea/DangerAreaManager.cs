@@ -74,7 +74,7 @@ namespace Brarorix.Top.Mission.DangerArea
 				battlefieldManager.RegisterSource(playerManager.GetPlayerID(), BfSourceType.PlayerInDangerArea, playerPosition, BattlefieldRadius);
 				activeAreaIndex = currentCheckAreaIndex;
 			}
-			else
+			else if (activeAreaIndex == currentCheckAreaIndex)
 				activeAreaIndex = -1;
 
 			currentCheckAreaIndex++;
@@ -92,6 +92,7 @@ namespace Brarorix.Top.Mission.DangerArea
 			}
 
 			currentAreas.Clear();
+			activeAreaIndex = -1;
 			DangerAreaHelper dangerAreaHelper = FindObjectOfType<DangerAreaHelper>();
 
 			// Found
