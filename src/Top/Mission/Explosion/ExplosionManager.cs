@@ -36,6 +36,7 @@ namespace Brarorix.Top.Mission.Explosion
 		/// </summary>
 		private readonly Collider[] hittedColliders = new Collider[50];
 		private readonly List<int> hittedIds = new List<int>(10);
+		private readonly List<Rigidbody> hittedBodies = new List<Rigidbody>(10);
 		private readonly List<IgnoredCollider> cachedColliders = new List<IgnoredCollider>(10);
 
 		public void InitExplosion(ExplosionType explosionType, Vector3 point, Collider[] ignoredColliders = null)
@@ -44,6 +45,7 @@ namespace Brarorix.Top.Mission.Explosion
 			// The lists are shared between calls, so they are cleared at the start of each
 			// explosion.
 			hittedIds.Clear();
+			hittedBodies.Clear();
 			cachedColliders.Clear();
 
 			// With a range of zero or less, no objects are hit, but the effect, sound and
@@ -94,8 +96,9 @@ namespace Brarorix.Top.Mission.Explosion
 						if (!coll.CompareTag(IgnoreForceTag))
 						{
 							var rigid = coll.attachedRigidbody;
-							if (rigid != null)
+							if (rigid != null && !hittedBodies.Contains(rigid))
 							{
+								hittedBodies.Add(rigid);
 								rigid.AddForce(dirToEpl * maxForce, eParams.ApplyForceMode);
 							}
 						}
