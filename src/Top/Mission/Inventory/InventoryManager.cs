@@ -373,6 +373,7 @@ namespace Brarorix.Top.Mission.Inventory
         /// </summary>
         private void ReplaceWeapon(WeaponInfo info)
         {
+            AbortReloading();
             currentWeapon = info;
             if (currentWeapon.WeaponType != WeaponType.Melee)
             {
