@@ -33,9 +33,9 @@ namespace Brarorix.Top.Mission.Inventory.Test
         {
             var storageManager = TestUtils.Mock<IStorageManager>();
 
-            // Hands back the listInfo field through the ref argument, whatever is passed in.
+            // Hands back the listEquippedInfo field through the ref argument, whatever is passed in.
             storageManager.WhenForAnyArgs(x => x.GetAllItems(ref listInfo))
-                .Do(x => { x[0] = listInfo; });
+                .Do(x => { x[0] = listEquippedInfo; });
 
             storageManager.GetItemCount("Ammo/9mm")
                 .Returns(11);
