@@ -99,6 +99,13 @@ namespace Brarorix.Top.Mission.Pathfinding
                     return true;
                 }
 
+                // A broken request has no path; it is reported as finished with no points.
+                if (request.GetStatusFlag(PathRequest.PathRequestStatus.IsBroken))
+                {
+                    points.Clear();
+                    return true;
+                }
+
                 // Polling an unfinished request pushes its expiry back.
                 request.RemoveTime = Time.timeSinceLevelLoad + requestLifetime;
                 return false;
