@@ -110,13 +110,14 @@ namespace Brarorix.Top.Mission.Pedestrian
             foreach (var pedestrianPresenter in npcBasedObjects)
             {
                 var capsuleCollider = pedestrianPresenter.GetComponentInChildren<CapsuleCollider>();
-                // The capsule's local center is passed as a world point, so the sphere is tested
-                // around that spot.
-                var colliders = Physics.OverlapSphere(capsuleCollider.center, capsuleCollider.radius);
+                // The capsule's local center is converted to a world point, so the sphere is tested
+                // around the pedestrian.
+                var colliders = Physics.OverlapSphere(capsuleCollider.transform.TransformPoint(capsuleCollider.center), capsuleCollider.radius);
                 foreach (var collider1 in colliders)
                 {
-                    // Each hit must be a collider other than the pedestrian's own capsule.
-                    Assert.That(collider1 != capsuleCollider, Is.EqualTo(true));
+                    // No hit may belong to another pedestrian.
+                    var owner = collider1.GetComponentInParent<DummyNPCPresenter>();
+                    Assert.That(owner == null || owner == pedestrianPresenter, Is.EqualTo(true));
                 }
             }
         }        
