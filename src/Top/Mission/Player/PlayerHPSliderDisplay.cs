@@ -43,6 +43,7 @@ namespace Brarorix.Top.Mission.Player
 			{
 				currentMaxValue = hpParam.MaxHP;
 				slider.maxValue = currentMaxValue;
+				slider.value = currentValue;
 			}
 		}
 
