@@ -195,8 +195,8 @@ namespace Brarorix.Top.Mission.QuestManager
 
         /// <summary>
         /// Ends the running quest. On success it records the id, sends analytics, clears quest
-        /// state, grants rewards and may show an interstitial. On failure it only shows a message
-        /// and plays a sound; state cleanup on failure happens in QuestFailConditionHappens.
+        /// state, grants rewards and may show an interstitial. On failure it clears quest state,
+        /// shows a message and plays a sound.
         /// </summary>
         public void FinishQuest(Quest quest, bool isCompleted)
         {
@@ -232,6 +232,7 @@ namespace Brarorix.Top.Mission.QuestManager
             }
             else
             {
+                ResetVariables();
                 commonGameUIController.CreateInGameMessage(localizationManager.Translate("QuestFailKey"), MessageType.Undefined);
                 soundManager.Play("Quest/Fail", 1f);
             }
@@ -726,7 +727,7 @@ namespace Brarorix.Top.Mission.QuestManager
             {
                 currentQuest.QuestFail();
                 // Resets after QuestFail, so cars, NPCs and the quest weapon are released even on
-                // the failure path, which FinishQuest does not clean up itself.
+                // the failure path, whether or not the quest reports back through FinishQuest.
                 ResetVariables();
             }
         }
