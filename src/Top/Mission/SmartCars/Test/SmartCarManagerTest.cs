@@ -127,8 +127,10 @@ namespace Brarorix.Top.Mission.SmartCars.Test
             yield return new WaitForSecondsRealtime(0.5f);
             
             carManager.SpawnSmartCar("lolCar",  new[] {"lolNpc"}, staff.SpawnPositions[0].position, staff.SpawnPositions[0].rotation);
-            car = Object.FindObjectOfType<ComplexCarPresenter>();
-            passenger = Object.FindObjectOfType<TransportNPCPresenter>();
+            var firstCar = car;
+            var firstPassenger = passenger;
+            car = System.Array.Find(Object.FindObjectsOfType<ComplexCarPresenter>(), c => c != firstCar);
+            passenger = System.Array.Find(Object.FindObjectsOfType<TransportNPCPresenter>(), p => p != firstPassenger);
             target = new GameObject("Target");
             target.transform.SetParent(car.transform);
             target.transform.localPosition = targetPos;
@@ -296,7 +298,7 @@ namespace Brarorix.Top.Mission.SmartCars.Test
                 go.transform.SetParent(null);
                 // DeInit runs while the object is still whole; Destroy only takes effect at the
                 // end of the frame.
-                foreach (var initable in go.GetComponentsInChildren<IInitable>())
+                foreach (var initable in go.GetComponentsInChildren<IInitable>(true))
                 {
                     initable.DeInit();
                 }
