@@ -99,6 +99,7 @@ namespace Brarorix.Top.Mission.StreetSignals
             {
                 return;
             }
+            objectsBySectors.Clear();
             int objectsCount = managedObjects.Length;
             for (int i = 0; i < objectsCount; i++)
             {
