@@ -66,15 +66,11 @@ namespace Brarorix.Top.Mission.Vehicle
             vehicleStatus.RestoreData(destroyedPresenter);
             destroyedPresenter.InitDestroyEffect();
 
-            // A balloon on the living vehicle moves to the wreck's rigidbody. The ID is registered
-            // with this manager so later balloon calls reach the wreck.
+            // A balloon on the living vehicle moves to the wreck's rigidbody.
             if (vehicleStatus.AerostatController != null)
             {
-                aerostatManager.RegisterAerostat(vehicleStatus.VehicleID, this);
                 Vector3 attachPoint = vehicleStatus.AerostatController.GetAttachPoint();
                 vehicleStatus.AerostatController.Attach(destroyedPresenter.GetRigidBody(), attachPoint);
-                aerostatManager.RemoveBallon(vehicleStatus.AerostatController.Ballon);
-                vehicleStatus.AerostatController = null;
             }
 
             // The wreck's colliders go with the explosion. They are null when the presenter has no
@@ -90,9 +86,11 @@ namespace Brarorix.Top.Mission.Vehicle
                 }
             );
 
+            // The ID is registered with this manager once the wreck is listed, so later balloon
+            // calls, and a rope bound to the vehicle, reach the wreck.
             if (vehicleStatus.AerostatController != null)
             {
-                aerostatManager.RemoveBallon(vehicleStatus.AerostatController.Ballon);
+                aerostatManager.RegisterAerostat(vehicleStatus.VehicleID, this);
             }
 
             return destroyedPresenter.GetRootGameObject().transform;
@@ -229,6 +227,7 @@ namespace Brarorix.Top.Mission.Vehicle
                 if(Time.time - container.Status.DeadTime >= DestroyedVehicleLifeTime)
                 {
                     ReturnVehicleToPool(container);
+                    continue;
                 }
 
                 if (container.Status.AerostatController != null)
