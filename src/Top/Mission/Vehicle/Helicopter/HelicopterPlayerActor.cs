@@ -505,12 +505,13 @@ namespace Brarorix.Top.Mission.Vehicle.Helicopter
 
         /// <summary>
         /// Repairs the base health value, clamped to 0..DefaultHealth; the stat-scaled
-        /// currentVehicleHP is only recomputed on the next stats update.
+        /// currentVehicleHP is rescaled to match right away.
         /// </summary>
         public void RepairVehicle(float amount)
         {
             status.CurrentHealth += amount;
             status.CurrentHealth = Mathf.Clamp(status.CurrentHealth, 0f, info.DefaultHealth);
+            currentVehicleHP = maxHP * (status.CurrentHealth / info.DefaultHealth);
         }
 
         public void SetCarRemovableInactiveSector(int idCar, bool removableInactiveSector)
@@ -607,7 +608,7 @@ namespace Brarorix.Top.Mission.Vehicle.Helicopter
             playerPresenter.ToggleHatAccessory(true);
             // After this moveController is null, so RemoveVehicle, which reads engine force, must
             // run before Stop.
-            moveController.DeInit();
+            moveController?.DeInit();
             moveController = null;
             statsManager.RemoveListener<StatsRecalculateEvent>(UpdateStatsValues, EventContextType.Scene);
 
