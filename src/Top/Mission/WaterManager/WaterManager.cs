@@ -79,7 +79,7 @@ namespace Brarorix.Top.Mission.WaterManager
             // Only water objects of the matching type stay visible.
             var activeType = status ? WaterObjectType.UnderWater : WaterObjectType.TopWater;
 
-            for (var i = 0; i < waterObjects.Length; i++)
+            for (var i = 0; waterObjects != null && i < waterObjects.Length; i++)
             {
                 var o = waterObjects[i];
                 o.GameObject.SetActive(o.Type == activeType);
@@ -197,6 +197,11 @@ namespace Brarorix.Top.Mission.WaterManager
         private void FindHelperBounds()
         {
             var helper = FindObjectOfType<WaterHelper>();
+            if (helper == null)
+            {
+                Debug.LogWarning("Can not find water objects in game location");
+                return;
+            }
             for (var i = 0; i < helper.GetHelpers().Length; i++)
             {
                 var h = helper.GetHelpers()[i];
