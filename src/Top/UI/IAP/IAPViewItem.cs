@@ -23,6 +23,7 @@ namespace Brarorix.Top.UI.IAP
 			bestPricePanel.gameObject.SetActive(iapViewInfo.IsRecommend);
 			rewardCountText.text = iapViewInfo.FirstReward.Count.ToString();
 			iconImage.sprite = iapViewInfo.ContentSprite;
+			bigIconImage.sprite = iapViewInfo.ContentSprite;
 			priceText.text = iapViewInfo.Price;
 
 			iconImage.gameObject.SetActive(iapViewInfo.ViewTab != IAPViewTab.Packages);
