@@ -25,8 +25,8 @@ namespace Brarorix.Top.Mission.Camera.Behaviour
 
         public override CameraPosture ProceedCameraPosture(Transform target, CameraPosture currentPosture, Vector2 input, bool useRawInput = false)
         {
-            // useRawInput is not forwarded, so the base always gets its default.
-            CameraPosture result = base.ProceedCameraPosture(target, currentPosture, input);
+            // The raw-input flag is passed on, so the base decides whether to use the input curves.
+            CameraPosture result = base.ProceedCameraPosture(target, currentPosture, input, useRawInput);
             float waterSurfaceLevel;
             WaterInteractionType waterInteractionType =
                 waterManager.GetWaterInteractionType(TargetTransform.position, out waterSurfaceLevel);
