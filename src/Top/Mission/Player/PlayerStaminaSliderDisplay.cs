@@ -49,6 +49,7 @@ namespace Brarorix.Top.Mission.Player
             {
                 currentMaxValue = staminaEvent.CurrentMaxStamina;
                 slider.maxValue = currentMaxValue;
+                slider.value = currentValue;
             }
 
             // Blinks at or below 20% of max, e.g. max 100 turns on at 20 or less. A max of 0 with
