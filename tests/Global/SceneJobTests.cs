@@ -146,6 +146,16 @@ namespace Brarorix.Tests.Global
 
             manager.ReduceTimeScale(dialog);
             Assert.AreEqual(0.5f, Time.timeScale);
+
+            // A pause over the reduce holds the game, a reduce asked meanwhile too, and its resume
+            // gives the reduced speed back.
+            var menu = new Changer();
+            manager.Pause(menu);
+            manager.ReduceTimeScale(new Changer());
+            Assert.AreEqual(0f, Time.timeScale);
+            manager.Resume(menu);
+            Assert.AreEqual(0.5f, Time.timeScale);
+            Assert.IsFalse(manager.IsPause());
         }
 
         [UnityTest]
