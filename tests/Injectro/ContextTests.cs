@@ -114,6 +114,14 @@ namespace Brarorix.Tests.Injectro
             Assert.IsNull(slave.context);
             Assert.IsFalse(Context.ReturnBean(proto));
 
+            // A slave returned alone leaves its master, so the same pooled object can serve it again.
+            var master = Context.CreatePrototype<PrototypeBean>(Context.GetBean<TestBean>());
+            var alone = Context.CreatePrototype<SlaveBean>(master);
+            Assert.IsTrue(Context.ReturnBean(alone));
+            Assert.AreSame(alone, Context.CreatePrototype<SlaveBean>(master));
+            Assert.IsTrue(Context.ReturnBean(master));
+            Assert.IsFalse(Context.ReturnBeanWithDelay(Context.GetBean<TestBean>(), 0.1f));
+
             var again = Context.CreatePrototype<PrototypeBean>(Context.GetBean<TestBean>());
             Assert.IsTrue(Context.ReturnBeanWithDelay(again, 0.1f));
             Assert.IsTrue(again.gameObject.activeSelf);
