@@ -120,6 +120,14 @@ namespace Brarorix.Tests.Mission
             Press(InputType.ChangeWeapon);
             Assert.AreEqual(0, Inventory.GetLoadedAmmo());
 
+            // A switch to the bat drops the reload begun: back on the pistol its clip is still empty.
+            yield return Tap();
+            Press(InputType.ChangeWeapon);
+            yield return Seconds(1.1f);
+            Press(InputType.ChangeWeapon, -1f);
+            yield return null;
+            Assert.AreEqual(0, Inventory.GetLoadedAmmo());
+
             yield return Tap();
             yield return Seconds(0.9f);
             Assert.AreEqual(0, Inventory.GetLoadedAmmo());
