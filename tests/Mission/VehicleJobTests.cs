@@ -418,7 +418,14 @@ namespace Brarorix.Tests.Mission
             Assert.Greater(car.GetPosition().y, start.y + 2f);
             Assert.Less(car.GetPosition().z, start.z - 2f);
 
+            // Wrecked in the air, the car leaves its balloon to the wreck, which it keeps holding up.
             var ballon = Object.FindObjectOfType<Ballon>();
+            Hit(id, car.GetPosition(), Vector3.down, 1000f);
+            Assert.IsFalse(SmartCars.IsContainsID(id));
+            yield return Seconds(1f);
+            Assert.IsTrue(Scene<IAerostatManager>().IsContainsID(ballon.ID));
+            var wreck = Object.FindObjectsOfType<DestroyedCarPresenter>().Single(w => w.ID == id);
+            Assert.Greater(wreck.GetPosition().y, start.y + 2f);
             Hit(ballon.ID, ballon.transform.position, Vector3.down, 1f);
             Assert.IsTrue(Scene<IAerostatManager>().IsContainsID(ballon.ID));
             Hit(ballon.ID, ballon.transform.position, Vector3.down, 2f);
