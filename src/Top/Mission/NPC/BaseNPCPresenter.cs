@@ -66,7 +66,7 @@ namespace Brarorix.Top.Mission.NPC
 			// fires for hits on child colliders of the model.
 			foreach (CollisionEnterRouter router in ModelHelper.CollisionEnterRouters)
 			{
-				router.СollisionEnterReciever = this;
+				router.CollisionEnterReciever = this;
 			}
 		}
 
@@ -87,7 +87,7 @@ namespace Brarorix.Top.Mission.NPC
 
 			foreach (CollisionEnterRouter router in ModelHelper.CollisionEnterRouters)
 			{
-				router.СollisionEnterReciever = null;
+				router.CollisionEnterReciever = null;
 			}
 		}
 

@@ -142,7 +142,7 @@ namespace Brarorix.Top.Mission.Player
             // each one gets this presenter as its receiver.
             foreach (var c in ModelHelper.CollisionEnterRouters)
             {
-                c.СollisionEnterReciever = this;
+                c.CollisionEnterReciever = this;
             }
         }
         
@@ -163,7 +163,7 @@ namespace Brarorix.Top.Mission.Player
             
             foreach (var c in ModelHelper.CollisionEnterRouters)
             {
-                c.СollisionEnterReciever = null;
+                c.CollisionEnterReciever = null;
             }
             
             ModelHelper = null;

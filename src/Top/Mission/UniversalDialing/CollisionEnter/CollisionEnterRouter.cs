@@ -8,12 +8,12 @@ namespace Brarorix.Top.Mission.UniversalDialing.CollisionEnter
     /// </summary>
     public class CollisionEnterRouter : MonoBehaviour, ICollisionEnter
     {
-        public                   ICollisionEnter СollisionEnterReciever { private get; set; }
+        public                   ICollisionEnter CollisionEnterReciever { private get; set; }
 
         public void OnCollisionEnter(Collision collision)
         {
             // Without an assigned receiver the event is dropped silently.
-            СollisionEnterReciever?.OnCollisionEnter(collision);
+            CollisionEnterReciever?.OnCollisionEnter(collision);
         }
     }
 }

@@ -107,7 +107,7 @@ namespace Brarorix.Top.Mission.UniversalDialing.Test
             var childCollider1 = childObject1.AddComponent<CollisionEnter.CollisionEnterRouter>();
             // Without this receiver the router drops the contact and the manager count would stay
             // at zero.
-            childCollider1.СollisionEnterReciever = testObject1.GetComponent<DummyPresenter>();
+            childCollider1.CollisionEnterReciever = testObject1.GetComponent<DummyPresenter>();
 
             testManager1.myObject = testObject1.GetComponent<DummyPresenter>();
 
@@ -123,7 +123,7 @@ namespace Brarorix.Top.Mission.UniversalDialing.Test
             childObject2.transform.localPosition = Vector3.zero;
             childObject2.AddComponent<BoxCollider>();
             var childCollider2 = childObject2.AddComponent<CollisionEnter.CollisionEnterRouter>();
-            childCollider2.СollisionEnterReciever = testObject2.GetComponent<DummyPresenter>();
+            childCollider2.CollisionEnterReciever = testObject2.GetComponent<DummyPresenter>();
 
             testManager2.myObject = testObject2.GetComponent<DummyPresenter>();
 
@@ -172,7 +172,7 @@ namespace Brarorix.Top.Mission.UniversalDialing.Test
                 childObject1.transform.localPosition = Vector3.zero;
                 childObject1.AddComponent<BoxCollider>();
                 var childCollider1 = childObject1.AddComponent<CollisionEnter.CollisionEnterRouter>();
-                childCollider1.СollisionEnterReciever = testObject1.GetComponent<DummyPresenter>();
+                childCollider1.CollisionEnterReciever = testObject1.GetComponent<DummyPresenter>();
             }
 
 
@@ -192,7 +192,7 @@ namespace Brarorix.Top.Mission.UniversalDialing.Test
                 childObject2.transform.localPosition = Vector3.zero;
                 childObject2.AddComponent<BoxCollider>();
                 var childCollider2 = childObject2.AddComponent<CollisionEnter.CollisionEnterRouter>();
-                childCollider2.СollisionEnterReciever = testObject2.GetComponent<DummyPresenter>();
+                childCollider2.CollisionEnterReciever = testObject2.GetComponent<DummyPresenter>();
             }
 
 

@@ -289,7 +289,7 @@ namespace Brarorix.Top.Mission.Vehicle.Car
         {
             for (int i = CarModelInstance.CollisionEnterRouters.Length, j = 0; j < i; j++)
             {
-                CarModelInstance.CollisionEnterRouters[j].СollisionEnterReciever = receiver;
+                CarModelInstance.CollisionEnterRouters[j].CollisionEnterReciever = receiver;
             }
         }
 

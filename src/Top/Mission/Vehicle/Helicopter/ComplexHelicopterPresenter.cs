@@ -203,7 +203,7 @@ namespace Brarorix.Top.Mission.Vehicle.Helicopter
 
             for(int i = 0; i < length; i++)
             {
-                routers[i].СollisionEnterReciever = receiver;
+                routers[i].CollisionEnterReciever = receiver;
             }
         }
 

@@ -554,13 +554,13 @@ namespace Brarorix.Top.Mission.Vehicle.Helicopter
 
             // After a quiet second every remembered entry is stale, so the whole filter is cleared
             // at once.
-            if (currentTime - lastCollideTime > СollideTimeThreshold)
+            if (currentTime - lastCollideTime > CollideTimeThreshold)
             {
                 collisionFilter.Clear();
             }
             else if (collisionFilter.TryGetValue(otherID, out lastCollideTime))
             {
-                if (currentTime - lastCollideTime < СollideTimeThreshold)
+                if (currentTime - lastCollideTime < CollideTimeThreshold)
                 {
                     return;
                 }
@@ -747,7 +747,7 @@ namespace Brarorix.Top.Mission.Vehicle.Helicopter
 
         private const float MinSpeedForLightCrashSound = 3f;
         private const float MinSpeedForHardCrashSound = 10f;
-        private const float СollideTimeThreshold = 1f;
+        private const float CollideTimeThreshold = 1f;
 
         private const float MinSpeedForCollisionDestruction = 2f;
         private const float CollisionCooldown = 2f;

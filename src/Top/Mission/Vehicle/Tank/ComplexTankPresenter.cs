@@ -197,7 +197,7 @@ namespace Brarorix.Top.Mission.Vehicle.Tank
             var length = routers.Length;
             for (int i = 0; i < length; i++)
             {
-                routers[i].СollisionEnterReciever = receiver;
+                routers[i].CollisionEnterReciever = receiver;
             }
         }
 
