@@ -218,9 +218,9 @@ namespace Brarorix.Top.Mission.Camera
 			return this.UnityCamera.WorldToViewportPoint(worldPosition);
 		}
     
-		public Vector3 ViewportToScreenPoint(Vector3 worldPosition)
+		public Vector3 ViewportToScreenPoint(Vector3 viewportPoint)
 		{
-			return this.UnityCamera.ViewportToScreenPoint(worldPosition);
+			return this.UnityCamera.ViewportToScreenPoint(viewportPoint);
 		}
 
 		public Vector3 WorldToScreenPoint(Vector3 worldPosition)
@@ -409,12 +409,12 @@ namespace Brarorix.Top.Mission.Camera
 		{
 			// These are distances from the viewport centre to the right and top edges at the near
 			// plane, so they are half sizes.
-			var leftBottom = this.UnityCamera.ViewportToWorldPoint(new Vector3(0.5f, 0.5f, this.UnityCamera.nearClipPlane));
-			var rightTop = this.UnityCamera.ViewportToWorldPoint(new Vector3(1f, 0.5f, this.UnityCamera.nearClipPlane));
-			var sky = this.UnityCamera.ViewportToWorldPoint(new Vector3(0.5f, 1f, this.UnityCamera.nearClipPlane));
+			var center = this.UnityCamera.ViewportToWorldPoint(new Vector3(0.5f, 0.5f, this.UnityCamera.nearClipPlane));
+			var rightMiddle = this.UnityCamera.ViewportToWorldPoint(new Vector3(1f, 0.5f, this.UnityCamera.nearClipPlane));
+			var topMiddle = this.UnityCamera.ViewportToWorldPoint(new Vector3(0.5f, 1f, this.UnityCamera.nearClipPlane));
 			
-			halfWidth = (rightTop - leftBottom).magnitude;
-			halfHeight = (sky - leftBottom).magnitude;
+			halfWidth = (rightMiddle - center).magnitude;
+			halfHeight = (topMiddle - center).magnitude;
 		}
 
 		public void StartCameraEffect(CameraEffect effectType)
@@ -487,12 +487,12 @@ namespace Brarorix.Top.Mission.Camera
 			this.currentPosture = new CameraPosture(this.UnityCamera.transform.position, this.UnityCamera.transform.rotation);
 
 
-			Vector3 leftBottom = this.UnityCamera.ViewportToWorldPoint(new Vector3(0.5f, 0.5f, this.UnityCamera.nearClipPlane));
-			Vector3 rightTop = this.UnityCamera.ViewportToWorldPoint(new Vector3(1f, 0.5f, this.UnityCamera.nearClipPlane));
-			Vector3 sky = this.UnityCamera.ViewportToWorldPoint(new Vector3(0.5f, 1f, this.UnityCamera.nearClipPlane));
+			Vector3 center = this.UnityCamera.ViewportToWorldPoint(new Vector3(0.5f, 0.5f, this.UnityCamera.nearClipPlane));
+			Vector3 rightMiddle = this.UnityCamera.ViewportToWorldPoint(new Vector3(1f, 0.5f, this.UnityCamera.nearClipPlane));
+			Vector3 topMiddle = this.UnityCamera.ViewportToWorldPoint(new Vector3(0.5f, 1f, this.UnityCamera.nearClipPlane));
 
-			float halfWidth = (rightTop - leftBottom).magnitude;
-			float halfHeight = (sky - leftBottom).magnitude;
+			float halfWidth = (rightMiddle - center).magnitude;
+			float halfHeight = (topMiddle - center).magnitude;
 			this.cameraDummy.ChangeSize(halfWidth, halfHeight);
 			this.cameraDummy.ChangeNearPlaneOffset(this.UnityCamera.nearClipPlane);
 

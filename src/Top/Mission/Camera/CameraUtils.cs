@@ -36,19 +36,19 @@ namespace Brarorix.Top.Mission.Camera
 
 		public static Quaternion CalculateCameraRotationByInput(Quaternion currentRotation, Vector2 input, RotationByInputParams parameters)
 		{
-			ToSpherical(currentRotation * Vector3.forward, out var roll, out var pitch);
+			ToSpherical(currentRotation * Vector3.forward, out var yaw, out var pitch);
 
 			// Sign splits input into direction and magnitude, so the curves are only evaluated on
 			// the absolute input. Mathf.Sign(0) is 1.
-			var rollEvaluateMultiplier = Mathf.Sign(input.x);
+			var yawEvaluateMultiplier = Mathf.Sign(input.x);
 			var pitchEvaluateMultiplier = Mathf.Sign(input.y);
-			var rollEvaluateParameter = input.x * rollEvaluateMultiplier;      
+			var yawEvaluateParameter = input.x * yawEvaluateMultiplier;      
 			var pitchEvaluateParameter = input.y * pitchEvaluateMultiplier;
 
 
 			// Positive input lowers the angle, so positive x turns toward -X and positive y looks
 			// down.
-			roll += parameters.XSpeed.Evaluate(rollEvaluateParameter) * -rollEvaluateMultiplier * parameters.SpeedMult;
+			yaw += parameters.XSpeed.Evaluate(yawEvaluateParameter) * -yawEvaluateMultiplier * parameters.SpeedMult;
 			pitch += parameters.YSpeed.Evaluate(pitchEvaluateParameter) * -pitchEvaluateMultiplier * parameters.SpeedMult;
 
 			// Limits are in degrees with the sign flipped, so YLimitMax bounds how far the camera
@@ -60,7 +60,7 @@ namespace Brarorix.Top.Mission.Camera
 			if (pitchInDegrees < parameters.YLimitMin)
 				pitch = -parameters.YLimitMin * Mathf.Deg2Rad;
 
-			ToCartesian(roll, pitch, out var direction);
+			ToCartesian(yaw, pitch, out var direction);
 			// LookRotation with the default up vector drops roll.
 			return Quaternion.LookRotation(direction);
 		}

@@ -45,10 +45,7 @@ namespace Brarorix.Top.Mission.Camera
         void StopCameraEffect();
         void SetTransparencyAffectedMaterials(List<Material> materials);
         Vector3 WorldToViewportPoint(Vector3 worldPosition);
-        /// <summary>
-        /// Despite its parameter name, this takes a viewport point, not a world position.
-        /// </summary>
-        Vector3 ViewportToScreenPoint(Vector3 worldPosition);
+        Vector3 ViewportToScreenPoint(Vector3 viewportPoint);
         Vector3 WorldToScreenPoint(Vector3 worldPosition);
         void SetClearFlags(CameraClearFlags clearFlags);
         void SetBackgroundColor(Color color);

@@ -158,10 +158,10 @@ namespace Brarorix.Top.Mission.Camera.Behaviour
         public virtual CameraPosture ProceedCameraPosture(Transform target, CameraPosture currentPosture, Vector2 input,
             bool useRawInput = false)
         {
-            var currentTargeTransform = TargetTransform.position;
-            var targetMove = currentTargeTransform - prevTargetPosition;
-            prevTargetPosition = currentTargeTransform;
-            var posDif = (currentTargeTransform - currentPosture.position).sqrMagnitude;
+            var currentTargetPosition = TargetTransform.position;
+            var targetMove = currentTargetPosition - prevTargetPosition;
+            prevTargetPosition = currentTargetPosition;
+            var posDif = (currentTargetPosition - currentPosture.position).sqrMagnitude;
             // Input counts only above 0.0001 on either axis, so stick noise does not reset the
             // rotate-back timer.
             var isInputActive = Mathf.Abs(input.x) > InputThreshold || Mathf.Abs(input.y) > InputThreshold;
@@ -201,7 +201,7 @@ namespace Brarorix.Top.Mission.Camera.Behaviour
             forward.y = 0;
             forward = forward.normalized;
             var right = Vector3.Cross(forward, Vector3.up);
-            var posCenter = currentTargeTransform + GetTargetHeadOffset(forward);
+            var posCenter = currentTargetPosition + GetTargetHeadOffset(forward);
             var baseOffset = rotation * Vector3.back * Distance;
             var rightOffsetVector = right * rightOffset;
             var position = posCenter + baseOffset + rightOffsetVector;

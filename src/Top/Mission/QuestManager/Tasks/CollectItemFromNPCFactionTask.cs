@@ -33,15 +33,15 @@ namespace Brarorix.Top.Mission.QuestManager.Tasks
 
         public override void NpcKilledQuestAction(int ownerID, int otherID, Vector3 pos, FractionType fraction)
         {
-            bool IsKilledPlayer = false;
+            bool isKilledByPlayer = false;
             var playerIDMine = questReferencesContainer.playerManager.GetPlayerID();
             // otherID is the attacker. It matches if it is the player id or a player car id.
-            IsKilledPlayer |= playerIDMine == otherID;
-            IsKilledPlayer |= questReferencesContainer.playerManager.IsCarIDPlayer(otherID);
+            isKilledByPlayer |= playerIDMine == otherID;
+            isKilledByPlayer |= questReferencesContainer.playerManager.IsCarIDPlayer(otherID);
             
             if (fraction == npcFraction && dropItemIfDie)
             {
-                if (IsKilledPlayer)
+                if (isKilledByPlayer)
                 {
                     DropItem(pos);
                 }
@@ -51,16 +51,16 @@ namespace Brarorix.Top.Mission.QuestManager.Tasks
         public override void NPCChangeHPQuestAction(int ownerID, int otherID, Vector3 pos,  FractionType fraction,
             float currentHP, float maxHP)
         {
-            bool IsMyKill = false;
+            bool isDamagedByPlayer = false;
             var playerIDMine = questReferencesContainer.playerManager.GetPlayerID();
-            IsMyKill |= playerIDMine == otherID;
-            IsMyKill |= questReferencesContainer.playerManager.IsCarIDPlayer(otherID);
+            isDamagedByPlayer |= playerIDMine == otherID;
+            isDamagedByPlayer |= questReferencesContainer.playerManager.IsCarIDPlayer(otherID);
 
             // NPCAlreadyDrop limits health-based drops to one per NPC. Death drops are not tracked
             // here.
             if (fraction == npcFraction && !dropItemIfDie 
                                         && !NPCAlreadyDrop.Contains(ownerID)
-                                        && IsMyKill
+                                        && isDamagedByPlayer
                                         && Mathf.Clamp(Mathf.RoundToInt(currentHP/maxHP * 100), 0, 100)
                                             <= percentHPDrop)
             {

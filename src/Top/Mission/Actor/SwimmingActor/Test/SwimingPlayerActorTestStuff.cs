@@ -15,28 +15,28 @@ namespace Brarorix.Top.Mission.Actor.SwimmingActor.Test
         public DefaultPlayerActorTestTrigger[] DiveMovementTriggers;
         public DefaultPlayerActorTestTrigger dontTouchTrigger;
 
-        private IPlayerActor carActor;
+        private IPlayerActor updatedActor;
 
-        public void PlayCarActor(IPlayerActor value)
+        public void PlayActor(IPlayerActor value)
         {
-            // Despite the name, any IPlayerActor may be passed; null stops the updates.
-            carActor = value;
+            // Null stops the updates.
+            updatedActor = value;
         }
 
         private void Update()
         {
             // Nothing runs until an actor has been supplied.
-            if (carActor != null)
+            if (updatedActor != null)
             {
-                carActor.ProcessUpdate();
+                updatedActor.ProcessUpdate();
             }
         }
 
         private void FixedUpdate()
         {
-            if (carActor != null)
+            if (updatedActor != null)
             {
-                carActor.ProcessFixedUpdate();
+                updatedActor.ProcessFixedUpdate();
             }
         }
     }
