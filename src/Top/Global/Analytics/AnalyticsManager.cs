@@ -126,7 +126,7 @@ namespace Brarorix.Top.Global.Analytics
                 return;
             }
 
-            AdaptersBypass(adapter => adapter.SendEventParam(eventName, e.ValueName, e.Value + eventValue, parameters));
+            ForEachAdapter(adapter => adapter.SendEventParam(eventName, e.ValueName, e.Value + eventValue, parameters));
         }
 
         public void SetUserProperty(string propName, string value)
@@ -136,7 +136,7 @@ namespace Brarorix.Top.Global.Analytics
                 return;
             }
 
-            AdaptersBypass(adapter => adapter.SetUserProperty(propName, value));
+            ForEachAdapter(adapter => adapter.SetUserProperty(propName, value));
         }
 
         private void ProceedRetentionEvents()
@@ -185,14 +185,14 @@ namespace Brarorix.Top.Global.Analytics
             // Without a value name the value is dropped too, even if non-empty.
             if (string.IsNullOrEmpty(valueName))
             {
-                AdaptersBypass(adapter => adapter.SendEvent(eventName));
+                ForEachAdapter(adapter => adapter.SendEvent(eventName));
                 return;
             }
 
-            AdaptersBypass(adapter => adapter.SendEvent(eventName, valueName, value));
+            ForEachAdapter(adapter => adapter.SendEvent(eventName, valueName, value));
         }
 
-        private void AdaptersBypass(Action<IAnalyticsAdapter> action)
+        private void ForEachAdapter(Action<IAnalyticsAdapter> action)
         {
             foreach (IAnalyticsAdapter adapter in adapters)
             {

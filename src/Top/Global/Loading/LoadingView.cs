@@ -118,11 +118,11 @@ namespace Brarorix.Top.Global.Loading
                 return;
             }
 
-            var time = progressTimer / ProgressTime;
+            var lerpFactor = progressTimer / ProgressTime;
             // Each frame moves the shown value toward 99 by factor t = timer/30, truncated to int.
             // At 15s, a value of 51 becomes (int)(51+0.5*48)=75. Mathf.Lerp clamps t, so the value
             // stays at 99 until Close.
-            displayedValue = (int) Mathf.Lerp(displayedValue, 99, time);
+            displayedValue = (int) Mathf.Lerp(displayedValue, 99, lerpFactor);
             SetLoadingPercent(displayedValue);
             progressTimer += Time.deltaTime;
         }

@@ -25,11 +25,11 @@ namespace Brarorix.Top.Global.Map
 
             for (int i = 0; i < RewardsLevelCount; i++)
             {
-                var money = rewardInfo.Rewards[i];
+                var rewardAmount = rewardInfo.Rewards[i];
                 // Experience rewards get the "xp" suffix, for example 150 becomes "150xp". Money
                 // rewards show the plain number and a money icon.
-                var type = rewardInfo.RewardType == MultiRewardType.Experience ? "xp" : "";
-                rewardsTexts[i].text = money + type;
+                var suffix = rewardInfo.RewardType == MultiRewardType.Experience ? "xp" : "";
+                rewardsTexts[i].text = rewardAmount + suffix;
                 moneyIcons[i].gameObject.SetActive(rewardInfo.RewardType == MultiRewardType.Money);
             }
         }

@@ -38,7 +38,7 @@ namespace Brarorix.Top.Global.ShopUIPanel
 		#region Dependencies
 
 		[Inject]
-		private IShopView gunShopView;
+		private IShopView shopView;
 
 		[Inject]
 		private IDatabaseManager databaseManager;
@@ -129,8 +129,8 @@ namespace Brarorix.Top.Global.ShopUIPanel
 			// cache is cleared on close.
 			if (itemsByCategory.Count == 0)
 			{
-				List<IInfo> allEquippedClothes = new List<IInfo>();
-				slotsManager.GetAllEquippedItems(ref allEquippedClothes);
+				List<IInfo> allEquippedItems = new List<IInfo>();
+				slotsManager.GetAllEquippedItems(ref allEquippedItems);
 
 				foreach (ShopCategory category in Enum.GetValues(typeof(ShopCategory)))
 				{
@@ -165,15 +165,15 @@ namespace Brarorix.Top.Global.ShopUIPanel
 		public void OnCategorySelect(ShopCategory category = ShopCategory.Melee)
 		{
 			currentCategory = category;
-			gunShopView.UpdateCategoryButtons(category);
+			shopView.UpdateCategoryButtons(category);
 
 			var itemInfs = itemsByCategory[category];
-			gunShopView.UpdateItemList(itemInfs.ConvertAll(x => GetItemInfoView(x.GetName())));
+			shopView.UpdateItemList(itemInfs.ConvertAll(x => GetItemInfoView(x.GetName())));
 		}
 
 		public void OnItemSelect(string itemName)
 		{
-			gunShopView.UpdateItem(GetItemInfoView(itemName));
+			shopView.UpdateItem(GetItemInfoView(itemName));
 		}
 
 		public void OnBuyItem(ShopItemInfoView itemView)
@@ -195,7 +195,7 @@ namespace Brarorix.Top.Global.ShopUIPanel
 				OnEquipItem(itemView);
 			}
 			
-			gunShopView.UpdateItem(GetItemInfoView(itemView.Name));
+			shopView.UpdateItem(GetItemInfoView(itemView.Name));
 			// Only ranged weapons (HasAmmo) are affected.
 			SetFullWeaponCartridgeOnBuy(itemView);
 		}
@@ -207,29 +207,29 @@ namespace Brarorix.Top.Global.ShopUIPanel
 
 			// Adds one clip, e.g. 20 rounds owned with a clip size of 12 gives 32.
 			storageManager.SetItemCount(itemView.AmmoName, storageManager.GetItemCount(itemView.AmmoName) + itemView.AmmoClipSize);
-			gunShopView.UpdateItem(GetItemInfoView(itemView.Name));
+			shopView.UpdateItem(GetItemInfoView(itemView.Name));
 		}
 
 		public void OnEquipItem(ShopItemInfoView itemView)
 		{
 			slotsManager.EquipItem(itemView.Name);
-			gunShopView.UpdateItem(GetItemInfoView(itemView.Name));
+			shopView.UpdateItem(GetItemInfoView(itemView.Name));
 		}
 
 		public void OnUnequipItem(ShopItemInfoView itemView)
 		{
 			slotsManager.UnequipItem(itemView.Name);
-			gunShopView.UpdateItem(GetItemInfoView(itemView.Name));
+			shopView.UpdateItem(GetItemInfoView(itemView.Name));
 		}
 
 		public List<ShopItemInfoView> GetEquipedItems(string itemIdForPreview = null)
 		{
 			List<ShopItemInfoView> result = new List<ShopItemInfoView>();
-			List<IInfo> allEquippedClothes = new List<IInfo>();
-			slotsManager.GetAllEquippedItems(ref allEquippedClothes, itemIdForPreview);
+			List<IInfo> allEquippedItems = new List<IInfo>();
+			slotsManager.GetAllEquippedItems(ref allEquippedItems, itemIdForPreview);
 
 			// Entries with an empty name are skipped.
-			foreach (var info in allEquippedClothes)
+			foreach (var info in allEquippedItems)
 			{
 				if (!string.IsNullOrEmpty(info.GetName()))
 				{

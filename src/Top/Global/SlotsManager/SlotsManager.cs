@@ -100,10 +100,10 @@ namespace Brarorix.Top.Global.SlotsManager
             HashSet<string> conflictItems = new();
             IInfo previewInfo = null;
             FillFilterSet(itemIdForPreview, ref previewInfo, ref conflictItems);
-            var filteredItems = databaseManager.GetAllInfoByType<IInfo>();
-            for (int i = 0; i < filteredItems.Count; i++)
+            var allItems = databaseManager.GetAllInfoByType<IInfo>();
+            for (int i = 0; i < allItems.Count; i++)
             {
-                var item = filteredItems[i];
+                var item = allItems[i];
                 // The preview itself is excluded here only if it sits on its own slot already;
                 // otherwise, when it is already equipped, it can be added twice.
                 if (IsItemEquipped(item.GetName()) && !conflictItems.Contains(item.GetName()))

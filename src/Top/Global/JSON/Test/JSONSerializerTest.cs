@@ -69,7 +69,7 @@ namespace Brarorix.Top.Global.JSON.Test
 
             int test_A_Deserialized = serializer.Deserialize<int>(test_A_Serialized);
             // Untyped deserialization must still yield a boxed int.
-            int test_A_Deserialized_string = (int) serializer.Deserialize(test_A_Serialized);
+            int test_A_Deserialized_untyped = (int) serializer.Deserialize(test_A_Serialized);
 
             float test_B_Deserialized = serializer.Deserialize<float>(test_B_Serialized);
 
@@ -82,7 +82,7 @@ namespace Brarorix.Top.Global.JSON.Test
             var test_Z_Deserialized = serializer.Deserialize<SerializerTestPrimitive>(test_Z_Serialized);
 
             Assert.That(test_A_Deserialized, Is.EqualTo(test_A));
-            Assert.That(test_A_Deserialized_string, Is.EqualTo(test_A));
+            Assert.That(test_A_Deserialized_untyped, Is.EqualTo(test_A));
             // Exact float equality checks that 3.14159f round-trips with no precision loss.
             Assert.That(test_B_Deserialized, Is.EqualTo(test_B));
             Assert.That(test_C_Deserialized, Is.EqualTo(test_C));

@@ -35,11 +35,11 @@ namespace Brarorix.Top.Global.Localization.Test
 
             var firstKey = "testKey1";
             // The space between the two keys is kept as it is by Translate.
-            var resultString = "~testKey1~ ~testKey2~";
+            var twoKeysText = "~testKey1~ ~testKey2~";
 
             Assert.That(manager.Translate(firstKey), Is.EqualTo("test1"));
             // Text without '~' is itself treated as a single key.
-            Assert.That(manager.Translate(resultString), Is.EqualTo("test1 test2"));
+            Assert.That(manager.Translate(twoKeysText), Is.EqualTo("test1 test2"));
         }
 
         [UnityTest]
@@ -54,15 +54,15 @@ namespace Brarorix.Top.Global.Localization.Test
             var manager = context.GetBean<ILocalizationManager>();
 
             var firstKey = "testKey1";
-            var resultString = "~testKey1~ ~testKey2~";
+            var twoKeysText = "~testKey1~ ~testKey2~";
 
             Assert.That(manager.Translate(firstKey), Is.EqualTo("test1"));
-            Assert.That(manager.Translate(resultString), Is.EqualTo("test1 test2"));
+            Assert.That(manager.Translate(twoKeysText), Is.EqualTo("test1 test2"));
 
             manager.ChangeLanguage(LanguageType.Ru);
 
             Assert.That(manager.Translate(firstKey), Is.EqualTo("тест1"));
-            Assert.That(manager.Translate(resultString), Is.EqualTo("тест1 тест2"));
+            Assert.That(manager.Translate(twoKeysText), Is.EqualTo("тест1 тест2"));
         }
 
         [UnityTest]
@@ -78,7 +78,7 @@ namespace Brarorix.Top.Global.Localization.Test
             var localizationManager = context.GetBean<ILocalizationManager>();
 
             var testKey1 = "testKey1";
-            var testKey2 = "~testKey1~ ~testKey2~";
+            var twoKeysText = "~testKey1~ ~testKey2~";
 
             var translatedString1 = "";
             var translatedString2 = "";
@@ -88,7 +88,7 @@ namespace Brarorix.Top.Global.Localization.Test
             localizationManager.AddListener<LanguageChangedEvent>(langEvent =>
             {
                 translatedString1 = localizationManager.Translate(testKey1);
-                translatedString2 = localizationManager.Translate(testKey2);
+                translatedString2 = localizationManager.Translate(twoKeysText);
             });
 
             localizationManager.ChangeLanguage(LanguageType.Ru);

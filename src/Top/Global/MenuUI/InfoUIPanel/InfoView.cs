@@ -121,12 +121,12 @@ namespace Brarorix.Top.Global.MenuUI.InfoUIPanel
             {
                 var customInfo = customInfos[i];
                 var prefab = customInfo.IsTitle ? titleInfoPrefab : clipInfoPrefab;
-                var clipInfoItem = poolManager.GetFromPool(prefab);
-                clipInfoItem.transform.SetParent(contentTransform);
-                clipInfoItem.transform.localScale = Vector3.one;
-                clipInfoItem.transform.localPosition = Vector3.zero;
-                clipInfoItem.Init(customInfo.Icon, customInfo.Text);
-                allInfoItems.Add(clipInfoItem);
+                var infoItem = poolManager.GetFromPool(prefab);
+                infoItem.transform.SetParent(contentTransform);
+                infoItem.transform.localScale = Vector3.one;
+                infoItem.transform.localPosition = Vector3.zero;
+                infoItem.Init(customInfo.Icon, customInfo.Text);
+                allInfoItems.Add(infoItem);
             }
         }
 

@@ -121,12 +121,12 @@ namespace Brarorix.Top.Global.Storage.Test
 			yield return LoadScene();
 			IStorageManager storageManager = context.GetBean<IStorageManager>();
 
-			List<IInfo> allAmmo = new List<IInfo>();
-			storageManager.GetAllItems(ref allAmmo);
+			List<IInfo> allItems = new List<IInfo>();
+			storageManager.GetAllItems(ref allItems);
 
 			// The expected 4 depends on which seeded keys with a positive count have matching
 			// entries in the scene's database.
-			Assert.That(allAmmo.Count, Is.EqualTo(4));
+			Assert.That(allItems.Count, Is.EqualTo(4));
 		}
 		
 		[UnityTest]
@@ -186,7 +186,7 @@ namespace Brarorix.Top.Global.Storage.Test
 		}
 		
 		[UnityTest]
-		public IEnumerator Exp_Test()
+		public IEnumerator SkillPoints_Test()
 		{
 			MockPreferenceManager();
 			yield return LoadScene();

@@ -162,12 +162,12 @@ namespace Brarorix.Top.Global.VFX.Test {
         }
 
         private void MockCameraManager() {
-            IUICameraManager mockpool = Substitute.For<IUICameraManager>();
+            IUICameraManager mockCameraManager = Substitute.For<IUICameraManager>();
 
             // With this far plane, UI effects sit at depth 50.
-            mockpool.GetFarClipPlane().Returns(100f);
-            mockpool.ViewportToWorldPoint(Arg.Any<Vector3>()).Returns(info => Camera.main.ViewportToWorldPoint((Vector3)info[0]));
-            Mocks.Add<IUICameraManager>(mockpool);
+            mockCameraManager.GetFarClipPlane().Returns(100f);
+            mockCameraManager.ViewportToWorldPoint(Arg.Any<Vector3>()).Returns(info => Camera.main.ViewportToWorldPoint((Vector3)info[0]));
+            Mocks.Add<IUICameraManager>(mockCameraManager);
         }
     }
 }

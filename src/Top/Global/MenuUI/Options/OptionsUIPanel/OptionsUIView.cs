@@ -192,9 +192,9 @@ namespace Brarorix.Top.Global.MenuUI.Options.OptionsUIPanel
 
 		public void SetLanguage()
 		{
-			var currLanguage = languageDropdown.value;
+			var languageIndex = languageDropdown.value;
 			// The options list the available languages in order, so the index picks from that list.
-			localizationManager.ChangeLanguage(localizationManager.GetAvaibleLanguages()[currLanguage]);
+			localizationManager.ChangeLanguage(localizationManager.GetAvaibleLanguages()[languageIndex]);
 		}
 
         public void SetAutoUseConsumablesEnabled(Slider slider){
@@ -410,8 +410,8 @@ namespace Brarorix.Top.Global.MenuUI.Options.OptionsUIPanel
 			var configsName = qualityManager.GetAvailableConfigsName();
 			for (int i = 0; i < configsName.Count; i++)
 			{
-				var transKey = localizationManager.Translate(configsName[i]);
-				graphicQualityDropdown.options.Add(new Dropdown.OptionData(transKey));
+				var translatedName = localizationManager.Translate(configsName[i]);
+				graphicQualityDropdown.options.Add(new Dropdown.OptionData(translatedName));
 			}
 
 			// Setting value here can fire onValueChanged. The listener is added after this line,
