@@ -111,12 +111,12 @@ namespace Brarorix.Top.Mission.Common
 
                     rdFeetPosition = 0.5f * (GetBoneTransform(HumanBodyBones.LeftToes).position + GetBoneTransform(HumanBodyBones.RightToes).position);
                     rdHeadPosition = GetBoneTransform(HumanBodyBones.Head).position;
-                    var rdCrotchPosition = GetBoneTransform(HumanBodyBones.Hips);
-                    rdHipsPosition = rdCrotchPosition.position;
+                    var rdHipsTransform = GetBoneTransform(HumanBodyBones.Hips);
+                    rdHipsPosition = rdHipsTransform.position;
 
                     // A hips forward pointing down or level (y of 0 or less) means the body lies
                     // face down, so the chest variant is played.
-                    standUpFromChest = rdCrotchPosition.forward.y <= 0;
+                    standUpFromChest = rdHipsTransform.forward.y <= 0;
                     controlledAnimator.SetBool(standUpFromChestHash, standUpFromChest);
                     controlledAnimator.SetTrigger(standUpHash);
                 }

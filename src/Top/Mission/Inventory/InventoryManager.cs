@@ -552,17 +552,17 @@ namespace Brarorix.Top.Mission.Inventory
         /// </summary>
         private void TakeExcessClothesOff(ClothesInfo clothesToTakeOn)
         {
-            var nessesarySlot = new List<ClothesInfo>();
+            var clothesToTakeOff = new List<ClothesInfo>();
             foreach (var slot in clothesToTakeOn.OccupiedSlots)
             {
                 foreach (var info in equippedClothes)
                 {
                     if (!info.OccupiedSlots.Contains(slot)) continue;
-                    nessesarySlot.Add(info);
+                    clothesToTakeOff.Add(info);
                 }
             }
 
-            foreach (var clothes in nessesarySlot)
+            foreach (var clothes in clothesToTakeOff)
             {
                 if (!equippedClothes.Contains(clothes)) continue;
                 ClothesTakeOff(clothes);

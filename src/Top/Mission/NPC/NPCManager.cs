@@ -1033,10 +1033,10 @@ namespace Brarorix.Top.Mission.NPC
 
             var randomDrop = dropList[Random.Range(0, dropList.Length)];
 
-            var npcPresenter = container.Presenter.GetTransform();
+            var npcTransform = container.Presenter.GetTransform();
 
             pickupManager.CreatePickupNonConsumable(randomDrop.PickupName, randomDrop.Count,
-                npcPresenter.position, npcPresenter.rotation);
+                npcTransform.position, npcTransform.rotation);
         }
 
         /// <summary>
@@ -1184,7 +1184,7 @@ namespace Brarorix.Top.Mission.NPC
 
             var priority = 0f;
             var isItPolice = container.Status.NPCInfo.Fraction == FractionType.Police;
-            var isItPolicePlayer = target.ID == playerManager.GetPlayerID();
+            var isTargetPlayer = target.ID == playerManager.GetPlayerID();
 
             priority += container.IsWasAttackedByID(target.ID)
                 ? PriorityForAttackerTarget
@@ -1205,7 +1205,7 @@ namespace Brarorix.Top.Mission.NPC
 
             // Police chasing the player add 5 per criminal star, so 2 stars give +10. With no
             // stars they lose 5, which usually keeps the player from being chosen.
-            if (isItPolice && isItPolicePlayer)
+            if (isItPolice && isTargetPlayer)
             {
                 var criminalStars = policeManager.CurrentCriminalStars();
                 if (criminalStars > 0)
@@ -1228,7 +1228,7 @@ namespace Brarorix.Top.Mission.NPC
                     ? PriorityForTargetInFrontVision
                     : PriorityForTargetOutFrontVision;
                 priority += 1f - distance / SelectTargetRange;
-                priority += priority > 0 && isItPolicePlayer ? PriorityForPlayerTarget : 0;
+                priority += priority > 0 && isTargetPlayer ? PriorityForPlayerTarget : 0;
             }
 
             return priority;

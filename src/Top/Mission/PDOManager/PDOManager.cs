@@ -81,7 +81,7 @@ public class PDOManager : MonoBehaviour,
                     float damage, DamageType damageType,
                     Vector3 hitPos, Vector3 hitDir)
     {
-        var pseudoDynamicObject = GetPDOGameObject(ownerID);
+        var pseudoDynamicObject = GetPseudoDynamicObject(ownerID);
         // Hits push only objects that are already dynamic; a static object does not wake up on a
         // hit.
         if (pseudoDynamicObject == null             ||
@@ -110,7 +110,7 @@ public class PDOManager : MonoBehaviour,
                         float force,
                         ForceMode applyForceMode)
     {
-        var pseudoDynamicObject = GetPDOGameObject(id);
+        var pseudoDynamicObject = GetPseudoDynamicObject(id);
         if (pseudoDynamicObject == null)
             return;
         // The effect has to come before SetUpRigidBody, because it returns early once the object
@@ -127,7 +127,7 @@ public class PDOManager : MonoBehaviour,
 
     public void CollisionEnter(int ownerId, int otherId, Collision collision)
     {
-        var pseudoDynamicObject = GetPDOGameObject(ownerId);
+        var pseudoDynamicObject = GetPseudoDynamicObject(ownerId);
         if (pseudoDynamicObject == null)
             return;
 
@@ -241,7 +241,7 @@ public class PDOManager : MonoBehaviour,
         return false;
     }
     
-    private PseudoDynamicObject GetPDOGameObject(int id)
+    private PseudoDynamicObject GetPseudoDynamicObject(int id)
     {
         PseudoDynamicObject result;
         objectsById.TryGetValue(id, out result);
@@ -279,7 +279,7 @@ public class PDOManager : MonoBehaviour,
 
     public void AttachAerostat(int targetID, Vector3 worldAttachPoint)
     {
-        var pseudoDynamicObject = GetPDOGameObject(targetID);
+        var pseudoDynamicObject = GetPseudoDynamicObject(targetID);
         // An object carries at most one balloon; a second attach does nothing.
         if (pseudoDynamicObject == null || pseudoDynamicObject.AerostatController != null)
             return;
@@ -302,7 +302,7 @@ public class PDOManager : MonoBehaviour,
 
     public void MoveAerostatToPoint(int attachedObjectId, Vector3 point)
     {
-        var pseudoDynamicObject = GetPDOGameObject(attachedObjectId);
+        var pseudoDynamicObject = GetPseudoDynamicObject(attachedObjectId);
         if (pseudoDynamicObject == null)
             return;
         // Assumes a balloon is attached; with none, AerostatController is null.
@@ -311,7 +311,7 @@ public class PDOManager : MonoBehaviour,
 
     public void GetAttachPoint(int attachedObjectId, out Transform attachedTransform, out Vector3 localPoint)
     {
-        var pseudoDynamicObject = GetPDOGameObject(attachedObjectId);
+        var pseudoDynamicObject = GetPseudoDynamicObject(attachedObjectId);
         if (pseudoDynamicObject == null)
         {
             attachedTransform = null;
@@ -323,7 +323,7 @@ public class PDOManager : MonoBehaviour,
 
     public void BlowBallon(int attachedObjectId)
     {
-        var pseudoDynamicObject = GetPDOGameObject(attachedObjectId);
+        var pseudoDynamicObject = GetPseudoDynamicObject(attachedObjectId);
         if (pseudoDynamicObject == null)
             return;
         
@@ -336,7 +336,7 @@ public class PDOManager : MonoBehaviour,
 
     public void StopFollow(int attachedObjectId)
     {
-        var pseudoDynamicObject = GetPDOGameObject(attachedObjectId);
+        var pseudoDynamicObject = GetPseudoDynamicObject(attachedObjectId);
         if (pseudoDynamicObject == null)
             return;
         

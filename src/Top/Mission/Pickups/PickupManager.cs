@@ -103,8 +103,8 @@ namespace Brarorix.Top.Mission.Pickups
                     var playerPos = playerManager.GetPlayerPosition();
                     var pickupPos = pickupContainer.PickupObjectInstance.transform.position;
                     
-                    var dirToPickup = Vector3.Distance(playerPos, pickupPos);
-                    if (dirToPickup < pickThreshold && !pickupContainer.IsPickuped)
+                    var distanceToPickup = Vector3.Distance(playerPos, pickupPos);
+                    if (distanceToPickup < pickThreshold && !pickupContainer.IsPickuped)
                     {
                         // At most one pickup is collected per frame; the break skips the remaining
                         // containers until the next frame.
@@ -114,7 +114,7 @@ namespace Brarorix.Top.Mission.Pickups
 
                     if (!pickupContainer.IsPickuped)
                     {
-                        if (dirToPickup < pickupVisibleRange)
+                        if (distanceToPickup < pickupVisibleRange)
                         {
                             SetActivePickup(pickupContainer, true);
                             pickupContainer.PickupObjectInstance.UpdateProcess(delta);

@@ -26,20 +26,20 @@ namespace Brarorix.Top.Mission.StreetSignals
         /// </summary>
         public void SetState(bool freeForCar)
         {
-            int countPed = carsColliders.Count;
-            for (int i = 0; i < countPed; i++)
+            int count = carsColliders.Count;
+            for (int i = 0; i < count; i++)
             {
                 carsColliders[i].enabled = !freeForCar;
             }
             
-            countPed = pedestriansColliders.Count;
-            for (int i = 0; i < countPed; i++)
+            count = pedestriansColliders.Count;
+            for (int i = 0; i < count; i++)
             {
                 pedestriansColliders[i].enabled = freeForCar;
             }
             
-            countPed = carLights.Count;
-            for (int i = 0; i < countPed; i++)
+            count = carLights.Count;
+            for (int i = 0; i < count; i++)
             {
                 StreetSignalLights signalLight = carLights[i];
                 if (freeForCar)
@@ -53,8 +53,8 @@ namespace Brarorix.Top.Mission.StreetSignals
                 
             }
             
-            countPed = pedestriansLights.Count;
-            for (int i = 0; i < countPed; i++)
+            count = pedestriansLights.Count;
+            for (int i = 0; i < count; i++)
             {
                 StreetSignalLights signalLight = pedestriansLights[i];
                 if (freeForCar)

@@ -117,7 +117,7 @@ namespace Brarorix.Top.Mission.TargetMark
                 screenMarkPosition = new Vector3(Mathf.Clamp01(normalized.x), Mathf.Clamp01(normalized.y));
             }
             
-            Vector3 screenPosition = UpdateMarkerPosition(targetPosition);
+            Vector3 screenPosition = GetMarkerScreenPosition(targetPosition);
             uiController.SetMarkPosition(screenPosition, Mathf.RoundToInt(Vector3.Distance(targetPosition, playerPosition)));
             
             // Marks the time of the last screen update for the timeout check in Update.
@@ -128,7 +128,7 @@ namespace Brarorix.Top.Mission.TargetMark
         /// Projects the target to screen and, when the line from screen center to it crosses an
         /// inset edge, pins the marker at that crossing.
         /// </summary>
-        private Vector3 UpdateMarkerPosition(Vector3 targetPos)
+        private Vector3 GetMarkerScreenPosition(Vector3 targetPos)
         {
             Vector3 worldCenterPos = targetPos - cameraManager.GetGameCameraPosition();
             Vector3 centerScreenPos = cameraManager.ViewportToScreenPoint(Vector3.one * 0.5f);

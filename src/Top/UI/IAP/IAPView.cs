@@ -102,7 +102,7 @@ namespace Brarorix.Top.UI.IAP
 
 		public void ShowIAPs(List<IAPInfo> infos)
 		{
-			EqualityViewPanels(infos.Count);
+			ResizeViewItems(infos.Count);
 			for (int i = 0; i < infos.Count; i++)
 			{
 				var viewInfo = infos[i];
@@ -134,7 +134,7 @@ namespace Brarorix.Top.UI.IAP
 				iapUIController.AdsClicked(currentViewTab), null);
 		}
 
-		private void EqualityViewPanels(int infosCount)
+		private void ResizeViewItems(int infosCount)
 		{
 			var difference = infosCount - viewItemIntances.Count;
 			for (var i = 0; i < Mathf.Abs(difference); i++)

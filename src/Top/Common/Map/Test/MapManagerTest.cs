@@ -85,7 +85,7 @@ namespace Brarorix.Top.Common.Map.Test
             for (int i = 0; i < TestStuff.Targets.Count; i++)
             {
                 Transform target = TestStuff.Targets[i];
-                bool cont = false;
+                bool iconFound = false;
 
                 for (int j = 0; j < spriteRenderers.Length; j++)
                 {
@@ -93,17 +93,17 @@ namespace Brarorix.Top.Common.Map.Test
 
                     // Only x and z are compared because icons match their targets on the ground
                     // plane; height is ignored.
-                    float a = Math.Abs(target.transform.position.x - spriteRenderer.transform.position.x);
-                    float b = Math.Abs(target.transform.position.z - spriteRenderer.transform.position.z);
+                    float deltaX = Math.Abs(target.transform.position.x - spriteRenderer.transform.position.x);
+                    float deltaZ = Math.Abs(target.transform.position.z - spriteRenderer.transform.position.z);
 
                     // A half-unit tolerance in both axes counts as a match.
-                    if (a < 0.5f && b < 0.5f)
+                    if (deltaX < 0.5f && deltaZ < 0.5f)
                     {
-                        cont = true;
+                        iconFound = true;
                         break;
                     }
                 }
-                Assert.That(cont, Is.EqualTo(true));
+                Assert.That(iconFound, Is.EqualTo(true));
             }
             // Removing two targets stops their updates; after the longer wait the map is expected
             // to drop their icons, leaving five.

@@ -24,8 +24,8 @@ namespace Brarorix.Top.Common.SectorManager.Test
         /// against it.
         /// </summary>
         private int curSector;
-        private int a;
-        private int d;
+        private int activatedCount;
+        private int deactivatedCount;
 
         private List<int> sectorToActivate = new List<int>();
         private List<int> sectorToDeactivate = new List<int>();
@@ -168,8 +168,8 @@ namespace Brarorix.Top.Common.SectorManager.Test
             Camera.main.transform.position -= 100 * Vector3.right;
 
             yield return new WaitForSeconds(2.1f);
-            Assert.That(a, Is.EqualTo(1));
-            Assert.That(d, Is.EqualTo(1));
+            Assert.That(activatedCount, Is.EqualTo(1));
+            Assert.That(deactivatedCount, Is.EqualTo(1));
 
             // curSector is taken again so the second move is checked against the new position.
             curSector = sectorManager.GetSector(sectorManager.GetDynamicWorldCenter());
@@ -180,8 +180,8 @@ namespace Brarorix.Top.Common.SectorManager.Test
 
             // Counts must stay at 1 after this move, proving the listeners were removed.
             yield return new WaitForSeconds(1f);
-            Assert.That(a, Is.EqualTo(1));
-            Assert.That(d, Is.EqualTo(1));
+            Assert.That(activatedCount, Is.EqualTo(1));
+            Assert.That(deactivatedCount, Is.EqualTo(1));
 
         }
 
@@ -201,14 +201,14 @@ namespace Brarorix.Top.Common.SectorManager.Test
             // After a move left, the sector two ids below the old center should be among those
             // activated.
             if (args.ReadOnlySectors.Contains(curSector - 2))
-                a++;
+                activatedCount++;
         }
         
         private void TestMethodForDeactivation(SectorEventParametrs args)
         {
             // The sector one id above the old center should be among those deactivated.
             if (args.ReadOnlySectors.Contains(curSector + 1))
-                d++;
+                deactivatedCount++;
         }
     }
 }

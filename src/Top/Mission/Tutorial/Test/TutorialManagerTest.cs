@@ -12,7 +12,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.TestTools;
 using Assert = NUnit.Framework.Assert;
 using Is = NUnit.Framework.Is;
-using TestTools = UnityEngine.TestTools.Utils.Vector3EqualityComparer;
+using Vector3EqualityComparer = UnityEngine.TestTools.Utils.Vector3EqualityComparer;
 
 namespace Brarorix.Top.Mission.Tutorial.Test
 {
@@ -32,7 +32,7 @@ namespace Brarorix.Top.Mission.Tutorial.Test
         {
             yield return PrepareToTest();
 
-            var Vector3Comparer = TestTools.Instance;
+            var Vector3Comparer = Vector3EqualityComparer.Instance;
             
             var tutorialManager = context.GetBean<ITutorialManager>();
             var testStuff = Object.FindObjectOfType<TutorialManagerTestStuff>();

@@ -14,9 +14,9 @@ namespace Brarorix.Top.Mission.Vehicle.Helicopter
         /// Starts at pitch 0, so the rotor is silent until SoundProcess raises the pitch with
         /// engine force.
         /// </summary>
-        public static int PlayBladeSound(ISoundManager soundManager, string soundID, Transform objectTransform)
+        public static int PlayBladeSound(ISoundManager soundManager, string soundType, Transform objectTransform)
         {
-            var bladeSoundID = soundManager.Play(soundID, objectTransform);
+            var bladeSoundID = soundManager.Play(soundType, objectTransform);
             soundManager.SetVolume(bladeSoundID, 1f);
             soundManager.SetPitch(bladeSoundID, MinPitch);
 
