@@ -137,9 +137,9 @@ namespace Player
             var camera = Add<Camera>("MainCamera", manager.transform);
             camera.gameObject.tag = "MainCamera";
             camera.transform.position = PlayerStart + new Vector3(0f, 2f, -4f);
-            var overlay = Add<Camera>("LowCityCamera", camera.transform);
+            var lowCityCamera = Add<Camera>("LowCityCamera", camera.transform);
             manager.UnityCamera = camera;
-            manager.UnityLowCityCamera = overlay;
+            manager.UnityLowCityCamera = lowCityCamera;
             Set(manager, "focusLayerMask", Solid);
             Set(manager, "transparancyProcessInfo", new TransparencyProcessInfo { OpaqueDistance = 2f, FadedDistance = 0.5f, MinAlpha = 0.2f });
 

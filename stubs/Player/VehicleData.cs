@@ -238,16 +238,16 @@ namespace Player
                 helper.MainGun = gun;
 
                 var tracks = Child("Tracks", model.transform, Vector3.zero).AddComponent<TracksVisualisator>();
-                var suspension = Child("Suspension", tracks.transform, new Vector3(-1.2f, 0.5f, 0f));
-                var wheel = suspension.AddComponent<Suspension>();
-                wheel.wheel = suspension.AddComponent<Wheel>();
-                wheel.wheel.actualRadius = 0.5f;
-                wheel.springDirection = Vector3.down;
-                wheel.upDir = Vector3.up;
-                wheel.forwardDir = Vector3.forward;
+                var suspensionObject = Child("Suspension", tracks.transform, new Vector3(-1.2f, 0.5f, 0f));
+                var suspension = suspensionObject.AddComponent<Suspension>();
+                suspension.wheel = suspensionObject.AddComponent<Wheel>();
+                suspension.wheel.actualRadius = 0.5f;
+                suspension.springDirection = Vector3.down;
+                suspension.upDir = Vector3.up;
+                suspension.forwardDir = Vector3.forward;
                 Set(tracks, "visualisationContents", new[]
                 {
-                    new VisualisationContent { Suspension = wheel, WheelModel = Child("Wheel", tracks.transform, Vector3.zero).transform, TrackBone = Child("TrackBone", tracks.transform, Vector3.zero).transform }
+                    new VisualisationContent { Suspension = suspension, WheelModel = Child("Wheel", tracks.transform, Vector3.zero).transform, TrackBone = Child("TrackBone", tracks.transform, Vector3.zero).transform }
                 });
                 Set(tracks, "trackRenderers", new Renderer[0]);
                 return model;
