@@ -152,7 +152,7 @@ namespace Player
             var fall = Add<FreeFallCameraBehaviour>("FreeFallCameraBehaviour", manager.transform);
             Behaviour(fall, curve, fov, ("rotationSpeed", 5f), ("rotateToTargetTimeOut", 2f), ("distance", 5f), ("speedMultiplier", 1f),
                 ("configs", Configs(typeof(FreeFallCameraBehaviour), ("Default", 0f))));
-            Set(fall, "defaultConfig", ((Array)Configs(typeof(FreeFallCameraBehaviour), ("Default", 0f))).GetValue(0));
+            Set(fall, "defaultConfig", Configs(typeof(FreeFallCameraBehaviour), ("Default", 0f)).GetValue(0));
             var swim = Add<SwimmingCameraBehaviour>("SwimmingCameraBehaviour", manager.transform);
             Behaviour(swim, curve, fov, ("headOffset", new Vector3(0f, 0.5f, 0f)), ("rotationSpeed", 5f), ("rotateToTargetTimeOut", 2f),
                 ("rightOffset", 0f), ("distance", 4f), ("speedMultiplier", 1f), ("configs", Configs(typeof(SwimmingCameraBehaviour))));
@@ -161,7 +161,7 @@ namespace Player
             dialog.Distance = 2f;
             foreach (var type in new[] { typeof(ThirdPersonCarCameraBehaviour), typeof(ThirdPersonTankCameraBehaviour), typeof(CarInWaterCameraBehaviour) })
             {
-                var vehicle = (Component)Object(type.Name, manager.transform, type).GetComponent(type);
+                var vehicle = Object(type.Name, manager.transform, type).GetComponent(type);
                 Behaviour(vehicle, curve, fov, ("cameraTargetOffset", new Vector3(0f, 2f, 0f)), ("maxSpeedForElongation", 30f), ("speedMult", 1f));
             }
 

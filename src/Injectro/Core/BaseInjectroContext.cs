@@ -251,8 +251,7 @@ namespace Brarorix.Injectro.Core
 
         public ICollection<T> GetBeans<T>(IBean contextBean) where T : IBean
         {
-            GameObject ownGameObject = GetOwnGameObject(contextBean);
-            return GetBeans<T>(ownGameObject);
+            return GetBeans<T>(GetOwnGameObject(contextBean));
         }
 
         public ICollection<T> GetBeans<T>(GameObject ownBeanGameObject = null) where T : IBean
@@ -389,11 +388,7 @@ namespace Brarorix.Injectro.Core
         /// </summary>
         protected virtual GameObject InstatiateGameObject (GameObject prefab, Vector3 position, Quaternion rotation, Transform parent)
         {
-            GameObject gameObject;
-
-            gameObject = Instantiate(prefab, position, rotation, parent);
-
-            return gameObject;
+            return Instantiate(prefab, position, rotation, parent);
         }
 
 
@@ -966,8 +961,7 @@ namespace Brarorix.Injectro.Core
 
                     for (int i = 0; i < pda.Dependencies.Length; i++)
                     {
-                        Type type = pda.Dependencies[i];
-                        result.Add(type);
+                        result.Add(pda.Dependencies[i]);
                     }
                 }
             }
@@ -1190,8 +1184,7 @@ namespace Brarorix.Injectro.Core
 
             for (int i = 0; i < config.InitialCount; i++)
             {
-                GameObject obj = InitObject(config);
-                list.Add(obj);
+                list.Add(InitObject(config));
             }
 
             poolConfigsByName.Add(prefabName, config);
@@ -1243,8 +1236,7 @@ namespace Brarorix.Injectro.Core
                     
                     for (int i = 0; i < maxNewItemsCount - poolConfig.ItemsInUse; i++)
                     {
-                        GameObject obj = InitObject(poolConfig);
-                        list.Add(obj);
+                        list.Add(InitObject(poolConfig));
                     }
                 }
                 else
@@ -1431,16 +1423,12 @@ namespace Brarorix.Injectro.Core
 
         object GetBean(Type type, IBean contextBean = null)
         {
-            GameObject ownGameObject = GetOwnGameObject(contextBean);
-
-            return GetBean(type, ownGameObject);
+            return GetBean(type, GetOwnGameObject(contextBean));
         }
 
         ICollection<IBean> GetBeans(Type type, IBean contextBean = null)
         {
-            GameObject ownGameObject = GetOwnGameObject(contextBean);
-
-            return GetBeans<IBean>(type, ownGameObject);
+            return GetBeans<IBean>(type, GetOwnGameObject(contextBean));
         }
 
         /// <summary>

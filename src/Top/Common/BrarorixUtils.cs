@@ -34,7 +34,6 @@ namespace Brarorix.Top.Common
             var apiLevel = 0;
             using (var version = new AndroidJavaClass("android.os.Build$VERSION"))
             {
-                var _ = version.GetStatic<int>("SDK_INT");
                 apiLevel = version.GetStatic<int>("SDK_INT");
             }
 

@@ -556,9 +556,8 @@ namespace Brarorix.Top.Common.Map
 
             position.y = YPosition + FlatCameraHeight;
             
-            var yRotation = mapYRotation;
             rotation.x = FlatCameraXRotation;
-            rotation.y = yRotation;
+            rotation.y = mapYRotation;
         }
 
         private void RemoveMapMark(MapMark mapMark)
@@ -792,8 +791,7 @@ namespace Brarorix.Top.Common.Map
             mapPlaneTransform.position = new Vector3(0, YPosition, 0);
             mapPlaneTransform.eulerAngles = new Vector3(FlatCameraXRotation, 0, 0);
             mapPlaneRenderer.gameObject.layer = mapLayerNumber;
-            var mapPlaneMaterial = new Material(mapShader) {color = Color.white};
-            mapPlaneRenderer.material = mapPlaneMaterial;
+            mapPlaneRenderer.material = new Material(mapShader) {color = Color.white};
             mapPlaneRenderer.transform.SetParent(transform);
             // The quad's collider is removed; clicks are tested against icon bounds, not physics.
             Destroy(mapPlaneRenderer.gameObject.GetComponent<Collider>());

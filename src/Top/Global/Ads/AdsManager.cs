@@ -115,7 +115,7 @@ namespace Brarorix.Top.Global.Ads
             remoteRewardShowTime = remoteConfigManager.GetLongValue(RemoteConfigParameterName.RewardAdsTime);
             if (remoteRewardShowTime == -1)
             {
-                ((IEventController<OnLoadRemoteConfigEvent, OnLoadRemoteConfigEventParametrs>)remoteConfigManager).AddListener<OnLoadRemoteConfigEvent>(OnRemoteConfigLoad, EventContextType.Global);
+                remoteConfigManager.AddListener<OnLoadRemoteConfigEvent>(OnRemoteConfigLoad, EventContextType.Global);
                 remoteRewardShowTime = DefaultRewardShowMinTime;
             }
         }
@@ -214,7 +214,7 @@ namespace Brarorix.Top.Global.Ads
 
         private void OnDestroy()
         {
-            ((IEventController<OnLoadRemoteConfigEvent, OnLoadRemoteConfigEventParametrs>)remoteConfigManager).RemoveListener<OnLoadRemoteConfigEvent>(OnRemoteConfigLoad, EventContextType.Global);
+            remoteConfigManager.RemoveListener<OnLoadRemoteConfigEvent>(OnRemoteConfigLoad, EventContextType.Global);
         }
 
         private string makeIdForAnalytic(string baseId)

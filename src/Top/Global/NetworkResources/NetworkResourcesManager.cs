@@ -298,8 +298,7 @@ namespace Brarorix.Top.Global.NetworkResources
         private bool BundleExistOnDisk(string bundleName)
         {
             string bundlePath = GetBundleDirectory() + bundleName;
-            var exist = File.Exists(bundlePath);
-            return exist;
+            return File.Exists(bundlePath);
         }
 
         private void LoadBundleFromDisk(ContentBundle bundle)

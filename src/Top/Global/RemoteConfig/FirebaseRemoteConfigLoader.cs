@@ -83,7 +83,7 @@ namespace Brarorix.Top.Global.RemoteConfig
 		{
 			// A zero cache expiration asks for fresh values on every call. Firebase may throttle
 			// this, which FetchComplete logs.
-			Task fetchTask = FirebaseRemoteConfig.FetchAsync(TimeSpan.Zero).ContinueWith(FetchComplete);
+			FirebaseRemoteConfig.FetchAsync(TimeSpan.Zero).ContinueWith(FetchComplete);
 		}
 
 		private void FetchComplete(Task fetchTask)

@@ -515,8 +515,7 @@ namespace Brarorix.Top.Mission.Camera
 		public void SetCameraSensitivity(float value)
 		{
 			// Out-of-range values are clamped before saving: 2 becomes 1, and 0 becomes 0.05.
-			var validValue = Mathf.Clamp(value, MinCameraSensivityValue, MaxCameraSensivityValue);
-			cameraSensivityMultiplier = validValue;
+			cameraSensivityMultiplier = Mathf.Clamp(value, MinCameraSensivityValue, MaxCameraSensivityValue);
 			this.preferenceManager.SaveValue(UserPreference.CameraSensitivity, cameraSensivityMultiplier);
 		}
 

@@ -344,7 +344,7 @@ namespace Brarorix.Top.Mission.CommonGameUI
             {
                 float calculatedAlpha = 1.0f - alphaPart * Mathf.Abs(centerImageIndex - i);
                 var sign = scrollValue > 0 && i < centerImageIndex || scrollValue < 0 && i > centerImageIndex ? 1 : -1;
-                calculatedAlpha += sign * Mathf.Abs(scrollValue) / (float)DistanceBetweenSelectorItems * alphaPart;
+                calculatedAlpha += sign * Mathf.Abs(scrollValue) / DistanceBetweenSelectorItems * alphaPart;
                 var currColor = selectorImages[i].color;
                 currColor.a = calculatedAlpha;
                 selectorImages[i].color = currColor;

@@ -541,9 +541,7 @@ namespace Brarorix.Top.Mission.NPC
 
             for (var i = 0; i < removedNPCFromInactiveSectors.Count; i++)
             {
-                var removedNpcId = removedNPCFromInactiveSectors[i];
-
-                questManager.NPCRemoveFromInactiveSector(removedNpcId);
+                questManager.NPCRemoveFromInactiveSector(removedNPCFromInactiveSectors[i]);
             }
         }
 

@@ -195,7 +195,7 @@ namespace Brarorix.Top.Mission.Pedestrian
                 return;
             }
 
-            (loadSceneManager as IEventController<SceneEvent, SceneEventParametrs>).AddListener<LoadSceneEvent>(OnSceneLoad, EventContextType.Global);
+            loadSceneManager.AddListener<LoadSceneEvent>(OnSceneLoad, EventContextType.Global);
         }
 
 
@@ -646,7 +646,7 @@ namespace Brarorix.Top.Mission.Pedestrian
             if (e.SceneContainer.SceneType == SceneType.Location)
             {
                 currentState = PedestrianManagerState.Prepare;
-                (loadSceneManager as IEventController<SceneEvent, SceneEventParametrs>).RemoveListener<LoadSceneEvent>(OnSceneLoad, EventContextType.Global);
+                loadSceneManager.RemoveListener<LoadSceneEvent>(OnSceneLoad, EventContextType.Global);
             }
 
         }

@@ -213,8 +213,7 @@ namespace Brarorix.Top.Mission.Player
         {
             for (var i = 0; i < allColliders.Length; i++)
             {
-                var coll = allColliders[i];
-                listToFill.Add(coll);
+                listToFill.Add(allColliders[i]);
             }
         }
 

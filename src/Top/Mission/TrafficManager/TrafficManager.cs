@@ -166,7 +166,7 @@ namespace Brarorix.Top.Mission.TrafficManager
             poolManager.InitPoolingPrefab(simpleCarPresenterPrefab.gameObject, simpleCarPresenterPrefab.GetInitPoolCount());
             poolManager.InitPoolingPrefab(physicsCarPresenterPrefab.gameObject, physicsCarPresenterPrefab.GetInitPoolCount());
 
-            (loadSceneManager as IEventController<SceneEvent, SceneEventParametrs>).AddListener<LoadSceneEvent>(OnSceneLoad, EventContextType.Scene);
+            loadSceneManager.AddListener<LoadSceneEvent>(OnSceneLoad, EventContextType.Scene);
 
             if (loadSceneManager.IsAnyLocationSceneLoaded())
             {

@@ -255,8 +255,7 @@ public class TutorialManager : MonoBehaviour, ITutorialManager, IEventController
         tutorialView.ToggleDescription(true);
         tutorialView.SetPointerArea(tutorialAgent.ParentCanvas, tutorialAgent.RectTransform, currentScenarioElement.PointerType);
         tutorialView.ToggleSkipTutorialButton(currentScenario.CanSkipped);
-        var desc = localizationManager.Translate(currentScenarioElement.DescriptionKey);
-        tutorialView.SetAreaDescription(desc);
+        tutorialView.SetAreaDescription(localizationManager.Translate(currentScenarioElement.DescriptionKey));
         agentShow = true;
     }
 

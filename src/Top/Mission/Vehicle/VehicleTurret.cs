@@ -169,8 +169,7 @@ namespace Brarorix.Top.Mission.Vehicle
                 var rot = Quaternion.LookRotation(vertTarget);
                 // Moves at most 2 * turnRate degrees per second, e.g. 60 degrees a second for
                 // turnRate 30.
-                var newRot = Quaternion.RotateTowards(turretBarrel.localRotation, rot, 2f * turnRate * delta);
-                turretBarrel.localRotation = newRot;
+                turretBarrel.localRotation = Quaternion.RotateTowards(turretBarrel.localRotation, rot, 2f * turnRate * delta);
             }
         }
     }

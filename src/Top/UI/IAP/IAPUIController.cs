@@ -34,8 +34,7 @@ namespace Brarorix.Top.UI.IAP
 		public void OnOpen(IAPViewTab viewTab)
 		{
 			IsOpened = true;
-			var iapInfos = iapManager.GetInAppsOfType(viewTab);
-			iapView.ShowIAPs(iapInfos);
+			iapView.ShowIAPs(iapManager.GetInAppsOfType(viewTab));
 			adsStatusSlowUpdate.CallTick(true);
 		}
 

@@ -187,14 +187,11 @@ namespace Brarorix.Top.UI.IAP
 			
 			if(showAds)
 			{
-				var sprite = viewTab == IAPViewTab.Credits ? moneyAdsSprite : gemAdsSprite;
-				adsViewItem.IconImage.sprite = sprite;
+				adsViewItem.IconImage.sprite = viewTab == IAPViewTab.Credits ? moneyAdsSprite : gemAdsSprite;
 				
-				var currencySprite = viewTab == IAPViewTab.Credits ? moneySprite : gemSprite;
-				adsViewItem.CurrencyImage.sprite = currencySprite;
+				adsViewItem.CurrencyImage.sprite = viewTab == IAPViewTab.Credits ? moneySprite : gemSprite;
 
-				var text = viewTab == IAPViewTab.Credits ? iapUIController.GetMoneyForAds() : iapUIController.GetGemsForAds();
-				adsViewItem.CurrencyText.text = text.ToString();
+				adsViewItem.CurrencyText.text = (viewTab == IAPViewTab.Credits ? iapUIController.GetMoneyForAds() : iapUIController.GetGemsForAds()).ToString();
 			}
 		}
 		

@@ -23,14 +23,13 @@ namespace Brarorix.Top.Common.Input.AdditionalComponents
         public override void OnPointerDown(PointerEventData eventData)
         {
             base.OnPointerDown(eventData);
-            // The cast assumes InputTouchPad implements IDragHandler; if it does not, this throws.
-            ExecuteEvents.dragHandler((IDragHandler) TouchPad, eventData);
+            ExecuteEvents.dragHandler(TouchPad, eventData);
         }
 
         public override void OnPointerUp(PointerEventData eventData)
         {
             // End-drag goes to the touch pad before the button's own release.
-            ExecuteEvents.endDragHandler((IEndDragHandler) TouchPad, eventData);
+            ExecuteEvents.endDragHandler(TouchPad, eventData);
             base.OnPointerUp(eventData);
         }
     }

@@ -150,7 +150,7 @@ namespace Brarorix.Top.Global.ExternalThreadExecuter.Test
             loadSceneManager.WhenForAnyArgs(manager => manager.AddListener<UnloadSceneEvent>(Arg.Any<Action<SceneEventParametrs>>(), EventContextType.Scene)).Do(info => {
                 unloadSceneActions.Add(info.Arg<Action<SceneEventParametrs>>());
             });
-            Mocks.Add<ILoadSceneManager>((IBean)loadSceneManager);
+            Mocks.Add<ILoadSceneManager>(loadSceneManager);
 
             yield return LoadScene();
 
@@ -196,7 +196,7 @@ namespace Brarorix.Top.Global.ExternalThreadExecuter.Test
             loadSceneManager.WhenForAnyArgs(manager => manager.AddListener<UnloadSceneEvent>(Arg.Any<Action<SceneEventParametrs>>(), EventContextType.Scene)).Do(info => {
                 unloadSceneActions.Add(info.Arg<Action<SceneEventParametrs>>());
             });
-            Mocks.Add<ILoadSceneManager>((IBean)loadSceneManager);
+            Mocks.Add<ILoadSceneManager>(loadSceneManager);
 
             yield return LoadScene();
 

@@ -25,9 +25,7 @@ namespace Brarorix.Top.Global.NetworkResources.Test
         /// </summary>
         public IEnumerator LoadScene(string name)
         {
-            var sceneManagerLoadScene = SceneManager.LoadSceneAsync(name);
-
-            yield return sceneManagerLoadScene;
+            yield return SceneManager.LoadSceneAsync(name);
 
             globalContext = GlobalContext.Instance;
         }

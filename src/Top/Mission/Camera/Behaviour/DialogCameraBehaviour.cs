@@ -89,10 +89,8 @@ namespace Brarorix.Top.Mission.Camera.Behaviour
 
             Vector3 tempOffset = Offset;
 
-            Vector3 finalVector = rightMovementVector * tempOffset.x + Vector3.up * tempOffset.y +
-                                  forwardMovementVector * tempOffset.z;
-
-            return finalVector;
+            return rightMovementVector * tempOffset.x + Vector3.up * tempOffset.y +
+                   forwardMovementVector * tempOffset.z;
         }
     }
 }

@@ -303,8 +303,7 @@ namespace Brarorix.Top.Mission.Camera.Behaviour
         {
             var cameraPosInTarget = target.InverseTransformPoint(cameraPosition);
             var clampedCameraPos = ClampPointInBounds(cameraPosInTarget, minExtents, maxExtents);
-            var cameraCurrentInWorldPos = target.TransformPoint(clampedCameraPos);
-            return cameraCurrentInWorldPos;
+            return target.TransformPoint(clampedCameraPos);
         }
 
         private Vector3 ClampPointInBounds(Vector3 point, Vector3 min, Vector3 max)

@@ -390,7 +390,7 @@ namespace Brarorix.Top.Global.MenuUI.Options.OptionsUIPanel
 
             ControlTabs(tabs[0]);
 
-			((IEventController<QualityChangeEvent, QualityChangeEventParametrs>)qualityManager).AddListener<QualityChangeEvent>(OnQualityChangeHandler, EventContextType.Scene);
+			qualityManager.AddListener<QualityChangeEvent>(OnQualityChangeHandler, EventContextType.Scene);
         }
 
 		private void OnQualityChangeHandler(QualityChangeEventParametrs obj){
@@ -501,7 +501,7 @@ namespace Brarorix.Top.Global.MenuUI.Options.OptionsUIPanel
 		}
 
         private void DeInit(){
-			((IEventController<QualityChangeEvent, QualityChangeEventParametrs>)qualityManager).RemoveListener<QualityChangeEvent>(OnQualityChangeHandler, EventContextType.Scene);
+			qualityManager.RemoveListener<QualityChangeEvent>(OnQualityChangeHandler, EventContextType.Scene);
             graphicQualityDropdown.onValueChanged.RemoveAllListeners();
 			for (int i = 0; i < allPoint.Count; i++)
 			{

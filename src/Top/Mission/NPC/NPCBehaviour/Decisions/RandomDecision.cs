@@ -13,8 +13,7 @@ namespace Brarorix.Top.Mission.NPC.NPCBehaviour.Decisions
         {
             // Random.value lies in 0 to 1. For example, a range of 0.2 to 0.5 makes the decision
             // true on about 30% of calls.
-            var value = Random.value;
-            return minMaxRandom.InRange(value);
+            return minMaxRandom.InRange(Random.value);
         }
     }
 }
