@@ -612,7 +612,7 @@ namespace Brarorix.Top.Common.Map
                     var direct = ViewportCenter - viewportPosition;
                     // Pulls the arrow inside a circle of radius 0.45 around the viewport centre,
                     // matching the round map; e.g. a point 0.6 from centre moves inward by 0.15.
-                    var difference = direct.magnitude - (ViewportRadius - 0.05f);
+                    var difference = direct.magnitude - (ViewportRadius - MeshArrowBorder);
                     if (difference > 0)
                     {
                         viewportPosition += direct.normalized * difference;

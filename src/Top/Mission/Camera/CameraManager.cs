@@ -677,7 +677,7 @@ namespace Brarorix.Top.Mission.Camera
 			if(!this.transition)
 				return;
 
-			transition = oldCameraTransform.Interpolate(this.UnityCamera, TransitionSpeed, 1f);
+			transition = oldCameraTransform.Interpolate(this.UnityCamera, TransitionSpeed, TransitionTimeMax);
 		}
 
 		// Snapshots the camera before the new mode or target moves it. The next LateUpdate blends

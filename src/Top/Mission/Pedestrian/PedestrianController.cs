@@ -60,7 +60,7 @@ namespace Brarorix.Top.Mission.Pedestrian
         /// <summary>
         /// Starts at float.MinValue so the first walking frame always casts the ground ray.
         /// </summary>
-        private float nextRaycastOnGroundTime = -3.4028235E+38f;
+        private float nextRaycastOnGroundTime = float.MinValue;
 
         private static readonly string ForwardAnimationStateName = "Velocity";
         /// <summary>
@@ -214,7 +214,7 @@ namespace Brarorix.Top.Mission.Pedestrian
             ray.direction = -sensorForward.up;
             currentAnimator.SetFloat(forwardHash, 0);
 
-            if (Physics.Raycast(ray, out hit, 1.3f, pedestrianManager.GroundLayerMask, QueryTriggerInteraction.Ignore))
+            if (Physics.Raycast(ray, out hit, avoidRayLength, pedestrianManager.GroundLayerMask, QueryTriggerInteraction.Ignore))
             {
                 avoidPosition = hit.point;
                 SetTimedTransition(State.WalkToAvoidPoint, UnityEngine.Random.Range(0, 0.2f));
@@ -332,7 +332,7 @@ namespace Brarorix.Top.Mission.Pedestrian
                 nextRaycastOnGroundTime = Time.time + raycastOnGroundDelay;
                 ray.origin = presenterTransform.position + Vector3.up;
                 ray.direction = Vector3.down;
-                if (Physics.Raycast(ray, out hit, 1.3f, pedestrianManager.GroundLayerMask, QueryTriggerInteraction.Ignore))
+                if (Physics.Raycast(ray, out hit, groundRayLength, pedestrianManager.GroundLayerMask, QueryTriggerInteraction.Ignore))
                 {
                     presenterTransform.position = hit.point;
                 }
@@ -383,7 +383,7 @@ namespace Brarorix.Top.Mission.Pedestrian
                 nextRaycastOnGroundTime = Time.time + raycastOnGroundDelay;
                 ray.origin = presenterTransform.position + Vector3.up;
                 ray.direction = Vector3.down;
-                if (Physics.Raycast(ray, out hit, 1.3f, pedestrianManager.GroundLayerMask, QueryTriggerInteraction.Ignore))
+                if (Physics.Raycast(ray, out hit, groundRayLength, pedestrianManager.GroundLayerMask, QueryTriggerInteraction.Ignore))
                 {
                     presenterTransform.position = hit.point;
                 }

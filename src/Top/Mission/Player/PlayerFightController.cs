@@ -106,7 +106,7 @@ namespace Brarorix.Top.Mission.Player{
 			}
 
 			// The search radius is 5 units around the player.
-			meleeTargetManager.GetTargetsInRange(controlledTransform.position, 5, ref targets);
+			meleeTargetManager.GetTargetsInRange(controlledTransform.position, maxChaseDistance, ref targets);
 
 			if (targets.Count == 0)
 			{
