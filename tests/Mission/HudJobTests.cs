@@ -52,7 +52,7 @@ using UnityEngine.UI;
 
 namespace Brarorix.Tests.Mission
 {
-    /// <summary>The mission's HUD and screens (issue 9), each entered from the Menu as the program does.</summary>
+    /// <summary>The mission's HUD and screens, each entered from the Menu as the program does.</summary>
     public class HudJobTests : GameTest
     {
         private static T Scene<T>() where T : IBean => SceneContext.Instance.GetBean<T>();

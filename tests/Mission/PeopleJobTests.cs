@@ -32,7 +32,7 @@ using LocationScene = Player.LocationScene;
 namespace Brarorix.Tests.Mission
 {
     /// <summary>Pedestrians, smart NPCs, their shots, police, fractions, battlefields, danger areas
-    /// and districts (issue 10's jobs), each from the menu into Mission0.</summary>
+    /// and districts, each from the menu into Mission0.</summary>
     public class PeopleJobTests : GameTest
     {
         private static T Mission<T>() where T : IBean => SceneContext.Instance.GetBean<T>();

@@ -34,7 +34,7 @@ using Object = UnityEngine.Object;
 
 namespace Brarorix.Tests.Mission
 {
-    /// <summary>The player's weapons and items and the mission's services (issue 8's jobs, second half).</summary>
+    /// <summary>The player's weapons and items and the mission's services.</summary>
     public class WeaponJobTests : GameTest
     {
         /// <summary>Every sound and effect the weapons set off has its entry.</summary>
@@ -72,7 +72,7 @@ namespace Brarorix.Tests.Mission
         private static void Hit(float damage) =>
             Mission<IUniversalDialer>().Dial<IHitReceiverManager>(Player.GetPlayerID()).Hit(Player.GetPlayerID(), -1, damage, DamageType.Simple, Vector3.zero, Vector3.down);
 
-        /// <summary>The issue's start with the items given in storage (weapons equipped): the menu
+        /// <summary>The way into the mission with the items given in storage (weapons equipped): the menu
         /// (tutorial passed), into the scene view, frames till the city; actor changes recorded.</summary>
         private IEnumerator EnterMission(params (string Item, int Count)[] items)
         {

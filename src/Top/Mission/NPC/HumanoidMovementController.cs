@@ -295,7 +295,7 @@ namespace Brarorix.Top.Mission.NPC
 				controlledRigidbody.position =
 					Vector3.MoveTowards(startPos, hit.point, Time.deltaTime * StickToGroundPower * 
 						Vector3.Distance(hit.point, startPos));
-				// Never cleared in the shown code, so after the first snap the high-friction
+				// Never cleared, so after the first snap the high-friction
 				// branch below is no longer taken.
 				onStickToGround = true;
 			}

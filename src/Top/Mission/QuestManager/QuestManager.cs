@@ -382,8 +382,8 @@ namespace Brarorix.Top.Mission.QuestManager
         public void ReleaseSpawnedQuestCar()
         {
             // A car the player has taken over is owned by the player manager, so it is released
-            // there. Otherwise every vehicle manager is asked, since the shown code does not know
-            // which one holds the ID.
+            // there. Otherwise every vehicle manager is asked, since the quest manager does not
+            // track which one holds the ID.
             if (playerManager.IsCarIDPlayer(spawnedQwestCarID))
             {
                 playerManager.SetCarRemovableInactiveSector(spawnedQwestCarID, true);
