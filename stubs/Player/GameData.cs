@@ -92,8 +92,8 @@ namespace Player
             {
                 if (type != AnalyticsEventType.Disabled)
                 {
-                    // Event names are two-character codes.
-                    string code = "e" + "0123456789abcdefghijklmnopqrstuvwxyz"[list.Count % 36];
+                    // Event names are short numbered codes.
+                    string code = "ev" + list.Count.ToString("D2");
                     list.Add(new AnalyticsEvent { Name = type.ToString(), Type = type, EventName = code, ValueName = "value", Value = "" });
                 }
             }

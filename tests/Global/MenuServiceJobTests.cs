@@ -38,7 +38,7 @@ namespace Brarorix.Tests.Global
             return owner.transform.Find(field).GetComponent<T>();
         }
 
-        /// <summary>The name the Firebase stand-in records for an event type: its two-character code and value name.</summary>
+        /// <summary>The name the Firebase stand-in records for an event type: its code and value name.</summary>
         private static string Code(AnalyticsEventType type)
         {
             return Player.GameData.AnalyticsEvents().Events.First(e => e.Type == type).EventName + "_value";

@@ -25,7 +25,11 @@ namespace Brarorix.Top.Global.Analytics
 
         readonly Regex nonAlphanumeric = new Regex("[^a-zA-Z0-9_]");
 
-        const int EventNameMaxLength = 2;
+        /// <summary>
+        /// The adapters join name, value name and value with two separators into one event name,
+        /// which Firebase takes up to 40 characters long: 18 + 1 + 10 + 1 + 10.
+        /// </summary>
+        const int EventNameMaxLength = 18;
         const int ValueNameMaxLength = 10;
         const int ValueMaxLength = 10;
 
