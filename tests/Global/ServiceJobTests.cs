@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using Brarorix.Top.Common.EventController;
 using Brarorix.Top.Common.Stats;
+using Brarorix.Top.Global.Ads;
 using Brarorix.Top.Global.JSON;
 using Brarorix.Top.Global.Localization;
 using Brarorix.Top.Global.MainUIPanel;
@@ -71,6 +72,25 @@ namespace Brarorix.Tests.Global
             Assert.IsFalse(sandWatch.activeSelf);
             yield return RealSeconds(0.4f);
             Assert.IsTrue(sandWatch.activeSelf);
+        }
+
+        [UnityTest]
+        public IEnumerator A_banner_that_failed_to_load_stays_away_once_hidden_or_ads_are_bought()
+        {
+            yield return StartGame();
+            var ads = Bean<IAdsManager>();
+            object Banner() => Field<object>(Field<object>(Field<object>(ads, "adMob"), "adMobBanner"), "bannerView");
+            ads.ToggleBanner(true);
+            Assert.IsNotNull(Banner());
+            ads.ToggleBanner(false);
+            yield return RealSeconds(30.5f);
+            Assert.IsNull(Banner(), "the fail check loads a hidden banner again");
+
+            ads.ToggleBanner(true);
+            ads.MakeAdsFree();
+            Assert.IsNull(Banner());
+            yield return RealSeconds(30.5f);
+            Assert.IsNull(Banner());
         }
 
         [UnityTest]

@@ -24,6 +24,8 @@ namespace Brarorix.Top.Global.Ads
                 return;
             }
 
+            // A hidden banner's failed load is not retried by the periodic fail check.
+            isFailedToLoad = false;
             if (bannerView == null)
             {
                 return;

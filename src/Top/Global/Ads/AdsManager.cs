@@ -194,6 +194,7 @@ namespace Brarorix.Top.Global.Ads
 
             isNoAds = true;
             preferenceManager.SaveValue<bool>("IsAdsFree", true);
+            adMob.ToggleBanner(false);
         }
 
         private void FixedUpdate()
