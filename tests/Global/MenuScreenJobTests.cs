@@ -340,6 +340,9 @@ namespace Brarorix.Tests.Global
             var options = Bean<OptionsUIView>();
             // The car starts on its default Buttons layout, the last; the tank on its first.
             Assert.IsFalse(Shown(options, "chooseNextControlPanelButton") || Shown(options, "choosePrewTankControlPanelButton"));
+            // The pager dots are the car layouts'.
+            string[] Dots() => Child<RectTransform>(options, "contentPlace").GetComponentsInChildren<Image>().Select(dot => dot.sprite.name).ToArray();
+            CollectionAssert.AreEqual(new[] { "pointSpriteDisabled", "pointSpriteEnabled" }, Dots());
             Click(options, "choosePrewControlPanelButton");
             Assert.IsTrue(Shown(options, "CarJoystick") && !Shown(options, "CarButtons"));
             Assert.IsFalse(Shown(options, "choosePrewControlPanelButton"));
@@ -355,6 +358,7 @@ namespace Brarorix.Tests.Global
             Click(options, "choosePrewTankControlPanelButton");
             Assert.IsTrue(Shown(options, "TankCameraDependent"));
             Assert.IsFalse(Shown(options, "choosePrewTankControlPanelButton"));
+            CollectionAssert.AreEqual(new[] { "pointSpriteDisabled", "pointSpriteEnabled" }, Dots());
             Assert.IsTrue(Bean<IPreferenceManager>().LoadValue("IsTankInputsAboutCameraKey", false));
         }
     }

@@ -359,9 +359,8 @@ namespace Brarorix.Top.Global.MenuUI.Options.OptionsUIPanel
         }
 
 		/// <summary>
-		/// Same stepping as for the car panels. The dots here come from allPoint, which was sized
-		/// for uiVehicleControls, so the tank layouts need at least as many dots as they have
-		/// entries.
+		/// Same stepping as for the car panels. The dots in allPoint belong to the car layouts, so
+		/// the tank layouts leave them as they are.
 		/// </summary>
 		private void UpdateTankControlUIPanel(int number)
 		{
@@ -370,7 +369,6 @@ namespace Brarorix.Top.Global.MenuUI.Options.OptionsUIPanel
 			for (int i = 0; i < uiTankControls.Length; i++)
 			{
 				uiTankControls[i].gameObject.SetActive(i == currentTankControlPanelNumber);
-				allPoint[i].GetComponent<Image>().sprite = i == currentTankControlPanelNumber ? pointSpriteEnabled : pointSpriteDisabled;
 			}
 			choosePrewTankControlPanelButton.SetActive(currentTankControlPanelNumber != 0);
 			chooseNextTankControlPanelButton.SetActive(!(currentTankControlPanelNumber == uiTankControls.Length - 1));
