@@ -9,6 +9,7 @@ using Brarorix.Top.Global.LoadScene;
 using Brarorix.Top.Global.MainUIPanel;
 using Brarorix.Top.Global.Preference;
 using Brarorix.Top.Mission.Battlefield;
+using Brarorix.Top.Mission.Common;
 using Brarorix.Top.Mission.DangerArea;
 using Brarorix.Top.Mission.District;
 using Brarorix.Top.Mission.Fraction;
@@ -484,6 +485,37 @@ namespace Brarorix.Tests.Mission
                 yield return null;
             }
             CollectionAssert.AreEquivalent(new[] { FractionType.Civilian, FractionType.Gangster }, seen);
+        }
+
+        /// <summary>A model with the bones given, each at (1, 1, 1) under it.</summary>
+        private static ModelHelper Model(params HumanBodyBones[] bones)
+        {
+            var model = new GameObject("Model").AddComponent<ModelHelper>();
+            foreach (var bone in bones)
+            {
+                var transform = new GameObject(bone.ToString()).transform;
+                transform.SetParent(model.transform);
+                transform.localPosition = Vector3.one;
+                model.BodyBones.Add(new BodyBone { BoneType = bone, Transform = transform });
+            }
+            return model;
+        }
+
+        [Test]
+        public void A_pose_copied_from_a_fresh_cache_leaves_a_bone_the_source_does_not_map_as_it_is()
+        {
+            var source = Model(HumanBodyBones.Hips);
+            source.GetBoneTransform(HumanBodyBones.Hips).localPosition = Vector3.up;
+            var target = Model(HumanBodyBones.Hips, HumanBodyBones.Head);
+            source.SaveBonesCache();
+
+            ModelUtils.CopyModelTransforms(source, target);
+
+            Assert.AreEqual(Vector3.up, target.GetBoneTransform(HumanBodyBones.Hips).localPosition);
+            var head = target.GetBoneTransform(HumanBodyBones.Head);
+            Assert.AreEqual(Vector3.one, head.localPosition);
+            Assert.AreEqual(Vector3.one, head.localScale);
+            Assert.AreEqual(Quaternion.identity, head.localRotation);
         }
     }
 }

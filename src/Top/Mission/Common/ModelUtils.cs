@@ -23,12 +23,13 @@ namespace Brarorix.Top.Mission.Common
 
             if (modelHelperSource.IsHaveActialCache())
             {
-                // Uses the target's bones. A bone absent from the source cache receives the
-                // default info, including zero scale.
+                // Uses the target's bones. A bone absent from the source cache comes back as the
+                // default info (zero scale and rotation) and is left as it is.
                 for (var i = 0; i < modelHelperTarget.BodyBones.Count; i++)
                 {
                     var bodyBone = modelHelperTarget.BodyBones[i];
                     var cache = modelHelperSource.GetCacheBoneInfo(bodyBone.BoneType);
+                    if (cache.Equals(default(CacheBoneInfo))) continue;
 
                     bodyBone.Transform.localPosition = cache.LocalPosition;
                     bodyBone.Transform.localRotation = cache.LocalRotation;
