@@ -207,8 +207,11 @@ namespace Brarorix.Tests.Mission
         public IEnumerator Presenter_asking_for_the_ragdoll_presenter_swaps_in_the_ragdoll_model()
         {
             yield return EnterMission();
+            // A weapon hidden before the presenter has its model stays hidden once the model is set.
+            ((Component)Player).GetComponentInChildren<RagdollPlayerPresenter>(true).ShowWeapon(false);
             var ragdoll = Player.GetPlayerPresenter<RagdollPlayerPresenter>();
             Assert.AreSame(ragdoll, Player.GetCurrentPlayerPresenter());
+            Assert.IsFalse(ragdoll.GetMuzzleTransform().gameObject.activeInHierarchy);
             var model = ragdoll.GetModelHelper();
             StringAssert.StartsWith("PlayerModelRagdoll", model.name);
             Assert.AreEqual(5, model.Rigidbodies.Length);

@@ -90,11 +90,10 @@ namespace Brarorix.Top.Mission.Player
 
         public void ShowWeapon(bool visible)
         {
-            // With no weapon model the call is ignored and the stored visibility is left
-            // unchanged.
+            // With no weapon model only the visibility is stored, for the model set later.
+            weaponVisible = visible;
             if (weaponModel == null) return;
             weaponModel.SetActive(visible);
-            weaponVisible = visible;
         }
 
         public void ToggleHatAccessory(bool status)
