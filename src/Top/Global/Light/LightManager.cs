@@ -95,6 +95,8 @@ namespace Brarorix.Top.Global.Light
         {
             if (sceneEvent.SceneContainer.SceneType != SceneType.Location)
             {
+                // Scene-context lights of another scene are destroyed with it.
+                localContextLights.RemoveAll(light => light is Object instance && instance == null);
                 return;
             }
 
